@@ -1,0 +1,34 @@
+using NLog;
+using System;
+using System.IO;
+using System.Text;
+
+namespace bento
+{
+    /// <summary>
+    /// Only WriteLine(string) is overridden; each call becomes one log entry at the level given to
+    /// the constructor.
+    /// </summary>
+    public class NLogTextWriter : TextWriter
+    {
+        private readonly LogLevel _logLevel;
+        private readonly Logger _logger;
+        private Encoding _encoding;
+
+        public NLogTextWriter(LogLevel logLevel)
+        {
+            _logLevel = logLevel;
+            _logger = LogManager.GetLogger("System Console");
+        }
+
+        public override void WriteLine(string text)
+        {
+            _logger.Log(_logLevel, text);
+        }
+
+        /// <summary>
+        /// Returns whatever _encoding holds.
+        /// </summary>
+        public override Encoding Encoding => _encoding;
+    }
+}

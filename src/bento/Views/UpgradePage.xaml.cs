@@ -1,0 +1,83 @@
+using bento.Effects;
+using Controller = bento.ApiController.ApiController;
+using Plugin.InAppBilling;
+using PeltaNor;
+using PeltaNor.Analytics;
+using NLog;
+using Segment.Serialization;
+
+namespace bento.Views;
+
+public partial class UpgradePage
+{
+    private static Logger Logger = LogManager.GetLogger(nameof(UpgradePage));
+    
+    public UpgradePage() : base(ViewIds.Upgrade, "//upgrade")
+    {
+        InitializeComponent();
+    }
+
+    protected override async void OnAppearing()
+    {
+        base.OnAppearing();
+        
+        #if ANDROID
+        var verticalView = (UpgradeViewLandscape)OrientationView.Children[0];
+        #else
+        var verticalView = (UpgradeViewPortrait)OrientationView.Children[0];
+        #endif
+        
+        verticalView.UpgradeButton.IsVisible = false;
+        verticalView.UpgradeIndicator.IsVisible = true;
+        
+        Menu.IsEnabled = false;
+
+        if (!IAPManager.Instance.IsPurchased)
+        {
+            Logger.Info("Upgrade page appearing : checking for purchase");
+            await IAPManager.Instance.CheckForPurchase();
+            Logger.Info("Upgrade page appearing : checked for purchase");
+            Logger.Info($"Upgrade page appearing : Purchased : {IAPManager.Instance.IsPurchased}");
+        }
+        else
+        {
+            verticalView.UpgradeButton.IsVisible = true;
+            verticalView.UpgradeButton.IsEnabled = false;
+            verticalView.UpgradeIndicator.IsVisible = false;
+            Menu.IsEnabled = true;
+        }
+
+        if (!IAPManager.Instance.IsPurchased)
+        {
+            verticalView.UpgradeButton.IsVisible = true;
+            verticalView.UpgradeIndicator.IsVisible = false;
+            Menu.OnAppearing(this);
+            Menu.IsEnabled = true;
+        }
+        else
+        {
+            Controller.Instance.SubscriptionPurchased(IAPManager.Instance.SubscriptionProduct);
+        }
+    }
+
+    protected override async void OnAppearingFirst()
+    {
+        await PeltaNor.IAPManager.Instance.GetInAppProductsPricing();
+        var price2 = IAPManager.Instance.LocalizedPrice;
+        Logger.Info($"First appearing of upgrade page. Updating price to {price2}");
+        ((UpgradeViewModel)(this.Content).BindingContext).UpdatePriceText(price2);
+        base.OnAppearingFirst();
+
+        SegmentAPI.Instance.Screen(Actions.GameUpsell, new JsonObject()
+        {
+            {
+                SegmentAPI.Instance.MetaDataKeys[MetaDataKeyNames.SubFlowType], "upgrade"
+            }
+        });
+    }
+
+    void CloseButtonOnClicked(object sender, EventArgs e)
+    {
+Controller.Instance.OnBackToLoginClicked();
+    }
+}

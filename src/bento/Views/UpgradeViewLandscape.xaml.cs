@@ -1,0 +1,21 @@
+using bento.Resources.Strings;
+using norralio;
+using System.Diagnostics.CodeAnalysis;
+
+namespace bento.Views;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class UpgradeViewLandscape : UpgradeViewBase
+{
+    /// <summary>
+    /// Exposes the XAML-named button and indicator to UpgradeViewBase.
+    /// </summary>
+    public override Button UpgradeButton => Upgrade;
+    public override ActivityIndicator UpgradeIndicator => Indicator;
+
+    public UpgradeViewLandscape()
+    {
+        // Assigns Upgrade and Indicator; both overrides return null until this runs.
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace game.interaction.condition.advanced
+{
+    /// <summary>
+    /// Test callback for a Java condition; it returns true when the condition holds for the given
+    /// actor.
+    /// </summary>
+    public delegate bool JavaConditionTest<in JavaCondition, in Actor>(JavaCondition arg1, Actor arg2);
+
+}

@@ -1,0 +1,49 @@
+using System;
+
+namespace game.persistence.pojo
+{
+    /// <summary>
+    /// Walk behaviour that moves within an area and alternates walking and waiting. It is stored
+    /// under the same keys as WalkRandomPojo.
+    /// </summary>
+    [Serializable]
+    public class WalkAroundPojo : WalkPojo
+    {
+        public int WalkArea { get; set; }
+
+        public int WalkTime { get; set; }
+
+        public int WaitTime { get; set; }
+
+        public override PojoSerializeAttributes GetAttrs()
+        {
+            // Three keys; WalkPojo itself adds nothing.
+            var attrs = new PojoSerializeAttributes(3, base.GetAttrs());
+            attrs = attrs.Add("wa", WalkArea);
+            attrs = attrs.Add("wkt", WalkTime);
+            attrs = attrs.Add("wit", WaitTime);
+
+            return attrs;
+        }
+
+        public override void SetAttrs(PojoSerializeAttributes attrs)
+        {
+            base.SetAttrs(attrs);
+            attrs.Apply((id, val) =>
+            {
+                switch (id)
+                {
+                    case "wa":
+                        WalkArea = PojoSerializeAttributes.GetInt(val);
+                        break;
+                    case "wkt":
+                        WalkTime = PojoSerializeAttributes.GetInt(val);
+                        break;
+                    case "wit":
+                        WaitTime = PojoSerializeAttributes.GetInt(val);
+                        break;
+                }
+            });
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace game.zone
+{
+    public enum ZoneType
+    {
+        /// <summary>
+        /// Zone roles: COLLIDE, HIT and DEFENSE.
+        /// </summary>
+        COLLIDE, HIT, DEFENSE
+    }
+}
