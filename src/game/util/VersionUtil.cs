@@ -1,0 +1,11 @@
+namespace game.util;
+
+/// <summary>
+/// Version and build of the running game, set at start from the package.
+/// </summary>
+public static class VersionUtil
+{
+    public static string Version { get; set; } = "0";
+
+    public static string Build { get; set; } = "0";
+}
