@@ -25,9 +25,9 @@ static class Mgcb
         };
         arguments.AddRange(relativePngs.Select(p => $"/build:{p.Replace('\\', '/')}"));
 
-        // Run from this tool's folder (content/tool/bin/...), so that dotnet finds the repository's tool manifest.
+        // Run from the repository root (srcDir is content/Content/), so that dotnet finds its tool manifest.
         var dotnet = Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") is { Length: > 0 } host ? host : "dotnet";
-        var start = new ProcessStartInfo(dotnet) { WorkingDirectory = AppContext.BaseDirectory };
+        var start = new ProcessStartInfo(dotnet) { WorkingDirectory = Path.GetFullPath(Path.Combine(srcDir, "..", "..")) };
         foreach (var arg in arguments) start.ArgumentList.Add(arg);
 
         using var process = Process.Start(start) ?? throw new IOException("cannot start dotnet");

@@ -13,10 +13,9 @@ namespace game.storage
     public abstract class AbstractStorageManager : IStorageManager
     {
         /// <summary>
-        /// Static and never assigned here, so a subclass must set it before any error or debug path
-        /// logs.
+        /// Static: a subclass may replace it with its own logger.
         /// </summary>
-        protected static Logger Logger;
+        protected static Logger Logger = LogManager.GetLogger(typeof(AbstractStorageManager));
         
         protected string SavePath = "saves";
 
