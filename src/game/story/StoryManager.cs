@@ -44,7 +44,7 @@ namespace game.story
 
         public void ParseStories()
         {
-            Logger.Info("Parsing ninepatches descriptor");
+            Logger.Info("Parsing stories descriptor");
             string descriptorPath = String.Format(DescriptorPath, SettingsGlobal.ContentDirectory);
             Logger.Info(" - descriptor path : {0}", descriptorPath);
 
