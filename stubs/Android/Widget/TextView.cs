@@ -1,0 +1,69 @@
+// Stands in for Android.Widget.TextView: a line of text. It keeps its text, size, typeface and gravity; its width,
+// when it wraps its content, is the text's, measured with its typeface (see Android.Graphics.Paint). On this host
+// one sp is one pixel (a screen of density 1). Colours, shadow, line count and font padding change only how it
+// would be drawn, and nothing is drawn.
+using Android.Content;
+using Android.Graphics;
+using Android.Views;
+
+namespace Android.Widget {
+    public class TextView : View {
+        public TextView(Context context) : base(context) {
+        }
+
+        public string Text { get; set; } = "";
+
+        /// <summary>
+        /// Set in sp, read in pixels, as on Android.
+        /// </summary>
+        public float TextSize { get; set; } = 14;
+
+        public Typeface Typeface { get; private set; }
+
+        public GravityFlags Gravity { get; set; }
+
+        public void SetTypeface(Typeface tf, TypefaceStyle style) {
+            Typeface = tf;
+        }
+
+        public void SetTextColor(Color color) {
+        }
+
+        public void SetMaxLines(int maxLines) {
+        }
+
+        public void SetIncludeFontPadding(bool includepad) {
+        }
+
+        public void SetShadowLayer(float radius, float dx, float dy, Color color) {
+        }
+
+        internal override int MeasureContent(bool horizontal, int offered) {
+            if (!horizontal) {
+                return offered;
+            }
+            var paint = new Paint();
+            paint.SetTypeface(Typeface);
+            paint.TextSize = TextSize;
+            var bounds = new Rect();
+            paint.GetTextBounds(Text ?? "", 0, (Text ?? "").Length, bounds);
+            return System.Math.Min(offered, bounds.Width() + PaddingLeftRight);
+        }
+    }
+
+    public class Toast : Java.Lang.Object {
+        private Toast() {
+        }
+
+        /// <summary>
+        /// Makes the toast; it would appear on Show.
+        /// </summary>
+        public static Toast MakeText(Context context, string text, ToastLength duration) {
+            return new Toast();
+        }
+    }
+
+    public enum ToastLength {
+        Long = 1
+    }
+}
