@@ -12,7 +12,9 @@ namespace PeltaNor
         roku = 2,
         altPayments = 3,
         vrv = 4,
-        unknown = 5
+        unknown = 5,
+        debug = 6,
+        appStore = 7
     }
 
     /// <summary>

@@ -1,3 +1,7 @@
+using Microsoft.Maui;
+using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.Controls;
+
 namespace bento;
 
 public partial class App : Application

@@ -1,3 +1,5 @@
+using Microsoft.Maui.Controls;
+
 namespace bento;
 
 public partial class AppShell : Shell

@@ -4,7 +4,7 @@ namespace bento
     using System.Collections.Generic;
     using System.Linq;
     using System.Text;
-    using bento.bento.Models;
+    using bento.Models;
     using bento.Views;
     using PeltaNor;
     using PeltaNor.Analytics;
@@ -13,7 +13,6 @@ namespace bento
     using NLog;
     using Segment.Serialization;
     using UnityEngine.Purchasing;
-    using bento.Pages;
 
 
     public class Controller

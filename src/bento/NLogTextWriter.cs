@@ -11,14 +11,14 @@ namespace bento
     /// </summary>
     public class NLogTextWriter : TextWriter
     {
-        private readonly LogLevel _logLevel;
-        private readonly Logger _logger;
+        private readonly NLog.LogLevel _logLevel;
+        private readonly NLog.Logger _logger;
         private Encoding _encoding;
 
-        public NLogTextWriter(LogLevel logLevel)
+        public NLogTextWriter(NLog.LogLevel logLevel)
         {
             _logLevel = logLevel;
-            _logger = LogManager.GetLogger("System Console");
+            _logger = NLog.LogManager.GetLogger("System Console");
         }
 
         public override void WriteLine(string text)

@@ -1,8 +1,8 @@
 // The host program: does what Android does to start this app, and no more. Its command line is that of `am start`:
 //   host [-n ACTIVITY] [-a ACTION] [-e KEY VALUE]... [--device phone|tablet|tv] [--screen WxH]
 // ACTIVITY is the activity's full type name (or PACKAGE/CLASS, CLASS may start with '.'); without it, the activity
-// marked MainLauncher starts. It makes the Intent (action, string extras), starts the activity (see Activities) and
-// runs the main thread until no activity is left.
+// marked MainLauncher starts. It starts the app's process (Stubs.AppProcess), makes the Intent (action, string
+// extras), starts the activity (see Activities) and runs the main thread until no activity is left.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -92,6 +92,9 @@ namespace Host {
 
             var activities = new Activities(app, package, stdout);
             Stubs.ActivityHost.Current = activities;
+            // As on a device, the app's process starts before its first activity: its [Application] class runs
+            // first, and the device services are ready for MAUI.
+            Stubs.AppProcess.Start(app);
             try {
                 activities.StartActivity(intent);
             } catch (ActivityNotFoundException e) {

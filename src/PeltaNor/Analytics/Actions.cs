@@ -33,6 +33,8 @@ namespace PeltaNor.Analytics
         Error,
         HeartBeat,
         DeepLinkClicked,
-        ApplicationErrored
+        ApplicationErrored,
+        GameSelected,
+        ApplicationMinimized
     }
 }

@@ -152,6 +152,8 @@ namespace PeltaNor.Analytics
             ActionKeys.Add(Actions.Error, "Error");
             ActionKeys.Add(Actions.HeartBeat, "Heart Beat");
             ActionKeys.Add(Actions.DeepLinkClicked, "Deep Link Clicked");
+            ActionKeys.Add(Actions.GameSelected, "Game Selected");
+            ActionKeys.Add(Actions.ApplicationMinimized, "Application Minimized");
 
             globalMetaData = new JsonObject();
             Start();

@@ -3,6 +3,7 @@ using PeltaNor.Analytics;
 using PeltaNor.Models;
 using NLog;
 using Segment.Serialization;
+using System;
 using System.Diagnostics;
 
 namespace bento.Views;
@@ -21,7 +22,7 @@ public partial class CtaTier2Page : BentoPage
     {
         base.OnAppearing();
 
-        _ = (CtaTier2ViewLandscape)OrientationView.Children[0];
+        _ = (CtaTier2ViewLandscape)OrientationView.Content;
         Menu.IsEnabled = false;
         if (!IAPManager.Instance.IsPurchased)
         {
@@ -49,7 +50,7 @@ public partial class CtaTier2Page : BentoPage
         Logger.Debug($"Current platform: {currentPlatform}");
         Logger.Debug($"Subscription tier:{model.subscriptionTier}");
 
-        var baseView = (CtaTier2ViewBase)OrientationView.Children[0];
+        var baseView = (CtaTier2ViewBase)OrientationView.Content;
 
         if (model.sourceId == currentPlatform || model.subscriptionTier == SubscriptionTier.free) //user is on same platform they created their account on
         {

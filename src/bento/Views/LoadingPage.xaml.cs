@@ -1,4 +1,6 @@
+using System.Threading;
 using Coroutine;
+using Microsoft.Maui.Dispatching;
 using NLog;
 
 namespace bento.Views

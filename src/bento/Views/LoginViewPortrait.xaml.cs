@@ -1,3 +1,5 @@
+using Microsoft.Maui.Controls;
+
 namespace bento.Views;
 
 public partial class LoginViewPortrait : LoginViewBase

@@ -1,5 +1,4 @@
-using bento.Effects;
-using Controller = bento.ApiController.ApiController;
+using System;
 using Plugin.InAppBilling;
 using PeltaNor;
 using PeltaNor.Analytics;
@@ -22,9 +21,9 @@ public partial class UpgradePage
         base.OnAppearing();
         
         #if ANDROID
-        var verticalView = (UpgradeViewLandscape)OrientationView.Children[0];
+        var verticalView = (UpgradeViewLandscape)OrientationView.Content;
         #else
-        var verticalView = (UpgradeViewPortrait)OrientationView.Children[0];
+        var verticalView = (UpgradeViewPortrait)OrientationView.Content;
         #endif
         
         verticalView.UpgradeButton.IsVisible = false;

@@ -1,5 +1,6 @@
 using bento.Resources.Strings;
-using norralio;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
 using System.Diagnostics.CodeAnalysis;
 
 namespace bento.Views;

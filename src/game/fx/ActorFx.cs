@@ -186,7 +186,7 @@ namespace game.fx
         {
             base.ImportAttributes(node);
             string value = node.GetAttribute("blinks", null);
-            if (value.Length > 0)
+            if (!string.IsNullOrEmpty(value))
             {
                 // The pattern is dash-separated: "1-0-1" gives visible, hidden, visible. Any token
                 // other than "1" means hidden.
@@ -283,22 +283,26 @@ namespace game.fx
 
                         Color newColor = Actor.Color;
                         // A channel within 1 of its target snaps to it, so the equality test below
-                        // can succeed.
+                        // can succeed; its increment is dropped so the step below does not overshoot.
                         if (Math.Abs(_targetColor.R - Actor.Color.R) <= 1)
                         {
                             newColor.R = _targetColor.R;
+                            _currentIncrRed = 0f;
                         }
                         if (Math.Abs(_targetColor.G - Actor.Color.G) <= 1)
                         {
                             newColor.G = _targetColor.G;
+                            _currentIncrGreen = 0f;
                         }
                         if (Math.Abs(_targetColor.B - Actor.Color.B) <= 1)
                         {
                             newColor.B = _targetColor.B;
+                            _currentIncrBlue = 0f;
                         }
                         if (Math.Abs(_targetColor.A - Actor.Color.A) <= 1)
                         {
                             newColor.A = _targetColor.A;
+                            _currentIncrAlpha = 0f;
                         }
                         
                         Actor.Color = newColor;
@@ -361,9 +365,10 @@ namespace game.fx
                         }
                         
                         // With backAndForth, the direction flips at each end. Otherwise direction
-                        // is never set here, so the start and target keep the same assignment.
+                        // is never set here, so the fade starts over from color_1.
                         _sourceColor = direction ? _color2 : _color1;
                         _targetColor = direction ? _color1 : _color2;
+                        if (!backAndForth) Actor.Color = _sourceColor;
                         // The quad colour is refreshed only on the frames handled here. The
                         // snapped colour from the branch above needs this call.
                         Actor.UpdateQuadColor();

@@ -1,3 +1,5 @@
+using System;
+
 namespace game.input;
 
 public class GamepadAdapter : GamepadListener

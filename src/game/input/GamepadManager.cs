@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using game.logger;
 using game.ui;
 using Microsoft.Xna.Framework;

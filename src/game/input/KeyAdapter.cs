@@ -9,9 +9,9 @@ namespace game.input {
     /// </summary>
     public class KeyAdapter : KeyListener {
         
-        public Action<KeyEvent?>? KeyPressedAction;
-        public Action<KeyEvent?>? KeyLongPressedAction;
-        public Action<KeyEvent?>? KeyReleasedAction;
+        public Action<KeyEvent>? KeyPressedAction;
+        public Action<KeyEvent>? KeyLongPressedAction;
+        public Action<KeyEvent>? KeyReleasedAction;
 
         public override void KeyPressed(KeyEvent e) {
             if (KeyPressedAction != null) KeyPressedAction(e);

@@ -9,12 +9,12 @@ namespace game.input {
     /// </summary>
     public class TouchAdapter : TouchListener
     {
-        public Action<TouchEvent?>? TouchTappedAction;
-        public Action<TouchEvent?>? TouchDoubleTappedAction;
-        public Action<TouchEvent?>? TouchScrolledAction;
-        public Action<TouchEvent?>? TouchHoldAction;
-        public Action<TouchEvent?>? TouchPressedAction;
-        public Action<TouchEvent?>? TouchReleasedAction;
+        public Action<TouchEvent>? TouchTappedAction;
+        public Action<TouchEvent>? TouchDoubleTappedAction;
+        public Action<TouchEvent>? TouchScrolledAction;
+        public Action<TouchEvent>? TouchHoldAction;
+        public Action<TouchEvent>? TouchPressedAction;
+        public Action<TouchEvent>? TouchReleasedAction;
 
         public override void TouchTapped(TouchEvent e) {
             if (TouchTappedAction != null) TouchTappedAction(e);

@@ -51,9 +51,9 @@ namespace game.input {
 
             if (!DISABLE_VIBRATE)
             {
-                // Vibration is turned off whenever no gamepad is reported, unless it was already
+                // Vibration is turned off when a gamepad is reported, unless it was already
                 // disabled.
-                DISABLE_VIBRATE = !GamepadManager.Instance.HasGamepad;
+                DISABLE_VIBRATE = GamepadManager.Instance.HasGamepad;
             }
         }
         

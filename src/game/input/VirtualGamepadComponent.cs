@@ -400,12 +400,11 @@ namespace game.input
                 // the pad size, and outside 30% or 70% it snaps to the single nearer axis.
                 if ((left || right) && (down || up))
                 {
-                    // Integer division happens here before the value becomes a float.
-                    float ptx = (touchX - RectDraw.Left) / RectDraw.Width;
+                    float ptx = (float)(touchX - RectDraw.Left) / RectDraw.Width;
                     left = ptx < 0.3f;
                     right = ptx > 0.7f;
                     
-                    float pty = (touchY - RectDraw.Left) / RectDraw.Width;
+                    float pty = (float)(touchY - RectDraw.Bottom) / RectDraw.Height;
                     down = pty < 0.3f;
                     up = pty > 0.7f;
                 }

@@ -110,9 +110,9 @@ namespace game.light
 		{
 			base.ImportAttributes(node);
 			// Pattern is dash-separated, for example "1-0-1-1"; only "1" means lit and any other
-			// token means dark. An empty attribute keeps the pattern set before.
+			// token means dark. An empty or missing attribute keeps the pattern set before.
 			var str = node.GetAttribute("blinks");
-			if (str.Length > 0)
+			if (!string.IsNullOrEmpty(str))
 			{
 				var s = str.Split('-');
 				_blinks = new bool[s.Length];

@@ -45,6 +45,12 @@ namespace game.persistence
                 throw new InvalidDataException("Negative byte count : " + count);
             }
 
+            Stream stream = _reader.BaseStream;
+            if (stream.CanSeek && count > stream.Length - stream.Position)
+            {
+                throw new EndOfStreamException(string.Format("Expected {0} bytes, {1} left", count, stream.Length - stream.Position));
+            }
+
             byte[] bytes = _reader.ReadBytes(count);
             if (bytes.Length != count)
             {

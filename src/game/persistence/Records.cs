@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 
 namespace game.persistence
 {
@@ -17,8 +18,11 @@ namespace game.persistence
 
         private readonly Dictionary<string, int> _indexes = new Dictionary<string, int>();
 
+        private readonly ReadOnlyCollection<string> _readOnlyIds;
+
         public Records()
         {
+            _readOnlyIds = _ids.AsReadOnly();
             if (!IsString && !typeof(ISerializable).IsAssignableFrom(typeof(T)))
             {
                 throw new ArgumentException(string.Format("Records of {0} can not be serialized", typeof(T)));
@@ -33,7 +37,7 @@ namespace game.persistence
         /// <summary>
         /// The ids, in the same order as Entries.
         /// </summary>
-        public ICollection<string> Ids => _ids;
+        public ICollection<string> Ids => _readOnlyIds;
 
         /// <summary>
         /// Gets the record of this id, or the default (null) when there is none; setting adds or

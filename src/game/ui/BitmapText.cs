@@ -91,7 +91,7 @@ public class BitmapText : UiItem {
     };
     public static int DefaultRevealSpeed = 40;
     
-    public BitmapText(string id, BitmapFontData font, string text, int x, int y, int z, int width, int height, bool build) : base(id, x, y, z, width, height, 1, false) {
+    public BitmapText(string id, BitmapFontData font, string text, int x, int y, int z = 0, int width = 0, int height = 0, bool build = true) : base(id, x, y, z, width, height, 1, false) {
         _previousX = x;
         _previousY = y;
         _font = font;

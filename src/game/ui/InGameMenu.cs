@@ -205,7 +205,7 @@ namespace game.ui
                     {
                         if (Game.Debug)
                         {
-                            PersistenceManager.Instance.ManualSave();
+                            PersistenceManager.Instance.SaveState();
                             UiComponent.Instance.ShowToast("Game Saved ...");
                         }
                         else

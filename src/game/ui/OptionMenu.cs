@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using game.font;
 using game.input;
 using game.logger;

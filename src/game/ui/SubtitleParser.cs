@@ -39,7 +39,7 @@ namespace game.ui
                     };
                     // Errors reported by the parser are only logged. Subtitles already added
                     // before an error stay in the list.
-                    XmlSaxParser.Parse(TitleContainer.OpenStream(subtitleDescriptorPath), onNodeParsed: onNodeParsed
+                    XmlSaxParser.Parse(TitleContainer.OpenStream(subtitleDescriptorPath), onEnter: onNodeParsed
                     , onError: (s, exception) =>
                     {
                         Logger.Error(exception, s);

@@ -73,7 +73,7 @@ namespace game.ui
         private int _releasedAfterTapRemainingTime;
         private int _releasedAfterTapTime = 80;
 
-        protected UiItem(string id, int x, int y, int z, int width, int height, int batchPoolInitialSize = 1,
+        protected UiItem(string id, int x, int y, int z, int width = 0, int height = 0, int batchPoolInitialSize = 1,
             bool logPool = false) : base($"UiItem_{id}", batchPoolInitialSize, 512,
             false, false, logPool)
         {
@@ -105,7 +105,7 @@ namespace game.ui
                     // The event is the one stored by TouchPressed, and the release is delivered
                     // only if the item is still visible, inputable and the point is still inside
                     // its input rectangle.
-                    TouchReleased(_touchReleaseEvent!);
+                    TouchReleased((TouchEvent) _touchReleaseEvent!);
                     _touchReleaseEvent = null;
                 }
             }

@@ -25,4 +25,21 @@ public static class ColorUtil
         }
         return new Color((int) (rgba >> 24), (int) ((rgba >> 16) & 0xFF), (int) ((rgba >> 8) & 0xFF), (int) (rgba & 0xFF));
     }
+
+    /// <summary>
+    /// Reads a colour written as RRGGBB or RRGGBBAA (a leading '#' is allowed); unreadable text
+    /// gives opaque white.
+    /// </summary>
+    public static Color ImportHexColor(string hex)
+    {
+        return ImportColor(hex, Color.White);
+    }
+
+    /// <summary>
+    /// Reads a colour written as RRGGBB or RRGGBBAA; unreadable text gives defaultValue.
+    /// </summary>
+    public static Color ImportHexColor(string hex, Color defaultValue)
+    {
+        return ImportColor(hex, defaultValue);
+    }
 }

@@ -20,6 +20,16 @@ public static class MemUtil
     /// </summary>
     public static int CollectThreshold { get; set; } = 512;
 
+    /// <summary>
+    /// Memory in use at the last collection asked for.
+    /// </summary>
+    public static string LastMemoryReport { get; private set; } = "";
+
+    /// <summary>
+    /// What the last collection freed.
+    /// </summary>
+    public static string CollectReport { get; private set; } = "";
+
     public static double ConvertBytesToMegabytes(long bytes)
     {
         return bytes / 1024.0 / 1024.0;
@@ -31,11 +41,13 @@ public static class MemUtil
     public static void Collect(bool force)
     {
         var usedMb = (int) ConvertBytesToMegabytes(GC.GetTotalMemory(false));
+        LastMemoryReport = string.Format("{0}MB", usedMb);
         if (force || usedMb >= CollectThreshold)
         {
             GC.Collect();
             GC.WaitForPendingFinalizers();
-            Logger.Debug("Memory collected : {0}MB -> {1}MB", usedMb, (int) ConvertBytesToMegabytes(GC.GetTotalMemory(false)));
+            CollectReport = string.Format("{0}MB -> {1}MB", usedMb, (int) ConvertBytesToMegabytes(GC.GetTotalMemory(false)));
+            Logger.Debug("Memory collected : {0}", CollectReport);
         }
     }
 }

@@ -1,6 +1,7 @@
 using Android.App;
 using Android.Content;
 using Android.Content.Res;
+using game.logger;
 
 namespace game.util;
 
@@ -9,6 +10,24 @@ namespace game.util;
 /// </summary>
 public static class OSUtil
 {
+    private static readonly Logger Logger = LogManager.GetLogger(typeof(OSUtil));
+
+    /// <summary>
+    /// Opens the page in the device's browser.
+    /// </summary>
+    public static void OpenWebpage(string url)
+    {
+        try
+        {
+            var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(url));
+            AndroidGameActivity.INSTANCE.StartActivity(intent);
+        }
+        catch (System.Exception e)
+        {
+            Logger.Error(e, "Error while opening web page : {0}", url);
+        }
+    }
+
     public static bool IsTV()
     {
         var uiModeManager = Application.Context.GetSystemService(Context.UiModeService) as UiModeManager;

@@ -8,4 +8,14 @@ public static class TimeUtil
     {
         return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
     }
+
+    public static long ToUnixTimeMilliseconds(this DateTime date)
+    {
+        return new DateTimeOffset(date).ToUnixTimeMilliseconds();
+    }
+
+    public static DateTime FromUnixTimeMilliseconds(long milliseconds)
+    {
+        return DateTimeOffset.FromUnixTimeMilliseconds(milliseconds).LocalDateTime;
+    }
 }

@@ -39,7 +39,7 @@ namespace game.video
                         String subtitles = node.GetAttribute("subtitles");
                         // An empty attribute becomes null, so the cutscene player skips preparing
                         // subtitles and scrolls.
-                        if (subtitles.Length == 0) {
+                        if (string.IsNullOrEmpty(subtitles)) {
                             subtitles = null;
                         }
                         

@@ -1,6 +1,7 @@
 // Stands in for Android.App.Activity (and its ActionBar): the screen the app's activities derive from. The host
-// program creates it, gives it its Intent and runs its lifecycle through Instrumentation; its window holds the
-// views the app adds, sized to the device's screen.
+// program creates it, gives it its Intent and runs its lifecycle through Instrumentation; its base lifecycle
+// methods tell the application's lifecycle callbacks, as Android's do; its window holds the views the app adds,
+// sized to the device's screen.
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -65,24 +66,30 @@ namespace Android.App {
         }
 
         protected internal virtual void OnCreate(Bundle savedInstanceState) {
+            Application.DispatchLifecycle(c => c.OnActivityCreated(this, savedInstanceState));
         }
 
         protected internal virtual void OnStart() {
+            Application.DispatchLifecycle(c => c.OnActivityStarted(this));
         }
 
         protected internal virtual void OnRestart() {
         }
 
         protected internal virtual void OnResume() {
+            Application.DispatchLifecycle(c => c.OnActivityResumed(this));
         }
 
         protected internal virtual void OnPause() {
+            Application.DispatchLifecycle(c => c.OnActivityPaused(this));
         }
 
         protected internal virtual void OnStop() {
+            Application.DispatchLifecycle(c => c.OnActivityStopped(this));
         }
 
         protected internal virtual void OnDestroy() {
+            Application.DispatchLifecycle(c => c.OnActivityDestroyed(this));
         }
     }
 

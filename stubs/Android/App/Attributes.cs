@@ -1,10 +1,15 @@
-// Stands in for the manifest attributes of .NET for Android: [Activity] and [IntentFilter], with the properties the
-// app sets. The host reads them: MainLauncher picks the activity started by default, LaunchMode says whether a
-// start reuses a running instance, the intent filters say which activity an intent without a component opens.
+// Stands in for the manifest attributes of .NET for Android: [Application], [Activity] and [IntentFilter], with the
+// properties the app sets. The host reads them: the class marked [Application] is created when the app's process
+// starts, MainLauncher picks the activity started by default, LaunchMode says whether a start reuses a running
+// instance, the intent filters say which activity an intent without a component opens.
 using System;
 using Android.Content.PM;
 
 namespace Android.App {
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public sealed class ApplicationAttribute : Attribute {
+    }
+
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
     public sealed class ActivityAttribute : Attribute {
         public string Name { get; set; }

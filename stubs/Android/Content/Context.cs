@@ -46,6 +46,11 @@ namespace Android.Content {
             }
         }
 
+        /// <summary>
+        /// The app's own files folder; on this host the same folder as the external one.
+        /// </summary>
+        public Java.IO.File FilesDir => GetExternalFilesDir(null);
+
         public Java.IO.File GetExternalFilesDir(string type) {
             var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify),
                 PackageName, "files");

@@ -319,7 +319,7 @@ namespace game.persistence.compact {
           Logger.Debug("-serialized save data");
 
           Logger.Debug("-writing save data");
-          StorageManager.Instance.WriteBytes(SAVE_FILE, stream.ToArray(), false);
+          StorageManager.Instance.WriteBytes(SAVE_FILE, stream.ToArray(), true);
           Logger.Debug("-written save data");
         }
 
@@ -351,6 +351,7 @@ namespace game.persistence.compact {
       Logger.Info("Delete State {0}", name);
 
       if (_records.Remove(name)) {
+        StorageManager.Instance.Delete(name);
         Save();
         Logger.Info("Deleted State {0}", name);
       } else {

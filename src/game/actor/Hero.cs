@@ -1,0 +1,138 @@
+using System.Collections.Generic;
+using game.ability.behavior;
+using game.action;
+using game.input;
+using game.fsm.move.actor;
+using game.interaction.behaviour;
+using game.sound;
+using game.texture;
+
+namespace game.actor
+{
+    /// <summary>
+    /// The player's character. Its animations are the texture packs
+    /// "hero_&lt;texture&gt;_&lt;pack type&gt;_&lt;option&gt;" (texture: walk, run, stand; pack type: normal,
+    /// devil; option: plain or an outfit). It keeps from level to level.
+    /// </summary>
+    public class Hero : Being
+    {
+        public const string HERO_ID = "hero";
+
+        public const string PACK_TYPE_NORMAL = "normal";
+        public const string PACK_TYPE_DEVIL = "devil";
+        public const string TEXTURE_WALK = "walk";
+        public const string TEXTURE_RUN = "run";
+        public const string TEXTURE_STAND = "stand";
+        public const string OPTION_PLAIN = "plain";
+
+        private readonly HashSet<AbilityType> _preventedAbilities = new HashSet<AbilityType>();
+        private SpeedType _speedType = SpeedType.NORMAL;
+
+        public Hero(int x, int y, float z = 0f) : base(HERO_ID, x, y, z)
+        {
+        }
+
+        public string TexturePackType { get; set; } = PACK_TYPE_NORMAL;
+
+        public string TexturePackOption { get; set; } = OPTION_PLAIN;
+
+        public string RunningSound { get; set; }
+
+        /// <summary>
+        /// The name of the equip item in hand, or null.
+        /// </summary>
+        public string EquipedItem { get; set; }
+
+        /// <summary>
+        /// Sound ids, one played at random when the hero is hurt.
+        /// </summary>
+        public string[] DamageSounds { get; set; } = new string[0];
+
+        public SpeedType SpeedType
+        {
+            get => _speedType;
+            set
+            {
+                _speedType = value;
+                BehaviourStateMachine.Speed = value;
+            }
+        }
+
+        public static string GetTexturePackId(string texture, string packType, string option)
+        {
+            return $"hero_{texture}_{packType}_{option}";
+        }
+
+        public TexturePack GetTexturePack(string texture, string packType, string option)
+        {
+            return TexturePackManager.Instance.GetTexturePack(GetTexturePackId(texture, packType, option));
+        }
+
+        protected override TexturePack GetMovePack(ActorMoveState state)
+        {
+            string texture = TEXTURE_STAND;
+            if (ActorStateMachine != null && state == ActorStateMachine.RunState)
+            {
+                texture = TEXTURE_RUN;
+            }
+            else if (ActorStateMachine != null && state == ActorStateMachine.WalkState)
+            {
+                texture = TEXTURE_WALK;
+            }
+            return GetTexturePack(texture, TexturePackType, TexturePackOption)
+                   ?? GetTexturePack(texture, TexturePackType, OPTION_PLAIN)
+                   ?? base.GetMovePack(state);
+        }
+
+        /// <summary>
+        /// Player walks run while the run input is held, unless running is prevented.
+        /// </summary>
+        public override void ReceiveAction(GameAction action, bool fromInput)
+        {
+            if (fromInput && action != null && action.IsWalkAction)
+            {
+                Running = IsAbilityAllowed(AbilityType.RUN) && InputComponent.Instance.IsRunPressed();
+            }
+            base.ReceiveAction(action, fromInput);
+        }
+
+        public bool IsAbilityAllowed(AbilityType ability)
+        {
+            return !_preventedAbilities.Contains(ability);
+        }
+
+        public void SetAbilityAllowed(AbilityType ability, bool allowed)
+        {
+            if (allowed)
+            {
+                _preventedAbilities.Remove(ability);
+            }
+            else
+            {
+                _preventedAbilities.Add(ability);
+            }
+        }
+
+        /// <summary>
+        /// Loses health and plays one of the damage sounds.
+        /// </summary>
+        public void Damage(int amount)
+        {
+            Health -= amount;
+            if (DamageSounds != null && DamageSounds.Length > 0)
+            {
+                string id = DamageSounds[util.RandomUtil.Random(DamageSounds.Length)];
+                SoundFx sound = SoundMusicComponent.Instance.GetSound(id);
+                if (sound != null)
+                {
+                    SoundMusicComponent.Instance.Play(sound, this);
+                }
+            }
+            if (Health <= 0)
+            {
+                Health = 0;
+                Alive = false;
+            }
+        }
+    }
+}
