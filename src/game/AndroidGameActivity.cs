@@ -36,7 +36,7 @@ namespace game {
         // The XNA Game View
         private View _view;
 
-        static game.logger.Logger Logger;
+        static game.logger.Logger Logger = LogManager.GetLogger("AndroidGameActivity");
 
         public static AndroidGameActivity INSTANCE;
 
@@ -79,8 +79,6 @@ namespace game {
                 Android.Util.Log.Error("YPLOG", t.ToString());
             }
 
-            // Logger is only set here, so the lifecycle overrides that use it depend on OnCreate
-            // having run first.
             Logger = LogManager.GetLogger("AndroidGameActivity");
             Logger.Info("Initialized Logger");
 

@@ -15,7 +15,16 @@ namespace Host {
     public static class Program {
         public static int Main(string[] args) {
             // The host's own lines go to the real standard output: the app redirects Console into its log.
-            var stdout = TextWriter.Synchronized(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+            var code = Run(args, TextWriter.Synchronized(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true }));
+            // The process ends with its last activity, whatever threads the app left running.
+            Environment.Exit(code);
+            return code;
+        }
+
+        /// <summary>
+        /// Starts the app as the command line says and runs the main thread until no activity is left.
+        /// </summary>
+        public static int Run(string[] args, TextWriter stdout) {
 
             string activity = null;
             string action = null;
@@ -103,8 +112,6 @@ namespace Host {
             }
             activities.Loop();
             stdout.WriteLine("host: no activity left, exiting");
-            // The process ends with its last activity, whatever threads the app left running.
-            Environment.Exit(0);
             return 0;
         }
 

@@ -209,6 +209,9 @@ namespace game.batch
                 }
 
                 effect.Texture = texture;
+                // Textures created on loader threads bind themselves to the first unit behind the
+                // device's back, so the unit is reset to have the pass bind this batch's texture again.
+                graphicsDevice.Textures[0] = null;
                 int count = end - start;
                 foreach (var pass in effect.CurrentTechnique.Passes)
                 {
