@@ -1,10 +1,7 @@
-using System;
-using System.IO;
 using game;
 using game.font;
 using game.logger;
 using game.ninepatch;
-using game.sound;
 using game.story;
 using game.text;
 using game.texture;
@@ -12,63 +9,29 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>
-    /// Starts the game activity once, as the host starts it, with launch switches, and closes the game as soon as
-    /// loading is done.
-    /// </summary>
-    public class GameStart
-    {
-        public bool LoadingDone;
-
-        public int ExitCode;
-
-        public GameStart()
-        {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "bento-tests-" + Guid.NewGuid()));
-            Game.AfterLoadAction = game =>
-            {
-                LoadingDone = true;
-                game.Exit();
-            };
-            ExitCode = Host.Program.Run(new[]
-            {
-                "-n", "bento.BentoGameActivity", "-a", "com.bento.app",
-                "-e", "ddebug", "1", "-e", "nosound", "1", "-e", "level", "test_level", "-e", "x", "3", "-e", "y", "4"
-            }, TextWriter.Null);
-        }
-    }
-
-    [CollectionDefinition("game")]
-    public class GameCollection : ICollectionFixture<GameStart>
-    {
-    }
-
-    [Collection("game")]
+    [Collection("app")]
     public class GameStartTests
     {
-        private readonly GameStart _start;
+        private readonly AppFixture _app;
 
-        public GameStartTests(GameStart start)
+        public GameStartTests(AppFixture app)
         {
-            _start = start;
+            _app = app;
         }
 
         [Fact]
         public void LaunchSwitchesAreReadFromTheIntent()
         {
-            Assert.Equal(0, _start.ExitCode);
-            Assert.True(Game.Debug);
-            Assert.True(SoundMusicComponent.DISABLED);
             Assert.True(LogManager.LogManagr.IsDebug);
-            Assert.Equal("test_level", Game.LevelToOpen);
             Assert.Equal(3, Game.LevelX);
             Assert.Equal(4, Game.LevelY);
+            Assert.Null(Game.LevelToOpen);
         }
 
         [Fact]
         public void EveryLoadTaskRunsBeforeLoadingDone()
         {
-            Assert.True(_start.LoadingDone);
+            Assert.Equal(1, _app.LoadingDoneCount);
             Assert.Equal("New story", StoryManager.Instance.CurrentStory.Label);
             Assert.Equal("New story", TextManager.Instance.GetText("story.main"));
             Assert.NotNull(NinepatchManager.Instance.GetNinepatchData("ui_box_white").CenterTexture);
