@@ -3,7 +3,9 @@
 //   dotnet run --project content/tool -c Release -- <srcDir> <outDir>
 //
 // Walks <srcDir> (plain sources laid out like the runtime paths) and writes <outDir>:
-//   *.xml           -> *.xnb  Xmlnode tree for the game's reader game.xml.XmlContentReader
+//   *.xml           -> *.xnb  Xmlnode tree for the game's reader game.xml.XmlContentReader (but under media/,
+//                             where subtitle files are read as text, copied as they are)
+//   *.mp4           -> *.xnb  MonoGame Video pointing at the file, copied beside it, see VideoPacker.cs
 //   *.vert + *.frag -> *.xnb  OpenGL MGFX effect (MonoGame 3.8.1 EffectReader), see EffectPacker.cs
 //   *.png           -> *.xnb  Texture2D, built by MonoGame's content builder (dotnet-mgcb, a local dotnet tool)
 //   anything else   -> copied as it is (.properties text bundles, .ogg sounds, ...)
@@ -33,7 +35,7 @@ try
         var xnb = Path.Combine(outDir, Path.ChangeExtension(rel, ".xnb"));
         switch (Path.GetExtension(src).ToLowerInvariant())
         {
-            case ".xml":
+            case ".xml" when !rel.StartsWith("media" + Path.DirectorySeparatorChar):
                 Write(xnb, Xnb.Build(XmlPacker.ReaderName, w => XmlPacker.Write(w, src)));
                 break;
             case ".vert":
@@ -41,6 +43,10 @@ try
                 if (!File.Exists(frag)) throw new InvalidDataException($"{rel}: no matching .frag file");
                 var mgfx = EffectPacker.Pack(Path.GetFileNameWithoutExtension(src), File.ReadAllText(src), File.ReadAllText(frag));
                 Write(xnb, Xnb.Build(EffectPacker.ReaderName, w => { w.Write(mgfx.Length); w.Write(mgfx); }));
+                break;
+            case ".mp4":
+                Write(xnb, Xnb.Build(VideoPacker.ReaderName, w => VideoPacker.Write(w, src), VideoPacker.ValueReaders));
+                Write(Path.Combine(outDir, rel), File.ReadAllBytes(src));
                 break;
             case ".frag":
                 if (!File.Exists(Path.ChangeExtension(src, ".vert"))) throw new InvalidDataException($"{rel}: no matching .vert file");

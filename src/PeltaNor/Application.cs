@@ -19,16 +19,17 @@ namespace PeltaNor
 	    public static readonly string ProductName = "Yuppie Psycho";
 		public static readonly string Identifier = AppInfo.Current.PackageName;
 		public static readonly string Version = AppInfo.Current.Version.ToString();
-		public static readonly string Build = AppInfo.Current.VersionString;
+		public static readonly string Build = AppInfo.Current.BuildString;
 
 		public static async void OpenURL( string uri )
 		{
             Logger.Info("Opening URI : {0}",uri);
             try
             {
-                if( await Launcher.Default.CanOpenAsync("zenmevo://") )
+                if( await Launcher.Default.CanOpenAsync(uri) )
                 {
 				    await Launcher.Default.OpenAsync( uri );
+				    return;
                 }
                 else
                 { 

@@ -158,7 +158,7 @@ namespace bento
             {
                 Logger.Debug("Hiding busy signal");
                 _currentPage.GetComponent<BentoPage>().ToggleUI(true);
-                _loadSignal.SetActive(false);
+                _currentPage.SetActive(true);
             }
             else
             {
@@ -258,7 +258,7 @@ namespace bento
                     Logger.Info("Silent login cached - updating Segment");
                     SegmentAPI.Instance.Identify(_userData[DataKeys.ETPId], new JsonObject() { { SegmentAPI.Instance.MetaDataKeys[MetaDataKeyNames.ZenmevoAccountId], _userData[DataKeys.AccountId] } });
                     SegmentAPI.Instance.Track(Actions.LoginSucceeded, null);
-                    CRArcadeAPI.Instance.GetAccountBenefits(_userData[DataKeys.AccountId], _userData[DataKeys.AccessToken]);
+                    ProcessUserSubmission(EventIds.GetAccountBenefits, null);
                     break;
             }
         }
@@ -418,6 +418,7 @@ namespace bento
             }
             else
             {
+                serviceCallAttempts = 0;
                 ProcessError(eventId, webRequest);
             }
         }
@@ -585,7 +586,8 @@ namespace bento
                     postContent.Add("grant_type", "refresh_token");
                     postContent.Add("client_id", CRArcadeAPIConfig.clientId);
 
-                    CRArcadeAPI.Instance.MakePostRequest(EventIds.GetRefreshBenefits, "auth/v1/token", postContent, "", OnServiceCallComplete);
+                    currentServiceCall = () => CRArcadeAPI.Instance.MakePostRequest(EventIds.GetRefreshBenefits, "auth/v1/token", postContent, "", OnServiceCallComplete);
+                    currentServiceCall();
                     return true;
                 }
                 catch (Exception ex)

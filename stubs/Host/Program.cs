@@ -1,8 +1,10 @@
 // The host program: does what Android does to start this app, and no more. Its command line is that of `am start`:
-//   host [-n ACTIVITY] [-a ACTION] [-e KEY VALUE]... [--device phone|tablet|tv] [--screen WxH]
+//   host [-n ACTIVITY] [-a ACTION] [-e KEY VALUE]... [--device phone|tablet|tv] [--screen WxH] [--account-server]
 // ACTIVITY is the activity's full type name (or PACKAGE/CLASS, CLASS may start with '.'); without it, the activity
 // marked MainLauncher starts. It starts the app's process (Stubs.AppProcess), makes the Intent (action, string
-// extras), starts the activity (see Activities) and runs the main thread until no activity is left.
+// extras), starts the activity (see Activities) and runs the main thread until no activity is left. With
+// --account-server, the account server stand-in (Stubs.AccountServer) runs beside the app, at the app's default
+// address, as the service it signs in to would.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,6 +31,7 @@ namespace Host {
             string activity = null;
             string action = null;
             var extras = new List<KeyValuePair<string, string>>();
+            var accountServer = false;
             try {
                 for (var i = 0; i < args.Length; i++) {
                     switch (args[i]) {
@@ -57,13 +60,16 @@ namespace Host {
                             Stubs.HostDevice.ScreenWidth = width;
                             Stubs.HostDevice.ScreenHeight = height;
                             break;
+                        case "--account-server":
+                            accountServer = true;
+                            break;
                         default:
                             throw new ArgumentException("unknown argument " + args[i]);
                     }
                 }
             } catch (ArgumentException e) {
                 Console.Error.WriteLine("host: " + e.Message);
-                Console.Error.WriteLine("usage: host [-n ACTIVITY] [-a ACTION] [-e KEY VALUE]... [--device phone|tablet|tv] [--screen WxH]");
+                Console.Error.WriteLine("usage: host [-n ACTIVITY] [-a ACTION] [-e KEY VALUE]... [--device phone|tablet|tv] [--screen WxH] [--account-server]");
                 return 2;
             }
 
@@ -99,6 +105,7 @@ namespace Host {
             stdout.WriteLine("host: starting {0}/{1} action={2} extras={3} device={4} screen={5}x{6}", package, className, action,
                 string.Join(",", extras.Select(e => e.Key + "=" + e.Value)), Stubs.HostDevice.Kind, Stubs.HostDevice.ScreenWidth, Stubs.HostDevice.ScreenHeight);
 
+            using var server = accountServer ? new Stubs.AccountServer() : null;
             var activities = new Activities(app, package, stdout);
             Stubs.ActivityHost.Current = activities;
             // As on a device, the app's process starts before its first activity: its [Application] class runs

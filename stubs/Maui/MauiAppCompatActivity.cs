@@ -2,7 +2,8 @@
 // app's window, as MAUI's does (IApplication.CreateWindow with an activation state), and the activity's lifecycle
 // raises the window's events as MAUI's Android lifecycle does: Created after the first start (OnPostCreate),
 // Activated on resume, Deactivated on pause, Stopped on stop, Resumed on restart, Destroying on destroy. There is
-// no view to show: the window's pages live headless, and Shell shows them as it navigates.
+// no view to show: the window's pages live headless (with handlers that show alerts, see Stubs.Maui.HostAlerts),
+// and Shell shows them as it navigates.
 using Android.OS;
 
 namespace Microsoft.Maui {
@@ -17,6 +18,9 @@ namespace Microsoft.Maui {
                 throw new System.InvalidOperationException("The MAUI app has not been made: the app's MauiApplication did not start");
             }
             _window = application.CreateWindow(new ActivationState(new MauiContext(MauiApplication.Current.Services)));
+            if (_window is Microsoft.Maui.Controls.Window window) {
+                Stubs.Maui.HostAlerts.Attach(window, MauiApplication.Current.Services);
+            }
         }
 
         protected internal override void OnStart() {

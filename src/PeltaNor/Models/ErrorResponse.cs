@@ -51,6 +51,8 @@ namespace PeltaNor.Models
         /// </summary>
         public string message { get; set; }
 
+        public override string ToString() => code + " " + message;
+
         [Serializable]
         public class Links
         {

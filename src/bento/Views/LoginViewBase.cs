@@ -117,7 +117,7 @@ namespace bento.Views
                 Logger.Debug("... decoding token");
                 using (var client = new HttpClient())
                 {
-                    client.BaseAddress = new Uri("https://beta-api.example/");
+                    client.BaseAddress = new Uri(QuameVexAPIConfig.apiURL);
                     HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Post, "auth/v1/token");
 
                     // The code is exchanged together with the same redirect_uri and client_id that
@@ -132,9 +132,13 @@ namespace bento.Views
 
                     HttpResponseMessage response = await client.SendAsync(message);
                     var responseString = await response.Content.ReadAsStringAsync();
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        OnAuthError((long)response.StatusCode, responseString);
+                        return;
+                    }
 
-                    // The whole response body is passed on, not a token extracted from it.
-                    OnTokenReceived(responseString);
+                    OnTokenReceived(JsonUtility.FromJson<RefreshTokenResponse>(responseString).access_token);
                 }
 
 
@@ -155,7 +159,7 @@ namespace bento.Views
         }
 
         /// <summary>
-        /// The argument is the raw token-endpoint response body. The dimmer is hidden only after
+        /// The argument is the access token of the token-endpoint response. The dimmer is hidden only after
         /// OAuth2LogPlayerIn returns.
         /// </summary>
         protected void OnTokenReceived(string accessToken)

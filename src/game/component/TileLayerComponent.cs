@@ -4,6 +4,7 @@ using game.actor;
 using game.camera;
 using game.common;
 using game.effect;
+using game.light;
 using game.logger;
 using game.sprite;
 using game.tile;
@@ -187,6 +188,7 @@ namespace game.component
             }
 
             SceneComponent scene = SceneComponent.Instance;
+            LightComponent.Instance.DrawLightMap(camera);
             scene.BeginScene(GraphicsDevice);
 
             _effect.WorldMatrix = Matrix.Identity;

@@ -17,8 +17,8 @@ namespace game.light
     /// <summary>
     /// The lighting of the level. When the global light is on, the scene is darkened to
     /// GlobalLightColor (white: unchanged) and each lit light adds its glow around it: the lights
-    /// are drawn into a light map cleared with the global colour, which then multiplies the
-    /// screen. The lights' effects (blinking) run each update.
+    /// are drawn into a light map cleared with the global colour (before the scene), which then
+    /// multiplies the screen. The lights' effects (blinking) run each update.
     /// </summary>
     public class LightComponent : MonogameDrawableComponent
     {
@@ -45,6 +45,7 @@ namespace game.light
         private Batches _lightBatches;
         private Batches _screenBatches;
         private RenderTarget2D _lightMap;
+        private bool _lightMapReady;
 
         private LightComponent()
         {
@@ -104,9 +105,13 @@ namespace game.light
             }
         }
 
-        public override void Draw(GameTime gameTime)
+        /// <summary>
+        /// Draws the lights into the light map. It runs before the scene is drawn (TileLayerComponent
+        /// calls it), since going back from a render target to the screen clears the screen.
+        /// </summary>
+        public void DrawLightMap(Camera camera)
         {
-            Camera camera = Camera.Get();
+            _lightMapReady = false;
             if (!GlobalLightOn || camera == null || _effect == null || !TileLayerComponent.Instance.HasLevel)
             {
                 return;
@@ -153,7 +158,20 @@ namespace game.light
                 _lightBatches.Draw(GraphicsDevice, _effect);
             }
             GraphicsDevice.SetRenderTarget(null);
+            _lightMapReady = true;
+        }
 
+        /// <summary>
+        /// Multiplies the screen (the scene just drawn) by the light map.
+        /// </summary>
+        public override void Draw(GameTime gameTime)
+        {
+            Camera camera = Camera.Get();
+            if (!_lightMapReady || !GlobalLightOn || camera == null)
+            {
+                return;
+            }
+            _lightMapReady = false;
             _screenQuad.Init(0f, 0f, 0f, camera.Width, camera.Height, null, Color.White);
             _screenBatches.Clear();
             _screenBatches.AddQuad(_screenQuad, false);

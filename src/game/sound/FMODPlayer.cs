@@ -394,6 +394,7 @@ namespace game.sound
           playingChannel.Position3D = new Vector3 (sourceSprite.X, sourceSprite.Y, 0f);
         }
         playingChannel.Paused = false;
+        Logger.Debug ("Sound {0} ({1} ms) playing on channel {2}, loops {3}", sound, loaded.Length, channel ?? "-", loopCount);
 
         _playingSounds.Add (new PlayingSound
         {
@@ -597,6 +598,7 @@ namespace game.sound
         PlayingSound playing = _playingSounds [i];
         if (match (playing))
         {
+          Logger.Debug ("Sound {0} stopped on channel {1}", playing.Fx, playing.ChannelName ?? "-");
           playing.Channel.Stop ();
           _playingSounds.RemoveAt (i);
           Later (playing.Callback);
@@ -611,6 +613,7 @@ namespace game.sound
         PlayingSound playing = _playingSounds [i];
         if (!playing.Channel.IsPlaying)
         {
+          Logger.Debug ("Sound {0} ended on channel {1}", playing.Fx, playing.ChannelName ?? "-");
           _playingSounds.RemoveAt (i);
           Later (playing.Callback);
         }
@@ -658,6 +661,7 @@ namespace game.sound
         ApplyMusicVolume (music);
         _musicChannels [channel] = music;
         SetPlayingMusic (channel, musicPlay);
+        Logger.Info ("Music {0} playing on channel {1} (fade in {2} ms, loop {3})", musicPlay.Music.Name, channel, fadeInTime, musicPlay.Loop);
       }
     }
 
@@ -748,6 +752,7 @@ namespace game.sound
       }
       if (fadeOutTime > 0 && music.Channel != null && music.Channel.IsPlaying && !music.Channel.Paused)
       {
+        Logger.Info ("Music {0} fading out on channel {1} ({2} ms)", music.Play.Music.Name, channel, fadeOutTime);
         music.Fade.Start (0f, fadeOutTime);
         music.Fade.StopWhenDone = true;
         music.Fade.DoneCallback += callback;
@@ -760,6 +765,7 @@ namespace game.sound
 
     private void EndMusic (MusicChannel music)
     {
+      Logger.Info ("Music {0} ended on channel {1}", music.Play.Music.Name, music.Name);
       music.Channel?.Stop ();
       music.Intro?.Dispose ();
       music.Main?.Dispose ();
@@ -859,6 +865,7 @@ namespace game.sound
           music.Fade.Start (1f, 0);
           if (StartMusic (music, music.ChainPlay))
           {
+            Logger.Info ("Music {0} chained on channel {1}", music.Play.Music.Name, music.Name);
             SetPlayingMusic (music.Name, music.ChainPlay);
           }
           else
@@ -949,6 +956,7 @@ namespace game.sound
         playing.Channel.Paused = false;
         _ambientChannels [channel] = playing;
         SetPlayingAmbient (channel, ambient);
+        Logger.Info ("Ambient {0} playing on channel {1}", ambient.Ambient.Name, channel);
       }
     }
 
@@ -982,6 +990,7 @@ namespace game.sound
 
     private void EndAmbient (string channel, AmbientChannel ambient)
     {
+      Logger.Info ("Ambient {0} ended on channel {1}", ambient.Play.Ambient.Name, channel);
       ambient.Channel.Stop ();
       ambient.Sound.Dispose ();
       _ambientChannels.Remove (channel);

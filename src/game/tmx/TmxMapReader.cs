@@ -31,7 +31,7 @@ namespace game.tmx
     /// &lt;map width="20" height="12" tilewidth="16" tileheight="16" backgroundcolor="#000000"
     ///      light_on="false" light_color="#FFFFFF"&gt;
     ///   &lt;tileset firstgid="1"&gt;
-    ///     &lt;tile id="0" texture="floor_01"/&gt;            (or pack="water" for an animated tile)
+    ///     &lt;tile id="0" texture="floor_01"/&gt;            (or pack="water" for an animated tile; solid="true": a wall)
     ///   &lt;/tileset&gt;
     ///   &lt;group name="default"&gt;                        (a tile layer; layers and object groups
     ///     &lt;layer name="floor" data="1,1,1,..."/&gt;          outside a group go to "default")
@@ -258,6 +258,10 @@ namespace game.tmx
                 {
                     grid.SpriteList.Add(sprite);
                 }
+                if (tile.GetBoolAttribute("solid", false))
+                {
+                    AddWall(x, y, Constants.TILE_SIZE, Constants.TILE_SIZE);
+                }
             }
         }
 
@@ -350,13 +354,16 @@ namespace game.tmx
                 }
                 int width = zoneNode.GetIntAttribute("width", Constants.TILE_SIZE);
                 int height = zoneNode.GetIntAttribute("height", Constants.TILE_SIZE);
-                int x = zoneNode.GetIntAttribute("x");
-                int y = _map.PixelHeight - zoneNode.GetIntAttribute("y") - height;
-                var zones = new Zones();
-                zones.Add(new Zone(ZoneType.COLLIDE, ZoneShape.SQUARE, 0, 0, width, height));
-                zones.UpdatePosition(x, y);
-                _map.Zones.Add(zones);
+                AddWall(zoneNode.GetIntAttribute("x"), _map.PixelHeight - zoneNode.GetIntAttribute("y") - height, width, height);
             }
+        }
+
+        private void AddWall(int x, int y, int width, int height)
+        {
+            var zones = new Zones();
+            zones.Add(new Zone(ZoneType.COLLIDE, ZoneShape.SQUARE, 0, 0, width, height));
+            zones.UpdatePosition(x, y);
+            _map.Zones.Add(zones);
         }
 
         private void ReadLights(Xmlnode node)

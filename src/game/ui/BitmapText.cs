@@ -108,6 +108,14 @@ public class BitmapText : UiItem {
             UpdateGeometry(0);
     }
 
+    /// <summary>
+    /// A text with no width to wrap in: one line, laid out at once.
+    /// </summary>
+    public BitmapText(string id, BitmapFontData font, string text, int x, int y) : this(id, font, text, x, y, 0, 0, 0, false) {
+        _singleLine = true;
+        UpdateGeometry(0);
+    }
+
     public override void Update(int elapsedMilliseconds) {
         if (Updatable) {
             if (_revealing) {

@@ -585,9 +585,7 @@ namespace game.ui
                                 }
                                 else if (buttonSelected == _langLeftArrow)
                                 {
-                                    // This uses OnReleased here rather than OnUse, unlike the
-                                    // gamepad path.
-                                    _langRightArrow.OnReleased();
+                                    _langRightArrow.OnUse();
                                 }
                             }
 
@@ -1013,7 +1011,7 @@ namespace game.ui
         /// </summary>
         private void InitLimitFlash()
         {
-            _limitFlashCheckbox.Selected = SettingsManager.Instance.LimitFlash;
+            _limitFlashCheckbox.SelectedSet(SettingsManager.Instance.LimitFlash, true, false);
         }
 
         private void ChangeLimitFlash()
@@ -1132,9 +1130,8 @@ namespace game.ui
             // rebuilt menu picks up the new language.
             TextManager.Instance.InitBundles();
 
-            // The right arrow is never added to _buttons, so IndexOf returns -1 for it and a +1
-            // change reopens the menu with nothing selected.
-            var selectedIndex = _buttons.IndexOf(offsetValue < 0 ? _langLeftArrow : _langRightArrow);
+            // The right arrow is never added to _buttons: the row is selected through its left arrow.
+            var selectedIndex = _buttons.IndexOf(_langLeftArrow);
 
             // Without a gamepad the reopened menu shows no selection, matching the mouse-driven
             // case.

@@ -34,6 +34,8 @@ namespace game.ui
         {
             _soundHover = SoundMusicComponent.Instance.GetSound("fx_ui_switch_options");
             _soundUse = SoundMusicComponent.Instance.GetSound("fx_ui_accept");
+            // The lists belong to the extras, where closing goes back.
+            CloseCallback = () => UiComponent.Instance.ShowExtrasMenu();
 
             int listY = ContentAreaBottom;
             _list = new Ninepatch("videos-list", NinepatchManager.Instance.GetNinepatchData("ui_box_blue2"), ContentPadding, listY, DefaultZ,

@@ -43,22 +43,28 @@ namespace Android.Graphics {
 
     /// <summary>
     /// The horizontal metrics of a TrueType font: units per em and each character's advance (through the Unicode
-    /// BMP cmap, format 4).
+    /// BMP cmap, format 4); its ascent and descent, and its glyphs' outlines (GlyphOutlines.cs).
     /// </summary>
-    internal sealed class FontMetrics {
+    internal sealed partial class FontMetrics {
         private static readonly Dictionary<string, FontMetrics> Cache = new Dictionary<string, FontMetrics>();
 
         private readonly ushort[] _advances;
         private readonly Dictionary<char, ushort> _glyphs = new Dictionary<char, ushort>();
 
+        private readonly byte[] _data;
+        private readonly Dictionary<string, int> _tables = new Dictionary<string, int>();
+
         private FontMetrics(byte[] data) {
-            var tables = new Dictionary<string, int>();
+            _data = data;
+            var tables = _tables;
             var count = U16(data, 4);
             for (var i = 0; i < count; i++) {
                 var record = 12 + i * 16;
                 tables[System.Text.Encoding.ASCII.GetString(data, record, 4)] = (int) U32(data, record + 8);
             }
             UnitsPerEm = U16(data, tables["head"] + 18);
+            Ascent = (short) U16(data, tables["hhea"] + 4);
+            Descent = (short) U16(data, tables["hhea"] + 6);
             var metrics = U16(data, tables["hhea"] + 34);
             _advances = new ushort[metrics];
             for (var i = 0; i < metrics; i++) {
@@ -68,6 +74,13 @@ namespace Android.Graphics {
         }
 
         internal int UnitsPerEm { get; }
+
+        /// <summary>
+        /// Above and below the baseline, in font units (the descent is negative).
+        /// </summary>
+        internal int Ascent { get; }
+
+        internal int Descent { get; }
 
         internal static FontMetrics Of(string file) {
             lock (Cache) {

@@ -1,8 +1,8 @@
 // Stands in for Android.Views.View and ViewGroup: the view tree of an activity's window. Views keep what the app
-// sets (text, visibility, position, scroll, layout parameters) so it can be read back; nothing is drawn. Widths
-// are laid out as Android's measure pass would: MATCH_PARENT and plain views take what their parent offers, an
-// exact size is kept, a view group that wraps its content is as wide as its widest child; heights are not laid
-// out (a view takes the height it is offered).
+// sets (text, visibility, position, scroll, layout parameters, background) so it can be read back, and the host
+// draws them over the game (Microsoft.Xna.Framework.ViewOverlay). Widths are laid out as Android's measure pass
+// would: MATCH_PARENT and plain views take what their parent offers, an exact size is kept, a view group that
+// wraps its content is as wide as its widest child; heights are laid out when drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,6 +32,14 @@ namespace Android.Views {
 
         public int ScrollY { get; private set; }
 
+        internal float X => _x;
+
+        internal float Y => _y;
+
+        internal int MinimumHeight { get; private set; }
+
+        internal Android.Graphics.Color? BackgroundColor { get; private set; }
+
         public int Width => Parent == null ? (AttachedWindow != null ? Stubs.HostDevice.ScreenWidth : 0) : MeasureWithin(true, Parent.InnerWidth);
 
         internal int Height => Parent == null ? (AttachedWindow != null ? Stubs.HostDevice.ScreenHeight : 0) : MeasureWithin(false, Parent.Height);
@@ -60,10 +68,8 @@ namespace Android.Views {
             _paddingRight = right;
         }
 
-        /// <summary>
-        /// Heights are not laid out on this host.
-        /// </summary>
         public void SetMinimumHeight(int minHeight) {
+            MinimumHeight = minHeight;
         }
 
         /// <summary>
@@ -73,10 +79,11 @@ namespace Android.Views {
         }
 
         public void SetBackgroundColor(Android.Graphics.Color color) {
+            BackgroundColor = color;
         }
 
         /// <summary>
-        /// The offset is kept as asked: with no heights laid out, it is not held within the content.
+        /// The offset is kept as asked, not held within the content.
         /// </summary>
         public void ScrollTo(int x, int y) {
             ScrollY = y;
@@ -112,6 +119,8 @@ namespace Android.Views {
 
         internal int PaddingLeftRight => _paddingLeft + _paddingRight;
 
+        internal int PaddingLeft => _paddingLeft;
+
         internal virtual void DispatchAttachedToWindow(Window window) {
             AttachedWindow = window;
             OnAttachedToWindow();
@@ -134,6 +143,12 @@ namespace Android.Views {
         private readonly List<View> _children = new List<View>();
 
         public ViewGroup(Context context) : base(context) {
+        }
+
+        public int ChildCount => _children.Count;
+
+        public View GetChildAt(int index) {
+            return index >= 0 && index < _children.Count ? _children[index] : null;
         }
 
         public void AddView(View child) {

@@ -1,6 +1,7 @@
 // Stands in for the Android.Widget layouts the app builds its overlays with: FrameLayout, LinearLayout,
-// RelativeLayout's layout parameters, ScrollView. They hold their children (see Android.Views.ViewGroup); gravity
-// and rules, which place children on screen, change nothing here, since nothing is drawn.
+// RelativeLayout's layout parameters, ScrollView. They hold their children (see Android.Views.ViewGroup). A
+// LinearLayout's gravity places its children when drawn; a FrameLayout's foreground gravity and RelativeLayout's
+// rules (outside a RelativeLayout, as the app uses them) change nothing.
 using Android.Content;
 using Android.Views;
 
@@ -20,13 +21,22 @@ namespace Android.Widget {
 
         public Orientation Orientation { get; set; }
 
+        internal const GravityFlags HorizontalMask = (GravityFlags) 0x07;
+
+        internal const GravityFlags VerticalMask = (GravityFlags) 0x70;
+
+        internal GravityFlags Gravity { get; private set; }
+
         public void SetGravity(GravityFlags gravity) {
+            Gravity = gravity;
         }
 
         public void SetHorizontalGravity(GravityFlags horizontalGravity) {
+            Gravity = (Gravity & ~HorizontalMask) | (horizontalGravity & HorizontalMask);
         }
 
         public void SetVerticalGravity(GravityFlags verticalGravity) {
+            Gravity = (Gravity & ~VerticalMask) | (verticalGravity & VerticalMask);
         }
 
         internal override ViewGroup.LayoutParams GenerateDefaultLayoutParams() {

@@ -1,7 +1,7 @@
-// Stands in for Android.Widget.TextView: a line of text. It keeps its text, size, typeface and gravity; its width,
-// when it wraps its content, is the text's, measured with its typeface (see Android.Graphics.Paint). On this host
-// one sp is one pixel (a screen of density 1). Colours, shadow, line count and font padding change only how it
-// would be drawn, and nothing is drawn.
+// Stands in for Android.Widget.TextView: a line of text. It keeps its text, size, typeface, gravity, colour and
+// shadow; its width, when it wraps its content, is the text's, measured with its typeface (see
+// Android.Graphics.Paint). On this host one sp is one pixel (a screen of density 1). Each line of its text is drawn
+// on one line (the app's own code splits long subtitles); the shadow is not blurred; font padding is left out.
 using Android.Content;
 using Android.Graphics;
 using Android.Views;
@@ -26,7 +26,12 @@ namespace Android.Widget {
             Typeface = tf;
         }
 
+        internal Color TextColor { get; private set; } = new Color(0xFF, 0xFF, 0xFF, 0xFF);
+
+        internal (float dx, float dy, Color color)? Shadow { get; private set; }
+
         public void SetTextColor(Color color) {
+            TextColor = color;
         }
 
         public void SetMaxLines(int maxLines) {
@@ -36,6 +41,7 @@ namespace Android.Widget {
         }
 
         public void SetShadowLayer(float radius, float dx, float dy, Color color) {
+            Shadow = (dx, dy, color);
         }
 
         internal override int MeasureContent(bool horizontal, int offered) {

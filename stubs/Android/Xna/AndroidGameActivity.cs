@@ -10,7 +10,8 @@
 // - it closes (Game.Exiting): the activity is finishing, as when the user leaves it on a device; once Run has
 //   returned, the host runs OnPause, OnStop and OnDestroy as due.
 // Finishing the activity closes its game's window. Between frames, what other threads posted to the main thread
-// runs (the main looper's messages), through a component added to the game.
+// runs (the main looper's messages), through a component added to the game; another draws the views the app adds
+// to its window over the game (ViewOverlay.cs).
 using System;
 using System.Reflection;
 using Android.Views;
@@ -33,6 +34,7 @@ namespace Microsoft.Xna.Framework {
             game.Deactivated += (sender, args) => Stubs.ActivityHost.Current?.WindowFocusChanged(this, false);
             game.Exiting += (sender, args) => MarkFinishing();
             game.Components.Add(new MainLooper(this, game));
+            game.Components.Add(new ViewOverlay(game, Window));
         }
 
         public override void Finish() {

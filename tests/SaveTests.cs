@@ -1,0 +1,243 @@
+using System;
+using System.IO;
+using System.Linq;
+using game;
+using game.actor;
+using game.component;
+using game.input;
+using game.level;
+using game.persistence;
+using game.persistence.compact;
+using game.persistence.pojo;
+using game.persistence.pojo.datasource;
+using game.sprite;
+using game.ui;
+using Rectangle = Microsoft.Xna.Framework.Rectangle;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The rules of the save format, without the running game.
+    /// </summary>
+    public class SaveFormatTests
+    {
+        private static T RoundTrip<T>(ISerializable value) where T : ISerializable, new()
+        {
+            using var stream = new MemoryStream();
+            PersistenceManager.Serialize(stream, value);
+            stream.Position = 0;
+            return PersistenceManager.Deserialize<T>(stream);
+        }
+
+        private static byte[] Bytes(ISerializable value)
+        {
+            using var stream = new MemoryStream();
+            PersistenceManager.Serialize(stream, value);
+            return stream.ToArray();
+        }
+
+        [Fact]
+        public void EveryPojoKindComesBackWithNullsKept()
+        {
+            var actors = new Records<ActorPojos>();
+            actors["start"] = new ActorPojos
+            {
+                new HeroPojo { Id = "hero", X = 12.5f, Y = -3.25f, XOrientation = -1, EquipedItem = "lamp", Visible = true },
+                new BeingPojo
+                {
+                    Id = "cat", Health = 7, Resistance = 0.5f, Alive = true,
+                    Behaviour = new BehaviourPojo { MoodType = "ANGRY", WalkPojo = new WalkPathPojo { TargetPaths = new[] { "p1", "p2" } } }
+                },
+                new ContentContainerPojo { Id = "box", Locked = true, Items = { new ContentItemPojo { Itemtype = "key", Quantity = 2 } } },
+                new ContentContainerPojo { Id = "empty" },
+            };
+            var variables = new Records<string>();
+            variables["floor"] = "2";
+            var save = new CompactPojo
+            {
+                Name = "save_1", Date = 1700000000123L, Map = "start", GameId = "g", TimePlayed = 99L, X = 3, Y = 4,
+                MapPojo = new MapPojo { Name = "start", GlobalLightOn = true, MusicPojo2 = new MusicPojo { Name = "m", Volume = 0.3f, Loop = true } },
+                ActorsData = Bytes(actors), ItemsData = Array.Empty<byte>(), VariablesData = Bytes(variables)
+            };
+
+            var back = RoundTrip<CompactPojo>(save);
+
+            Assert.Equal(("save_1", 1700000000123L, "start", 99L, 3, 4), (back.Name, back.Date, back.Map, back.TimePlayed, back.X, back.Y));
+            Assert.Null(back.StoryId);
+            Assert.Null(back.Orientation);
+            Assert.True(back.MapPojo.GlobalLightOn);
+            Assert.Null(back.MapPojo.MusicPojo1);
+            Assert.Equal((0.3f, true), (back.MapPojo.MusicPojo2.Volume, back.MapPojo.MusicPojo2.Loop));
+            Assert.Equal("2", RoundTripBytes<Records<string>>(back.VariablesData)["floor"]);
+            Assert.Empty(back.ItemsData);
+
+            ActorPojos map = RoundTripBytes<Records<ActorPojos>>(back.ActorsData)["start"];
+            var hero = Assert.IsType<HeroPojo>(map[0]);
+            Assert.Equal((12.5f, -3.25f, -1, "lamp", true), (hero.X, hero.Y, hero.XOrientation, hero.EquipedItem, hero.Visible));
+            Assert.Null(hero.Texture);
+            var cat = Assert.IsType<BeingPojo>(map[1]);
+            Assert.Equal((7, 0.5f, "ANGRY"), (cat.Health, cat.Resistance, cat.Behaviour.MoodType));
+            Assert.Equal(new[] { "p1", "p2" }, Assert.IsType<WalkPathPojo>(cat.Behaviour.WalkPojo).TargetPaths);
+            var box = Assert.IsType<ContentContainerPojo>(map[2]);
+            Assert.True(box.Locked);
+            Assert.Equal(("key", 2), (box.Items[0].Itemtype, box.Items[0].Quantity));
+            Assert.Empty(Assert.IsType<ContentContainerPojo>(map[3]).Items);
+        }
+
+        private static T RoundTripBytes<T>(byte[] bytes) where T : ISerializable, new()
+        {
+            return PersistenceManager.Deserialize<T>(new MemoryStream(bytes));
+        }
+
+        [Fact]
+        public void ATruncatedSaveFailsToLoad()
+        {
+            var save = new CompactPojo { Name = "save_1", ActorsData = new byte[40], ItemsData = Array.Empty<byte>(), VariablesData = Array.Empty<byte>() };
+            byte[] bytes = Bytes(save);
+
+            Assert.ThrowsAny<IOException>(() => RoundTripBytes<CompactPojo>(bytes[..^10]));
+        }
+    }
+}
+
+namespace Tests
+{
+    /// <summary>
+    /// Saving, loading, deleting and the autosave, in the running game, through its menus.
+    /// </summary>
+    [Collection("app")]
+    public class SaveTests
+    {
+        private readonly AppFixture _app;
+
+        public SaveTests(AppFixture app)
+        {
+            _app = app;
+        }
+
+        private static Hero Hero => InteractivesComponent.Instance.GetHero(false);
+
+        private static IVariablePersistenceManager Variables => PersistenceManager.Instance.VariablePersistenceManager;
+
+        private string SaveFile(string name) => Path.Combine(_app.FilesFolder, "saves", name);
+
+        /// <summary>
+        /// Into the level as a story's start does it: with the autosave made on entering.
+        /// </summary>
+        private void EnterLevel()
+        {
+            _app.OnGameThread(() =>
+            {
+                UiComponent.Instance.ForceHideCurrentComponent();
+                LevelComponent.Instance.LoadLevel("start", 5, 5, 0, 0, true, false, true);
+            });
+            _app.WaitUntil(() => LevelComponent.Instance.CurrentMapName == "start" && Hero != null);
+        }
+
+        private void Show(Action show, Type screen)
+        {
+            _app.OnGameThread(show);
+            _app.WaitUntil(() => screen.IsInstanceOfType(UiComponent.Instance.CurrentUiItem) && UiComponent.Instance.NextUiItem == null);
+        }
+
+        private void QuitToTitle() => Show(() => UiComponent.Instance.QuitGame(), typeof(StartMenu));
+
+        private LoadMenu ShowLoadMenu(bool fromTitle)
+        {
+            Show(() => UiComponent.Instance.ShowLoadMenu(fromTitle, UiComponent.Instance.ShowStartMenu), typeof(LoadMenu));
+            return (LoadMenu) UiComponent.Instance.CurrentUiItem;
+        }
+
+        private static UiItem[] Descendants(UiItem item) => item.Children.SelectMany(child => Descendants(child).Prepend(child)).ToArray();
+
+        private static LoadMenuItem[] Items(LoadMenu menu) => Descendants(menu).OfType<LoadMenuItem>().ToArray();
+
+        private string NewestManualSave() => _app.OnGameThread(() => PersistenceManager.Instance.ListPojoByDate().Last(p => p.AutosaveId == 0).Name);
+
+        [Fact]
+        public void PauseSaveThenLoadFromTheTitlePutsTheHeroBackWithHisVariables()
+        {
+            EnterLevel();
+            Show(() =>
+            {
+                Hero.X = 9 * 16;
+                Hero.Y = 7 * 16;
+                Hero.SetCurrentOrientation(OrientationType.LEFT, false);
+                Variables.SetVariable("floor", "2");
+                UiComponent.Instance.ShowInGameMenu();
+            }, typeof(InGameMenu));
+            _app.OnGameThread(() =>
+            {
+                // with debug on, a hold on the pause menu's title saves
+                Game.Debug = true;
+                Rectangle title = Descendants(UiComponent.Instance.CurrentUiItem).Single(item => item.Id == "title-container").InputRectangle;
+                UiComponent.Instance.TouchHold(new TouchEvent { InputX = title.Center.X, InputY = title.Center.Y, LongTouch = true });
+                Game.Debug = false;
+                Variables.SetVariable("floor", "5");
+                Hero.X = 2 * 16;
+            });
+            string name = NewestManualSave();
+            QuitToTitle();
+
+            LoadMenu menu = ShowLoadMenu(true);
+            _app.OnGameThread(() => Items(menu).Single(item => item.StateName == name).Load());
+            _app.WaitUntil(() => LevelComponent.Instance.CurrentMapName == "start" && Hero != null && !UiComponent.Instance.IsGameFrozen);
+
+            Assert.Equal((9, 7, OrientationType.LEFT), _app.OnGameThread(() => (Hero.TileX, Hero.TileY, Hero.CurrentOrientation)));
+            Assert.Equal("2", _app.OnGameThread(() => Variables.GetVarString("floor")));
+            QuitToTitle();
+        }
+
+        [Fact]
+        public void ADeletedSaveLeavesTheListAndDoesNotComeBackOnTheNextStart()
+        {
+            EnterLevel();
+            _app.OnGameThread(() => PersistenceManager.Instance.SaveState());
+            string name = NewestManualSave();
+            QuitToTitle();
+
+            LoadMenu menu = ShowLoadMenu(true);
+            _app.OnGameThread(() =>
+            {
+                menu.SelectItem(Items(menu).Single(item => item.StateName == name));
+                menu.KeyPressed(new KeyEvent { Key = Keys.Delete });
+            });
+
+            Assert.DoesNotContain(Items(menu), item => item.StateName == name);
+            Assert.False(File.Exists(SaveFile(name)));
+            Assert.DoesNotContain(_app.OnGameThread(() => new CompactPersistenceManager().ListPojoByDate()), save => save.Name == name);
+            Show(() => UiComponent.Instance.ShowStartMenu(), typeof(StartMenu));
+        }
+
+        [Fact]
+        public void TheAutosaveOfEnteringALevelIsKeptAndShownFromTheTitleOnly()
+        {
+            EnterLevel();
+            Show(() => UiComponent.Instance.ShowInGameMenu(), typeof(InGameMenu));
+            LoadMenu fromPause = ShowLoadMenu(false);
+            Assert.DoesNotContain(Items(fromPause), item => item.StateName == CompactPersistenceManager.SAVE_AUTO_FILE);
+            QuitToTitle();
+
+            SavePojo autosave = _app.OnGameThread(() => new CompactPersistenceManager().ListPojoByDate()).Single(save => save.AutosaveId != 0);
+            Assert.Equal((CompactPersistenceManager.SAVE_AUTO_FILE, "start", 5, 5), (autosave.Name, autosave.Map, autosave.X, autosave.Y));
+            Assert.Contains(Items(ShowLoadMenu(true)), item => item.StateName == autosave.Name);
+            Show(() => UiComponent.Instance.ShowStartMenu(), typeof(StartMenu));
+        }
+
+        [Fact]
+        public void ADamagedIndexIsRebuiltFromTheSaveFiles()
+        {
+            EnterLevel();
+            _app.OnGameThread(() => PersistenceManager.Instance.SaveState());
+            string name = NewestManualSave();
+            QuitToTitle();
+
+            File.WriteAllBytes(SaveFile(CompactPersistenceManager.SAVE_FILE), new byte[] { 1, 2, 3 });
+
+            Assert.Contains(_app.OnGameThread(() => new CompactPersistenceManager().ListPojoByDate()), save => save.Name == name);
+            Assert.True(_app.OnGameThread(() => StorageDataSource.Load<Records<CompactPojo>>(CompactPersistenceManager.SAVE_FILE).Contains(name)));
+        }
+    }
+}
