@@ -39,11 +39,11 @@ namespace Tests
         }
 
         /// <summary>
-        /// From the start menu (after the warning and the splash at launch), as a player does.
+        /// From the start menu or the extras (after the warning and the splash at launch), as a player does.
         /// </summary>
         internal static T OpenFromExtras<T>(AppFixture app, int button) where T : UiItem
         {
-            WaitForScreen<StartMenu>(app);
+            app.WaitUntil(() => UiComponent.Instance.CurrentUiItem is StartMenu or ExtrasMenu);
             app.OnGameThread(() => UiComponent.Instance.ShowExtrasMenu());
             var menu = WaitForScreen<ExtrasMenu>(app);
             app.OnGameThread(() => menu.SelectButton(button));

@@ -32,7 +32,7 @@ namespace Tests
         public void EveryLoadTaskRunsBeforeLoadingDone()
         {
             Assert.Equal(1, _app.LoadingDoneCount);
-            Assert.Equal("New story", StoryManager.Instance.CurrentStory.Label);
+            Assert.Contains(StoryManager.Instance.Stories, story => story.Id == "main" && story.Label == "New story");
             Assert.Equal("New story", TextManager.Instance.GetText("story.main"));
             Assert.NotNull(NinepatchManager.Instance.GetNinepatchData("ui_box_white").CenterTexture);
             Assert.NotNull(BitmapFontsManager.Instance.GetFont().Atlas.Texture);

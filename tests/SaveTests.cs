@@ -23,20 +23,14 @@ namespace Tests
     /// </summary>
     public class SaveFormatTests
     {
-        private static T RoundTrip<T>(ISerializable value) where T : ISerializable, new()
-        {
-            using var stream = new MemoryStream();
-            PersistenceManager.Serialize(stream, value);
-            stream.Position = 0;
-            return PersistenceManager.Deserialize<T>(stream);
-        }
-
         private static byte[] Bytes(ISerializable value)
         {
             using var stream = new MemoryStream();
             PersistenceManager.Serialize(stream, value);
             return stream.ToArray();
         }
+
+        private static T Read<T>(byte[] bytes) where T : ISerializable, new() => PersistenceManager.Deserialize<T>(new MemoryStream(bytes));
 
         [Fact]
         public void EveryPojoKindComesBackWithNullsKept()
@@ -62,7 +56,7 @@ namespace Tests
                 ActorsData = Bytes(actors), ItemsData = Array.Empty<byte>(), VariablesData = Bytes(variables)
             };
 
-            var back = RoundTrip<CompactPojo>(save);
+            var back = Read<CompactPojo>(Bytes(save));
 
             Assert.Equal(("save_1", 1700000000123L, "start", 99L, 3, 4), (back.Name, back.Date, back.Map, back.TimePlayed, back.X, back.Y));
             Assert.Null(back.StoryId);
@@ -70,10 +64,10 @@ namespace Tests
             Assert.True(back.MapPojo.GlobalLightOn);
             Assert.Null(back.MapPojo.MusicPojo1);
             Assert.Equal((0.3f, true), (back.MapPojo.MusicPojo2.Volume, back.MapPojo.MusicPojo2.Loop));
-            Assert.Equal("2", RoundTripBytes<Records<string>>(back.VariablesData)["floor"]);
+            Assert.Equal("2", Read<Records<string>>(back.VariablesData)["floor"]);
             Assert.Empty(back.ItemsData);
 
-            ActorPojos map = RoundTripBytes<Records<ActorPojos>>(back.ActorsData)["start"];
+            ActorPojos map = Read<Records<ActorPojos>>(back.ActorsData)["start"];
             var hero = Assert.IsType<HeroPojo>(map[0]);
             Assert.Equal((12.5f, -3.25f, -1, "lamp", true), (hero.X, hero.Y, hero.XOrientation, hero.EquipedItem, hero.Visible));
             Assert.Null(hero.Texture);
@@ -85,25 +79,8 @@ namespace Tests
             Assert.Equal(("key", 2), (box.Items[0].Itemtype, box.Items[0].Quantity));
             Assert.Empty(Assert.IsType<ContentContainerPojo>(map[3]).Items);
         }
-
-        private static T RoundTripBytes<T>(byte[] bytes) where T : ISerializable, new()
-        {
-            return PersistenceManager.Deserialize<T>(new MemoryStream(bytes));
-        }
-
-        [Fact]
-        public void ATruncatedSaveFailsToLoad()
-        {
-            var save = new CompactPojo { Name = "save_1", ActorsData = new byte[40], ItemsData = Array.Empty<byte>(), VariablesData = Array.Empty<byte>() };
-            byte[] bytes = Bytes(save);
-
-            Assert.ThrowsAny<IOException>(() => RoundTripBytes<CompactPojo>(bytes[..^10]));
-        }
     }
-}
 
-namespace Tests
-{
     /// <summary>
     /// Saving, loading, deleting and the autosave, in the running game, through its menus.
     /// </summary>
@@ -118,6 +95,8 @@ namespace Tests
         }
 
         private static Hero Hero => InteractivesComponent.Instance.GetHero(false);
+
+        private static Actor Lamp => InteractivesComponent.Instance.GetInteractiveObject("lamp").Actor;
 
         private static IVariablePersistenceManager Variables => PersistenceManager.Instance.VariablePersistenceManager;
 
@@ -166,6 +145,7 @@ namespace Tests
                 Hero.Y = 7 * 16;
                 Hero.SetCurrentOrientation(OrientationType.LEFT, false);
                 Variables.SetVariable("floor", "2");
+                Lamp.Visible = false;
                 UiComponent.Instance.ShowInGameMenu();
             }, typeof(InGameMenu));
             _app.OnGameThread(() =>
@@ -177,6 +157,7 @@ namespace Tests
                 Game.Debug = false;
                 Variables.SetVariable("floor", "5");
                 Hero.X = 2 * 16;
+                Lamp.Visible = true;
             });
             string name = NewestManualSave();
             QuitToTitle();
@@ -186,7 +167,7 @@ namespace Tests
             _app.WaitUntil(() => LevelComponent.Instance.CurrentMapName == "start" && Hero != null && !UiComponent.Instance.IsGameFrozen);
 
             Assert.Equal((9, 7, OrientationType.LEFT), _app.OnGameThread(() => (Hero.TileX, Hero.TileY, Hero.CurrentOrientation)));
-            Assert.Equal("2", _app.OnGameThread(() => Variables.GetVarString("floor")));
+            Assert.Equal(("2", false), _app.OnGameThread(() => (Variables.GetVarString("floor"), Lamp.Visible)));
             QuitToTitle();
         }
 

@@ -10,6 +10,7 @@ using Android.Content;
 using bento;
 using bento.Views;
 using game.input;
+using game.screen;
 using game.ui;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
@@ -201,6 +202,7 @@ namespace Tests
         {
             SignIn();
             OnMain(PeltaNor.Application.LaunchGame);
+            _app.WaitUntil(() => UiComponent.Instance.CurrentUiItem is not (null or EpilepsyWarningScreen or SplashScreen), 30000);
             var menu = OnMain(() => new ZenmevoMenu());
             OnMain(() => UiComponent.Instance.SetNextComponent(menu));
             _app.WaitUntil(() => UiComponent.Instance.CurrentUiItem == menu && menu.Inputable);

@@ -158,7 +158,8 @@ namespace bento
             {
                 Logger.Debug("Hiding busy signal");
                 _currentPage.GetComponent<BentoPage>().ToggleUI(true);
-                _currentPage.SetActive(true);
+                // The spinner is a page: hiding it shows the current page again, unless a view was shown meanwhile.
+                _loadSignal.Dispatcher.Dispatch(() => { if (Microsoft.Maui.Controls.Shell.Current?.CurrentPage == _loadSignal) _currentPage.SetActive(true); });
             }
             else
             {

@@ -83,7 +83,6 @@ namespace game {
         public static bool DrawDebug => VisualDebugComponent.Instance.DrawDebug;
 
         private LoaderComponent _loaderComponent;
-        private bool _tmpActive;
 
         public Game(int width = 0, int height = 0,
             bool windowed = false, bool vsync = true,
@@ -406,7 +405,6 @@ namespace game {
 
                 // Input is read only while the window is active, so input arriving in the
                 // background is not processed.
-                if (IsActive != _tmpActive) { _tmpActive = IsActive; Logger.Debug("TMPDBG active {0}", IsActive); }
                 if (IsActive) {
                     KeyboardManager.Instance.Update(timerMs);
                     MouseManager.Instance.Update(timerMs);

@@ -8,8 +8,9 @@
 // - GET subs/v1/subscriptions/ACCOUNT/benefits with that bearer token: every account is a free one, so it refuses as
 //   a licence server does, 404 subscription.not_found; POST subs/v1/purchases/google: no store can confirm a
 //   purchase here, 422 purchase.not_verified. A missing, forged or expired token is 401, another account's 403.
-// Errors are JSON {code, message}. Each request is written to the host's output ("account server: ...") and kept in
-// Requests; a test may make the next requests fail (Fail), as a server in trouble does.
+// Tokens are signed with a key fixed for all runs. Errors are JSON {code, message}. Each request is written to the
+// host's output ("account server: ...") and kept in Requests; a test may make the next requests fail (Fail), as a
+// server in trouble does.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -18,7 +19,6 @@ using System.IO;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
 using System.Web;
@@ -34,7 +34,10 @@ namespace Stubs {
         }
 
         private readonly HttpListener _listener = new HttpListener();
-        private readonly byte[] _key = RandomNumberGenerator.GetBytes(32);
+        /// <summary>
+        /// The signing key stays the same from run to run, as a service's does, so a cached token outlives a restart.
+        /// </summary>
+        private readonly byte[] _key = SHA256.HashData(Encoding.UTF8.GetBytes("bento account server stand-in"));
         private readonly Account _account = new Account();
         private readonly ConcurrentDictionary<string, (Account Account, string ClientId, string Redirect)> _codes = new();
         private readonly ConcurrentDictionary<string, (Account Account, string ClientId)> _refreshTokens = new();
@@ -99,7 +102,7 @@ namespace Stubs {
                 _failures = Math.Max(0, _failures - 1);
             }
             if (status != 0) {
-                body = Error("server.error", "The service is not available now");
+                body = Error(status >= 500 ? "server.error" : "request.failed", "The request failed with status " + status);
             } else {
                 try {
                     (status, body) = Route(request, response);

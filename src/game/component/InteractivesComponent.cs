@@ -6,6 +6,7 @@ using game.interaction.evnt.tile;
 using game.interactive;
 using game.level;
 using game.logger;
+using game.manager;
 using game.model;
 using game.timer;
 using game.zone;
@@ -30,6 +31,7 @@ namespace game.component
         private readonly List<InteractiveObject> _interactiveObjects = new List<InteractiveObject>();
         private readonly Dictionary<string, InteractiveObject> _byId = new Dictionary<string, InteractiveObject>();
         private readonly HashSet<InteractiveObject> _heroInside = new HashSet<InteractiveObject>();
+        private readonly List<Zones> _candidates = new List<Zones>();
         private Hero _hero;
         private InteractiveCharacter _heroObject;
 
@@ -93,12 +95,16 @@ namespace game.component
             if (interactiveObject.Id != null && _byId.TryGetValue(interactiveObject.Id, out var previous))
             {
                 Logger.Warn("Interactive object {0} declared twice, the last one is kept", interactiveObject.Id);
-                _interactiveObjects.Remove(previous);
+                RemoveInteractiveObject(previous);
             }
             _interactiveObjects.Add(interactiveObject);
             if (interactiveObject.Id != null)
             {
                 _byId[interactiveObject.Id] = interactiveObject;
+            }
+            if (interactiveObject.Actor?.Zones != null)
+            {
+                SectorsManager.Instance.AddInteractive(interactiveObject);
             }
         }
 
@@ -108,7 +114,10 @@ namespace game.component
             {
                 return;
             }
-            _interactiveObjects.Remove(interactiveObject);
+            if (_interactiveObjects.Remove(interactiveObject) && interactiveObject.Actor?.Zones != null)
+            {
+                SectorsManager.Instance.RemoveInteractive(interactiveObject);
+            }
             _heroInside.Remove(interactiveObject);
             if (interactiveObject.Id != null && _byId.TryGetValue(interactiveObject.Id, out var known) && known == interactiveObject)
             {
@@ -165,25 +174,34 @@ namespace game.component
                         return true;
                     }
                 }
-                foreach (Zones mapZones in map.Zones)
+            }
+
+            // The sectors give the zones on the tiles the move may reach; a step is at most a few tiles.
+            int tileSize = constants.Constants.TILE_SIZE;
+            int tilesX = Math.Sign(dx) * ((Math.Abs(dx) + tileSize - 1) / tileSize);
+            int tilesY = Math.Sign(dy) * ((Math.Abs(dy) + tileSize - 1) / tileSize);
+            _candidates.Clear();
+            SectorsManager.Instance.GetCollidingMapZonesForZones(zones, tilesX, tilesY, true, _candidates);
+            foreach (Zones mapZones in _candidates)
+            {
+                if (Zones.IsZonesColliding(zones, dx, dy, mapZones))
                 {
-                    if (Zones.IsZonesColliding(zones, dx, dy, mapZones))
-                    {
-                        return true;
-                    }
+                    return true;
                 }
             }
 
-            for (int i = 0; i < _interactiveObjects.Count; i++)
+            _candidates.Clear();
+            SectorsManager.Instance.GetCollidingInteractiveZonesForZones(zones, tilesX, tilesY, true, _candidates);
+            foreach (Zones otherZones in _candidates)
             {
-                InteractiveObject other = _interactiveObjects[i];
-                Actor otherActor = other.Actor;
-                if (otherActor == null || otherActor == actor || !other.IsSolid || !otherActor.Enabled || otherActor.Zones == null)
+                Actor otherActor = otherZones.ParentActor;
+                InteractiveObject other = otherActor?.InteractiveObject;
+                if (otherActor == null || otherActor == actor || other == null || !other.IsSolid || !otherActor.Enabled || otherActor.Zones != otherZones)
                 {
                     continue;
                 }
                 // An actor already overlapping another may move away from it.
-                if (Zones.IsZonesColliding(zones, dx, dy, otherActor.Zones) && !Zones.IsZonesColliding(zones, 0, 0, otherActor.Zones))
+                if (Zones.IsZonesColliding(zones, dx, dy, otherZones) && !Zones.IsZonesColliding(zones, 0, 0, otherZones))
                 {
                     return true;
                 }
@@ -218,6 +236,7 @@ namespace game.component
                 }
             }
 
+            SectorsManager.Instance.UpdateInteractiveZones();
             UpdateHeroEnterLeave();
         }
 

@@ -74,7 +74,6 @@ namespace game.input {
         public void Update(int elapsedMilliseconds)
         {
             MouseState mouseState = GetMgMouseState();
-            if (mouseState.LeftButton != _previousMouseState.LeftButton || mouseState.X != _previousMouseState.X) Logger.Debug("TMPDBG mouse {0} {1},{2} enabled={3}", mouseState.LeftButton, mouseState.X, mouseState.Y, Enabled);
             
             // One event object is shared by every button, move and scroll check this frame; flags
             // set earlier stay set for later listeners.

@@ -12,6 +12,7 @@ using game.interaction.evnt.tile;
 using game.interactive;
 using game.light;
 using game.logger;
+using game.manager;
 using game.manager.update;
 using game.model;
 using game.persistence;
@@ -75,6 +76,7 @@ namespace game.level
             CurrentCustomMap = null;
             _updatables.Clear();
             TileLayerComponent.Instance.Clear();
+            SectorsManager.Instance.ResetSectors();
             LightComponent.Instance.Reset();
             PathFinderComponent.Instance.SetMap(null);
         }
@@ -172,6 +174,10 @@ namespace game.level
             {
                 Logger.Error(e, "Error while restoring the actors of " + map.Name);
             }
+
+            // Collision sectors, once the custom map and the saved states have placed and shaped the zones
+            SectorsManager.Instance.InitMapSectors();
+            SectorsManager.Instance.InitInteractiveSectors();
 
             // Scene, lights, paths, camera
             SceneComponent.Instance.BackgroundColor = map.BackgroundColor;

@@ -75,6 +75,13 @@ namespace game.setting
                 Logger.Info(" - {0}", setting);
             }
 
+            // A locale whose texts are gone (or a garbled one) would break the language option.
+            if (!AvailableLocales.Contains(SettingsGeneral.LOCALE.Value))
+            {
+                Logger.Info("Saved locale {0} is not available, using {1}", SettingsGeneral.LOCALE.Value, SettingsGeneral.LOCALE.DefaultValue);
+                SettingsGeneral.LOCALE.Reset();
+            }
+
             if (records == null)
             {
                 Logger.Info("No settings saved, using defaults");

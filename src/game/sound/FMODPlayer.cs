@@ -457,6 +457,9 @@ namespace game.sound
     {
       lock (_sync)
       {
+        // Sounds that have ended are let go first, as the loader asks this before the player's
+        // first Update.
+        UpdateSounds ();
         foreach (PlayingSound playing in _playingSounds)
         {
           if (playing.ChannelName == channel && playing.Channel.IsPlaying)

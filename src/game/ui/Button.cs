@@ -106,6 +106,7 @@ namespace game.ui {
                 }
                 else {
                     _timer = 0;
+                    _repeatCount = 0;
                 }
             }
         }

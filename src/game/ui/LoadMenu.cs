@@ -457,8 +457,8 @@ namespace game.ui
                 _yTop     = LoadNinepatch.ContentItem.Height - _menuItems[0].Height;
                 // _yBottom is the scroll value at which the last item reaches the bottom, plus a
                 // small margin. With items 40 high, a padding of 1 and six items, it is 41 * 5 + 3
-                // = 208.
-                _yBottom  = (_menuItems[0].Height + _itemPadding) * (_menuItems.Count - 1) + 3;
+                // = 208. A list shorter than the area stays at the top.
+                _yBottom  = Math.Max((_menuItems[0].Height + _itemPadding) * (_menuItems.Count - 1) + 3, _yTop);
                 _yScroll  = _yTop;
 
                 // A zero scroll clamps _yScroll into range, lays out every item and sets the arrow

@@ -400,6 +400,11 @@ namespace game.ui
                 SelectButton(_indexSelectedButton);
                 _buttons[_indexSelectedButton].Silent = false;
             }
+            else
+            {
+                // Nothing shows selected, so nothing is: the next Down starts from the first entry.
+                SelectButton(-1);
+            }
 
             UiComponent.Instance.SetEffectCrt();
         }

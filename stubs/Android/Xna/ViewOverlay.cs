@@ -26,6 +26,13 @@ namespace Microsoft.Xna.Framework {
 
         internal ViewOverlay(Game game, Window window) : base(game) {
             _window = window;
+        }
+
+        /// <summary>
+        /// Last of all, whatever order the game gave its components before initializing them.
+        /// </summary>
+        public override void Initialize() {
+            base.Initialize();
             DrawOrder = int.MaxValue;
         }
 

@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using game.actor;
+using game.camera;
+using game.component;
+using game.input;
+using game.level;
+using game.sprite;
+using game.story;
+using game.ui;
+using game.zone;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Tests
+{
+    [Collection("app")]
+    public class LevelTests : IDisposable
+    {
+        private readonly AppFixture _app;
+
+        public LevelTests(AppFixture app)
+        {
+            _app = app;
+            _app.WaitUntil(() => UiComponent.Instance.CurrentUiItem is StartMenu, 30000);
+        }
+
+        public void Dispose()
+        {
+            _app.OnGameThread(() =>
+            {
+                SetKey(Keys.Right, false);
+                PadButtons.Clear();
+                UiComponent.Instance.QuitGame();
+            });
+        }
+
+        private static Hero Hero => InteractivesComponent.Instance.GetHero(false);
+
+        /// <summary>
+        /// Holds or lets go a key as the window's key events do (MonoGame's keyboard state).
+        /// </summary>
+        private static void SetKey(Keys key, bool down)
+        {
+            var keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null);
+            keys.Remove(key);
+            if (down)
+            {
+                keys.Add(key);
+            }
+        }
+
+        /// <summary>
+        /// The buttons held on the pad (no pad is plugged in, so nothing else changes them).
+        /// </summary>
+        private static List<GamepadButton> PadButtons =>
+            (List<GamepadButton>)typeof(GamepadManager).GetField("_pressedButtons", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(GamepadManager.Instance);
+
+        /// <summary>
+        /// Opens the level as the launch switches do, and waits until the player can walk.
+        /// </summary>
+        private void OpenLevel(int x, int y)
+        {
+            _app.OnGameThread(() =>
+            {
+                UiComponent.Instance.ForceHideCurrentComponent();
+                LevelComponent.Instance.LoadLevel("start", x, y, 0, save: true);
+            });
+            _app.WaitUntil(() => !ScreenFaderComponent.Instance.HasFadeOngoing() && !UiComponent.Instance.HasCurrentUiComponent() && !UiComponent.Instance.IsGameFrozen);
+        }
+
+        [Fact]
+        public void StoryStartLoadsItsLevelAtItsTile()
+        {
+            _app.OnGameThread(() => StoryManager.Instance.StartStory(StoryManager.Instance.Stories.Find(story => story.Id == "main")));
+            _app.WaitUntil(() => LevelComponent.Instance.CurrentMapName == "start" && Hero != null);
+            _app.OnGameThread(() =>
+            {
+                Assert.Equal((2, 2), (Hero.TileX, Hero.TileY));
+                Assert.Same(Hero, Camera.Get().TrackedSprite);
+                Assert.Contains(Hero, LevelComponent.Instance.CurrentMap.DefaultActorGrid.SpriteList);
+            });
+        }
+
+        [Fact]
+        public void InputMovesTheHeroAndASolidTileStopsHim()
+        {
+            OpenLevel(2, 2);
+            _app.OnGameThread(() => SetKey(Keys.Right, true));
+            // The pillar's solid tiles start at x 96; the hero's feet are 12 pixels wide, 2 in from his left.
+            _app.WaitUntil(() => Hero.X == 82 && Hero.CurrentOrientation == OrientationType.RIGHT);
+            System.Threading.Thread.Sleep(300);
+            _app.OnGameThread(() =>
+            {
+                Assert.Equal(82, Hero.X);
+                Assert.Equal(32, Hero.Y);
+                SetKey(Keys.Right, false);
+                PadButtons.Add(GamepadButton.Left);
+            });
+            // The pad's d-pad walks him too.
+            _app.WaitUntil(() => Hero.X < 78 && Hero.CurrentOrientation == OrientationType.LEFT);
+        }
+
+        [Fact]
+        public void TheCameraStaysInsideTheMap()
+        {
+            OpenLevel(38, 24);
+            _app.OnGameThread(() =>
+            {
+                Camera camera = Camera.Get();
+                Assert.Equal(LevelComponent.Instance.CurrentMap.PixelWidth - camera.Width, camera.X);
+                Assert.Equal(LevelComponent.Instance.CurrentMap.PixelHeight - camera.Height, camera.Y);
+            });
+        }
+    }
+
+    public class ZoneRuleTests
+    {
+        [Fact]
+        public void ZonesThatOnlyTouchDoNotCollide()
+        {
+            var wall = new Zones();
+            wall.Add(new Zone(ZoneType.COLLIDE, ZoneShape.SQUARE, 0, 0, 16, 16));
+            wall.UpdatePosition(16, 0);
+            var feet = new Zones();
+            feet.Add(new Zone(ZoneType.COLLIDE, ZoneShape.SQUARE, 2, 0, 12, 6));
+            feet.UpdatePosition(2, 4);
+
+            Assert.False(Zones.IsZonesColliding(feet, 0, 0, wall));
+            Assert.True(Zones.IsZonesColliding(feet, 1, 0, wall));
+        }
+    }
+}
