@@ -30,6 +30,9 @@ namespace game.am
         {
             { KIND_ACTOR, (id, x, y) => new Actor(id, x, y) },
             { KIND_BEING, (id, x, y) => new Being(id, x, y) },
+            { actor.mine.MineStatic.KIND, (id, x, y) => new actor.mine.MineStatic(id, x, y) },
+            { actor.spider.Spider.KIND, (id, x, y) => new actor.spider.Spider(id, x, y) },
+            { actor.security.SecurityBoss.KIND, (id, x, y) => new actor.security.SecurityBoss(id, x, y) },
         };
 
         public static void RegisterKind(string kind, Func<string, int, int, Actor> factory)
@@ -101,6 +104,10 @@ namespace game.am
                     behaviour.Sight = sight;
                 }
                 behaviour.ChangeWalk(CreateWalkState(node.GetAttribute("behaviour", "still"), behaviour, node.GetBoolAttribute("watch", false)));
+                if (behaviour.StateBaseWalk is BehaviourStateWalkTarget walkTarget)
+                {
+                    walkTarget.TargetId = node.GetAttribute("target", walkTarget.TargetId);
+                }
             }
 
             actor.InitStateMachine();
@@ -125,6 +132,8 @@ namespace game.am
                     return new BehaviourStateWalkInput(behaviour, watching);
                 case "still":
                     return new BehaviourStateWalkStill(behaviour, watching);
+                case "target":
+                    return new BehaviourStateWalkTarget(behaviour, watching);
             }
             Logger.Warn("Unknown behaviour {0}, the being stands still", name);
             return new BehaviourStateWalkStill(behaviour, watching);

@@ -29,8 +29,6 @@ namespace game.persistence
             Logger.Info("Persistence manager set : {0}", impl.GetType().Name);
         }
 
-        public IPersistenceManager Impl => _impl;
-
         public static void Serialize(Stream stream, ISerializable serializable)
         {
             BinarySerializer serializer = new BinarySerializer(stream);

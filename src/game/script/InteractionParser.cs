@@ -62,6 +62,8 @@ namespace game.script
             RegisterAction(InteractionActionType.MEDIA_PLAY_SOUND, () => new PlaySound());
             RegisterAction(InteractionActionType.OUTPUT_LOG, () => new OutputLog());
             RegisterAction(InteractionActionType.OUTPUT_TOAST, () => new OutputToast());
+            RegisterAction(InteractionActionType.OUTPUT_DIALOG, () => new OutputDialog());
+            RegisterAction(InteractionActionType.MEDIA_PLAY_CUTSCENE, () => new PlayCutscene());
 
             RegisterCondition(ConditionType.CONDITION_ELSE, () => new ElseCondition());
             RegisterCondition(ConditionType.ADVANCED_JAVA_CONDITION, () => new JavaCondition());

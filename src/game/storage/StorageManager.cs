@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using game.logger;
 
@@ -7,8 +6,7 @@ namespace game.storage
 {
     /// <summary>
     /// Forwards file access for saves and settings to the platform implementation set in
-    /// StorageImpl. Without one, Init uses a DesktopStorageManager (a "saves" folder in the working
-    /// directory). Reads are decompressed by default, as most files are written compressed.
+    /// StorageImpl. Reads are decompressed by default, as most files are written compressed.
     /// </summary>
     public class StorageManager
     {
@@ -16,53 +14,22 @@ namespace game.storage
         private static readonly Lazy<StorageManager> Lazy = new Lazy<StorageManager>(() => new StorageManager());
         public static StorageManager Instance => Lazy.Value;
 
-        private IStorageManager _storageImpl;
-
         private StorageManager()
         {
         }
 
-        public IStorageManager StorageImpl
-        {
-            get => _storageImpl;
-            set => _storageImpl = value;
-        }
-
-        private IStorageManager Impl
-        {
-            get
-            {
-                if (_storageImpl == null)
-                {
-                    Init();
-                }
-
-                return _storageImpl;
-            }
-        }
+        public IStorageManager StorageImpl { get; set; }
 
         public bool Init()
         {
-            if (_storageImpl == null)
-            {
-                Logger.Info("No storage implementation set, using the desktop one");
-                _storageImpl = new DesktopStorageManager();
-            }
-
-            bool initialized = _storageImpl.Init();
-            Logger.Info("Storage Manager {0} initialized : {1}", _storageImpl.GetType().Name, initialized);
+            bool initialized = StorageImpl.Init();
+            Logger.Info("Storage Manager {0} initialized : {1}", StorageImpl.GetType().Name, initialized);
             return initialized;
         }
 
         public bool FileExists(string path, out bool exists, string extraInfo = null)
         {
-            return Impl.FileExists(path, out exists, extraInfo);
-        }
-
-        public bool FileExists(List<string> pathsToCheck, out List<string> pathsExisting, out List<string> pathsNotExisting,
-            string extraInfo = null)
-        {
-            return Impl.FileExists(pathsToCheck, out pathsExisting, out pathsNotExisting, extraInfo);
+            return StorageImpl.FileExists(path, out exists, extraInfo);
         }
 
         /// <summary>
@@ -71,27 +38,22 @@ namespace game.storage
         /// </summary>
         public Tuple<Stream, Action> Read(string path, bool compressed = true, string extraInfo = null)
         {
-            return Impl.Read(path, compressed, extraInfo);
-        }
-
-        public byte[] ReadBytes(string path, bool compressed = true, string extraInfo = null)
-        {
-            return Impl.ReadBytes(path, compressed, extraInfo);
+            return StorageImpl.Read(path, compressed, extraInfo);
         }
 
         public bool WriteBytes(string path, byte[] data, bool compressed, string extraInfo = null)
         {
-            return Impl.WriteBytes(path, data, compressed, extraInfo);
+            return StorageImpl.WriteBytes(path, data, compressed, extraInfo);
         }
 
         public bool Delete(string path, string extraInfo = null)
         {
-            return Impl.Delete(path, extraInfo);
+            return StorageImpl.Delete(path, extraInfo);
         }
 
         public string[] ListFiles(string path)
         {
-            return Impl.ListFiles(path);
+            return StorageImpl.ListFiles(path);
         }
     }
 }

@@ -85,7 +85,7 @@ namespace game.tile
             for (int i = 0; i < _culled.Count; i++)
             {
                 Sprite sprite = _culled[i];
-                if (sprite.Visible && sprite.Texture != null)
+                if (sprite.Visible && sprite.Texture != null && !(sprite is actor.Actor { Enabled: false }))
                 {
                     Batches.AddQuad(sprite, false);
                 }

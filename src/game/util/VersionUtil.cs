@@ -8,4 +8,11 @@ public static class VersionUtil
     public static string Version { get; set; } = "0";
 
     public static string Build { get; set; } = "0";
+
+    /// <summary>
+    /// Whether this build is the demo (some content is locked); the full game here.
+    /// </summary>
+    public static bool Demo { get; set; }
+
+    public static bool IsDemoVersion() => Demo;
 }

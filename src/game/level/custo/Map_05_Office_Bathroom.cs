@@ -57,7 +57,7 @@ namespace game.level.custo
       // Only characters present at init get a reflection; anything spawned later has no entry in
       // reflexions.
       this.beings = InteractivesComponent.Instance.InteractiveObjects.OfType<InteractiveCharacter>().Select<InteractiveCharacter, Being>((Func<InteractiveCharacter, Being>) (interactiveCharacter => (Being) interactiveCharacter.Actor)).ToList<Being>();
-      this.beings.ForEach((Action<Being>) (being => this.reflexions[being] = new AnimatedOrientedSprite(0.0f, 0.0f, 0.0f)));
+      this.beings.ForEach((Action<Being>) (being => this.reflexions[being] = new AnimatedOrientedSprite(0.0f, 0.0f, 0.0f) { Animate = false }));
       // Every reflection sprite goes into the mirror's own grid, so this needs the "reflexion"
       // object; if it is missing, mirror is null and this line throws.
       this.reflexions.Values.ToList<AnimatedOrientedSprite>().ForEach((Action<AnimatedOrientedSprite>) (sprite => TileLayerComponent.Instance.AddSprite(this.mirror.ParentGrid, (Sprite) sprite)));
@@ -140,13 +140,13 @@ namespace game.level.custo
       Texture texture = reflexionSprite.Texture;
       float num3 = 1f / (float) texture.TextureAtlas.Width;
       float num4 = 1f / (float) texture.TextureAtlas.Height;
-      // Texture coordinates are moved by the same number of pixels clipped off the left and
-      // bottom, then divided by the atlas size. Example: a 1024-wide atlas, texture.X 100 and 10
+      // Texture coordinates are moved by the same number of pixels clipped off each edge (atlas
+      // rows go downwards), then divided by the atlas size. Example: a 1024-wide atlas, texture.X 100 and 10
       // px clipped on the left give U = 110/1024.
       float num5 = (float) ((double) texture.X + ((double) left2 - (double) left1)) * num3;
       float num6 = (float) ((double) texture.X + ((double) left2 - (double) left1) + (double) num1) * num3;
-      float num7 = (float) texture.Y * num4;
-      float num8 = (float) ((double) texture.Y + (double) texture.Height + ((double) bottom2 - (double) bottom1)) * num4;
+      float num7 = (float) ((double) texture.Y + ((double) top1 - (double) top2)) * num4;
+      float num8 = (float) ((double) texture.Y + (double) texture.Height - ((double) bottom2 - (double) bottom1)) * num4;
       // U and V are swapped to match the sprite's ReverseX/ReverseY, keeping flipped frames
       // correct after clipping.
       vertex1.TextureCoordinate = new Vector2(reflexionSprite.ReverseX ? num6 : num5, reflexionSprite.ReverseY ? num7 : num8);

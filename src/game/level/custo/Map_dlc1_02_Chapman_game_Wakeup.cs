@@ -16,7 +16,7 @@ namespace game.level.custo
     public override void InitCustomMap()
     {
       this._previousBuildingValue = PersistenceManager.Instance.VariablePersistenceManager.GetVarString("Building");
-      PersistenceManager.Instance.VariablePersistenceManager.SetVariable("Building", (object) "damned");
+      PersistenceManager.Instance.VariablePersistenceManager.SetVariable("Building", "damned");
       // Only the first 2500 ms wait in the map events is made 4000 ms; if none exists, nothing
       // changes.
       if (this.Map.MapEvents.FindFirstChildrenInteraction((Predicate<game.interaction.Interaction>) (interaction => interaction is Wait && ((Wait) interaction).Value == 2500)) is Wait wait)
@@ -26,7 +26,7 @@ namespace game.level.custo
 
     public override void ExitCustomMap()
     {
-      PersistenceManager.Instance.VariablePersistenceManager.SetVariable("Building", (object) this._previousBuildingValue);
+      PersistenceManager.Instance.VariablePersistenceManager.SetVariable("Building", this._previousBuildingValue);
       base.ExitCustomMap();
     }
   }

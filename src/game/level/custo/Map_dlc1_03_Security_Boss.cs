@@ -1,7 +1,6 @@
 using game.action;
 using game.actor;
 using game.actor.security;
-using game.behaviour;
 using game.component;
 using game.interaction ;
 using game.interaction.action;
