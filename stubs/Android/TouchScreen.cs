@@ -28,6 +28,7 @@ namespace Stubs {
         }
 
         internal static void Attach(Game game) {
+            Connect(Present);
             game.Components.Add(new Pointer());
         }
 
@@ -51,7 +52,7 @@ namespace Stubs {
         /// Each frame: the panel follows the device's kind; the pointer's left button is the finger.
         /// </summary>
         private sealed class Pointer : IGameComponent, IUpdateable {
-            private bool? _connected;
+            private bool _connected = Present;
             private bool _down;
             private Point _at;
 
@@ -88,9 +89,7 @@ namespace Stubs {
                 }
                 var state = down ? (_down ? TouchLocationState.Moved : TouchLocationState.Pressed) : TouchLocationState.Released;
                 _down = down;
-                if (down) {
-                    _at = mouse.Position;
-                }
+                _at = mouse.Position;
                 AddEvent.Invoke(null, new object[] { 0, state, _at.ToVector2(), true });
             }
         }

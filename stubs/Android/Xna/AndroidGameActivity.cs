@@ -11,7 +11,7 @@
 //   returned, the host runs OnPause, OnStop and OnDestroy as due.
 // Finishing the activity closes its game's window. Between frames, what other threads posted to the main thread
 // runs (the main looper's messages), through a component added to the game; another draws the views the app adds
-// to its window over the game (ViewOverlay.cs).
+// to its window over the game (ViewOverlay.cs); a third passes the touch screen's fingers to it (TouchScreen.cs).
 using System;
 using System.Reflection;
 using Android.Views;
@@ -35,6 +35,7 @@ namespace Microsoft.Xna.Framework {
             game.Exiting += (sender, args) => MarkFinishing();
             game.Components.Add(new MainLooper(this, game));
             game.Components.Add(new ViewOverlay(game, Window));
+            Stubs.TouchScreen.Attach(game);
         }
 
         public override void Finish() {

@@ -1,26 +1,11 @@
 namespace game.input.haptic
 {
     /// <summary>
-    /// Haptic feedback on whatever the player holds: the gamepad rumbles when one is in use,
-    /// otherwise the device itself vibrates (phones and tablets).
+    /// Rumble of whatever the player holds: the gamepad when one is in use, otherwise the device
+    /// itself vibrates (a phone or tablet played with the on-screen pad).
     /// </summary>
     public static class Haptics
     {
-        /// <summary>
-        /// A short tick, e.g. when an on-screen button is pressed.
-        /// </summary>
-        public static void Tick()
-        {
-            if (GamepadManager.Instance.HasGamepad)
-            {
-                GamepadManager.Instance.Rumble(30, 0.2f);
-            }
-            else
-            {
-                TouchManager.Instance.Haptic();
-            }
-        }
-
         /// <summary>
         /// Shakes for duration milliseconds at a strength between 0 and 1.
         /// </summary>
@@ -30,8 +15,9 @@ namespace game.input.haptic
             {
                 GamepadManager.Instance.Rumble(duration, strength);
             }
-            else
+            else if (duration > 0)
             {
+                // A vibrator refuses no time at all, which would turn vibration off for good.
                 float clamped = strength < 0f ? 0f : strength > 1f ? 1f : strength;
                 TouchManager.Instance.Vibrate(duration, (byte)(1 + clamped * 254));
             }
