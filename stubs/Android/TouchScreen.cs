@@ -3,7 +3,8 @@
 // panel reports none and nothing feeds it), so this does both while the host's device has a touch screen (a phone or
 // a tablet, see HostDevice; a television has none). The pointer is this host's one finger, as
 // TouchPanel.EnableMouseTouchPoint says (set here for such a device): its left button held down is the finger on the
-// screen, at the pointer's place in the game's window.
+// screen, at the pointer's place in the game's window. Such a device has no mouse: meanwhile the game's
+// Mouse.GetState() reads none (as on Android, where touches do not move the mouse), or each tap would count twice.
 using System;
 using System.Reflection;
 using Microsoft.Xna.Framework;
@@ -32,13 +33,16 @@ namespace Stubs {
             game.Components.Add(new Pointer());
         }
 
+        private static GameWindow Window => (GameWindow) typeof(TouchPanel).GetField("PrimaryWindow", Internal).GetValue(null);
+
         /// <summary>
-        /// Reports the panel connected or not, as TouchPanelCapabilities does on Android.
+        /// Reports the panel connected or not, as TouchPanelCapabilities does on Android, and the mouse the other way.
         /// </summary>
         private static void Connect(bool connected) {
             TouchPanel.EnableMouseTouchPoint = connected;
             TouchPanel.EnableMouseGestures = connected;
-            var window = typeof(TouchPanel).GetField("PrimaryWindow", Internal).GetValue(null);
+            var window = Window;
+            typeof(Mouse).GetField("PrimaryWindow", Internal).SetValue(null, connected ? null : window);
             var state = typeof(GameWindow).GetField("TouchPanelState", Internal).GetValue(window);
             var field = state.GetType().GetField("Capabilities", Internal);
             object capabilities = field.GetValue(state);
@@ -82,7 +86,7 @@ namespace Stubs {
                     _connected = Present;
                     Connect(Present);
                 }
-                var mouse = Mouse.GetState();
+                var mouse = Mouse.GetState(Window);
                 var down = Present && mouse.LeftButton == ButtonState.Pressed;
                 if (down == _down && (!down || mouse.Position == _at)) {
                     return;

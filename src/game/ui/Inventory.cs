@@ -214,6 +214,14 @@ namespace game.ui
             {
                 CloseButton.OnUse();
             }
+            else if ((e.Key == Keys.Enter || InputComponent.KEY_INTERACT.IsTriggeredFor(e)) && _selectedIndex >= 0 && _pageItems[_selectedIndex] is game.item.food.FoodItem food)
+            {
+                if (food.Eat(component.InteractivesComponent.Instance.GetHero(false)) && UiComponent.Instance.CurrentUiItem == this)
+                {
+                    LoadPage();
+                    SelectSlot(Math.Min(_selectedIndex, _pageItems.Count - 1));
+                }
+            }
             else
             {
                 return false;

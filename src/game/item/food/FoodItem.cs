@@ -1,3 +1,8 @@
+using System;
+using game.actor;
+using game.interaction.evnt.map;
+using game.level;
+using game.logger;
 using game.xml;
 
 namespace game.item.food
@@ -7,6 +12,8 @@ namespace game.item.food
     /// </summary>
     public class FoodItem : Item
     {
+        private static readonly Logger Logger = LogManager.GetLogger(typeof(FoodItem));
+
         public FoodItem()
         {
             Type = ItemType.HEALTH;
@@ -18,6 +25,34 @@ namespace game.item.food
         {
             base.ImportAttributes(node);
             Health = node.GetIntAttribute("health", 0);
+        }
+
+        /// <summary>
+        /// Eats one: the level's ON_ITEM_EAT scripts run first, and a script that throws a
+        /// FormatException cancels the meal (the elevator forbids eating so). Returns whether it
+        /// was eaten.
+        /// </summary>
+        public bool Eat(Being eater)
+        {
+            if (Quantity <= 0)
+            {
+                return false;
+            }
+            try
+            {
+                LevelComponent.Instance.CurrentMap?.GetEventForType(MapEventType.ON_ITEM_EAT)?.Resolve(eater, eater);
+            }
+            catch (FormatException)
+            {
+                Logger.Info("Eating {0} cancelled by the level", Name);
+                return false;
+            }
+            ChangeQuantity(-1);
+            if (eater != null)
+            {
+                eater.Health = Math.Min(100, eater.Health + Health);
+            }
+            return true;
         }
     }
 }

@@ -12,7 +12,7 @@ namespace game.level.custo
   /// </summary>
   public class Map_07_Archives_Old_Mummy : CustomMap
   {
-    private static readonly Logger Logger = LogManager.GetLogger(typeof (Map_07_Archives_Old_Library));
+    private static readonly Logger Logger = LogManager.GetLogger(typeof (Map_07_Archives_Old_Mummy));
     private MineStatic _mine;
     private readonly List<string> _ids = new List<string>()
     {
