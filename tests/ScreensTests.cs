@@ -56,7 +56,7 @@ namespace Tests
         [Fact]
         public void LaunchShowsTheWarningForFiveSecondsThenTheSplashThenTheStartMenu()
         {
-            var log = Path.Combine(_app.FilesFolder, "log_yuppiepsycho.txt");
+            var log = Directory.GetFiles(_app.FilesFolder, "log_*.txt").Single(file => !file.EndsWith("log_bento.txt"));
             var shown = Array.Empty<(TimeSpan Time, string Id)>();
             _app.WaitUntil(() =>
             {

@@ -192,7 +192,7 @@ namespace Tests
             var screen = LastEvent("Login Selected");
             Assert.Equal("screen", screen["type"].ToString());
             Assert.Equal("com.bento.app", screen["properties"]["gameId"].ToString());
-            Assert.Equal("Yuppie Psycho", screen["properties"]["gameName"].ToString());
+            Assert.Equal(PeltaNor.Application.ProductName, screen["properties"]["gameName"].ToString());
             Assert.Equal("cr_gv_yp", screen["properties"]["eventSource"].ToString());
             Assert.Equal("com.bento.app", screen["context"]["app"]["namespace"].ToString());
         }
