@@ -372,7 +372,7 @@ namespace game {
             Android.Util.Log.Error("YPLOG", "Global unhandled Exception occured");
             Android.Util.Log.Error("YPLOG", e.ToString());
             Toast.MakeText(Android.App.Application.Context, String.Format("Error : {0}", e),
-                ToastLength.Long);
+                ToastLength.Long).Show();
         }
     }
 }

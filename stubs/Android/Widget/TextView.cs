@@ -58,14 +58,21 @@ namespace Android.Widget {
     }
 
     public class Toast : Java.Lang.Object {
-        private Toast() {
+        private readonly string _text;
+
+        private Toast(string text) {
+            _text = text;
+        }
+
+        public static Toast MakeText(Context context, string text, ToastLength duration) {
+            return new Toast(text);
         }
 
         /// <summary>
-        /// Makes the toast; it would appear on Show.
+        /// Shows the toast: here it goes to the system log, as the screen is the game's.
         /// </summary>
-        public static Toast MakeText(Context context, string text, ToastLength duration) {
-            return new Toast();
+        public void Show() {
+            Android.Util.Log.Info("Toast", _text);
         }
     }
 
