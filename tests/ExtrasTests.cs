@@ -6,6 +6,7 @@ using game.input;
 using game.manager;
 using game.sound;
 using game.ui;
+using game.video;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -163,8 +164,18 @@ namespace Tests
         [Fact]
         public void VideoListAndSocialLinksOpenFromTheExtrasAndCloseBackToThem()
         {
-            var videos = OpenFromExtras<VideosScreen>(_app, VideoClub);
-            Assert.Equal(14, _app.OnGameThread(() => Tree(videos).OfType<TextButton>().Count(button => button.Id.StartsWith("video-"))));
+            List<string> Listed(VideosScreen screen) =>
+                _app.OnGameThread(() => Tree(screen).OfType<TextButton>().Select(button => button.Id).Where(id => id.StartsWith("video-")).ToList());
+            Assert.Empty(Listed(OpenFromExtras<VideosScreen>(_app, VideoClub)));
+            Press(_app, Keys.Escape);
+            WaitForScreen<ExtrasMenu>(_app);
+
+            // once watched (a level's script plays it), a video is listed
+            _app.OnGameThread(() => CutsceneComponent.Instance.PlayCutscene("Tape_01", null));
+            _app.OnGameThread(() => CutsceneComponent.Instance.Abort());
+            _app.WaitUntil(() => !CutsceneComponent.Instance.IsPlaying, 2000);
+            _app.OnGameThread(() => UiComponent.Instance.ShowStartMenu());
+            Assert.Equal(new[] { "video-Tape_01" }, Listed(OpenFromExtras<VideosScreen>(_app, VideoClub)));
             Press(_app, Keys.Escape);
             WaitForScreen<ExtrasMenu>(_app);
 

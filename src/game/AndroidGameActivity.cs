@@ -246,12 +246,6 @@ namespace game {
             //Android Video Player
             CutsceneComponent.GetCutscenePlayer = (game) => new VideoCutscenePlayerAndroid();
 
-            // Game.Debug is still unset at this point, so this check sees the value from before
-            // OnCreate assigns it further down.
-            if (Game.Debug) {
-                Game.UnlockVideos = true;
-            }
-
             Game.AfterInitAction = (game) => {
                 Logger.Info("After Init Start : ");
 
@@ -295,6 +289,9 @@ namespace game {
 
             //Force debug mode if set before
             Game.Debug = useDDebug;
+            if (Game.Debug) {
+                Game.UnlockVideos = true;
+            }
 
             // A width and height of 0 leave the resolution to display validation; full screen with
             // vsync.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using game.input;
 using game.logger;
 using game.ninepatch;
@@ -13,8 +14,8 @@ namespace game.ui
 {
     /// <summary>
     /// A list of videos of the extras (the video club, the story cutscenes): one row per video,
-    /// scrolled to keep the highlighted row in view. Using a row plays the video; the list comes
-    /// back when it ends.
+    /// scrolled to keep the highlighted row in view, for the videos already watched. Using a row
+    /// plays the video; the list comes back when it ends.
     /// </summary>
     public class VideosScreen : MenuScreen
     {
@@ -68,7 +69,8 @@ namespace game.ui
             _items.Clear();
             Navigator.Clear();
 
-            foreach (var video in videos)
+            // A video is listed once it has been watched.
+            foreach (var video in videos.Where(CutsceneComponent.Instance.IsVideoWatched))
             {
                 var id = video;
                 var item = new TextButton("video-" + id, BoxPink, BoxBlue, TextManager.Instance.GetText(id), SimpleFont,
