@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using game.action;
 using game.actor;
 using game.camera;
 using game.component;
 using game.input;
 using game.level;
+using game.light;
 using game.sprite;
 using game.story;
 using game.ui;
@@ -100,6 +102,18 @@ namespace Tests
             });
             // The pad's d-pad walks him too.
             _app.WaitUntil(() => Hero.X < 78 && Hero.CurrentOrientation == OrientationType.LEFT);
+        }
+
+        [Fact]
+        public void TheLightButtonTakesTheTorchWithItsLightThenPutsItAway()
+        {
+            OpenLevel(2, 2);
+            _app.OnGameThread(() => InputComponent.Instance.ActionToDispatch = GameAction.NextObject1Action);
+            _app.WaitUntil(() => Hero.EquipedItem == "torch");
+            _app.OnGameThread(() => Assert.Contains(LightComponent.Instance.Lights, light => light.Id == "torch" && light.AttachedActor == Hero));
+            _app.OnGameThread(() => InputComponent.Instance.ActionToDispatch = GameAction.NextObject1Action);
+            _app.WaitUntil(() => Hero.EquipedItem == null);
+            _app.OnGameThread(() => Assert.DoesNotContain(LightComponent.Instance.Lights, light => light.AttachedActor == Hero));
         }
 
         [Fact]

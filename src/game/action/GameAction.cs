@@ -20,7 +20,6 @@ namespace game.action
         public static readonly GameAction WalkDownRightAction = new GameAction(GameActionType.WALK_DOWN_RIGHT, 1, -1);
         public static readonly GameAction ActivateObjectAction = new GameAction(GameActionType.ACTIVATE_OBJECT, 0, 0);
         public static readonly GameAction NextObject1Action = new GameAction(GameActionType.NEXT_OBJECT_1, 0, 0);
-        public static readonly GameAction NextObject2Action = new GameAction(GameActionType.NEXT_OBJECT_2, 0, 0);
         public static readonly GameAction StopAction = new GameAction(GameActionType.STOP, 0, 0);
 
         private GameAction(GameActionType type, int xOrientation, int yOrientation)

@@ -4,6 +4,13 @@ using game.action;
 using game.input;
 using game.fsm.move.actor;
 using game.interaction.behaviour;
+using game.interaction.evnt.map;
+using game.item;
+using game.item.equip;
+using game.level;
+using game.light;
+using game.logger;
+using game.persistence;
 using game.sound;
 using game.texture;
 
@@ -16,6 +23,8 @@ namespace game.actor
     /// </summary>
     public class Hero : Being
     {
+        private static readonly Logger Logger = LogManager.GetLogger(typeof(Hero));
+
         public const string HERO_ID = "hero";
 
         public const string PACK_TYPE_NORMAL = "normal";
@@ -27,6 +36,7 @@ namespace game.actor
 
         private readonly HashSet<AbilityType> _preventedAbilities = new HashSet<AbilityType>();
         private SpeedType _speedType = SpeedType.NORMAL;
+        private Light _equipedLight;
 
         public Hero(int x, int y, float z = 0f) : base(HERO_ID, x, y, z)
         {
@@ -85,15 +95,58 @@ namespace game.actor
         }
 
         /// <summary>
-        /// Player walks run while the run input is held, unless running is prevented.
+        /// Player walks run while the run input is held, unless running is prevented. The next
+        /// object action takes the next equip item.
         /// </summary>
         public override void ReceiveAction(GameAction action, bool fromInput)
         {
+            if (action == GameAction.NextObject1Action && Enabled)
+            {
+                EquipNextItem();
+                return;
+            }
             if (fromInput && action != null && action.IsWalkAction)
             {
                 Running = IsAbilityAllowed(AbilityType.RUN) && InputComponent.Instance.IsRunPressed();
             }
             base.ReceiveAction(action, fromInput);
+        }
+
+        /// <summary>
+        /// Takes the next owned equip item in hand, none after the last one: the level's
+        /// ON_ITEM_UNEQUIP runs for the item put away, ON_ITEM_EQUIP for the one taken.
+        /// </summary>
+        public void EquipNextItem()
+        {
+            List<EquipItem> items = PersistenceManager.Instance.InventoryPersistenceManager.GetEquipItems(true);
+            int index = items.FindIndex(item => item.Name == EquipedItem);
+            EquipItem next = index + 1 < items.Count ? items[index + 1] : null;
+            if (EquipedItem != null)
+            {
+                EquipedItem = null;
+                LevelComponent.Instance.CurrentMap?.GetEventForType(MapEventType.ON_ITEM_UNEQUIP)?.Resolve(this, this);
+            }
+            if (next != null)
+            {
+                EquipedItem = next.Name;
+                LevelComponent.Instance.CurrentMap?.GetEventForType(MapEventType.ON_ITEM_EQUIP)?.Resolve(this, this);
+            }
+            Logger.Info("Equiped item : {0}", EquipedItem ?? "none");
+            UpdateEquipedLight();
+        }
+
+        /// <summary>
+        /// Shows around the hero the light of the equip item in hand, if it casts one.
+        /// </summary>
+        public void UpdateEquipedLight()
+        {
+            LightComponent.Instance.RemoveLight(_equipedLight);
+            _equipedLight = null;
+            if (EquipedItem != null && ItemManager.Instance.GetItem(EquipedItem) is EquipItem item && item.Light != null)
+            {
+                _equipedLight = new Light(item.Light) { AttachedActor = this };
+                LightComponent.Instance.AddLight(_equipedLight);
+            }
         }
 
         public bool IsAbilityAllowed(AbilityType ability)

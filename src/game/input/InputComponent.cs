@@ -386,10 +386,6 @@ namespace game.input
             {
                 _actionToDispatch = GameAction.NextObject1Action;
             }
-            else if (KEY_NEXT.IsTriggeredFor(e))
-            {
-                _actionToDispatch = GameAction.NextObject2Action;
-            }
         }
 
         public void KeyLongPressed(KeyEvent e)
@@ -425,10 +421,6 @@ namespace game.input
             else if (BUTTON_PREVIOUS.IsTriggeredFor(gamepadEvent))
             {
                 _actionToDispatch = GameAction.NextObject1Action;
-            }
-            else if (BUTTON_NEXT.IsTriggeredFor(gamepadEvent))
-            {
-                _actionToDispatch = GameAction.NextObject2Action;
             }
         }
 

@@ -182,6 +182,7 @@ namespace game.level
             // Scene, lights, paths, camera
             SceneComponent.Instance.BackgroundColor = map.BackgroundColor;
             LightComponent.Instance.SetLevelLights(map.Lights, map.GlobalLightOn, map.GlobalLightColor);
+            hero.UpdateEquipedLight();
             PathFinderComponent.Instance.SetMap(map);
             Camera camera = Camera.Get();
             if (camera != null)

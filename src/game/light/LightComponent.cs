@@ -79,11 +79,6 @@ namespace game.light
             _lights.Remove(light);
         }
 
-        public Light GetLight(string id)
-        {
-            return _lights.Find(light => light.Id == id);
-        }
-
         /// <summary>
         /// Drops the level's lights and sets the global light.
         /// </summary>

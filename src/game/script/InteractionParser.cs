@@ -73,6 +73,7 @@ namespace game.script
             RegisterCondition(ConditionType.GENERAL_TEST_ACTIVATOR_HERO, () => new TestActivatorHero());
             RegisterCondition(ConditionType.GENERAL_TEST_DEBUG, () => new TestDebug());
             RegisterCondition(ConditionType.ITEM_IN_INVENTORY, () => new ItemInInventory());
+            RegisterCondition(ConditionType.ITEM_EQUIPED, () => new ItemEquiped());
             RegisterCondition(ConditionType.ACTOR_ENABLED, () => new ActorEnabled());
             RegisterCondition(ConditionType.ACTOR_VISIBLE, () => new ActorVisible());
         }
