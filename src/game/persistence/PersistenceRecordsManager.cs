@@ -131,7 +131,8 @@ namespace game.persistence
         /// <summary>
         /// Puts the saved state back: the story, the saved map loaded with the hero on its tile (no
         /// autosave), the hero's saved state (and exact position for a manual save: an autosave was
-        /// made at the map's entry), then the map's saved light, background, camera and sounds.
+        /// made at the map's entry) with the light of his item in hand, then the map's saved light,
+        /// background, camera and sounds.
         /// </summary>
         public static void RestoreState(SavePojo pojo)
         {
@@ -147,6 +148,7 @@ namespace game.persistence
             _restoringManager = null;
             Hero hero = (persistenceManager?.ActorPersistenceManager as CompactActorPersistenceManager)?.RestoreHero(pojo.AutosaveId == 0)
                         ?? InteractivesComponent.Instance.GetHero(false);
+            hero?.UpdateEquipedLight();
             OrientationType orientation = OrientationType.FromName(pojo.Orientation);
             if (hero != null && orientation != null)
             {
