@@ -1,8 +1,6 @@
 using System;
-using Android.OS;
 using game.action;
 using game.input;
-using game.input.haptic;
 using game.manager;
 using game.texture;
 using game.ui;
@@ -14,7 +12,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The touch screen, the on-screen pad of phones and tablets and the vibrator. The test app runs as a TV, so the
+    /// The touch screen and the on-screen pad of phones and tablets. The test app runs as a TV, so the
     /// pad is tried by making the device a phone for a while and adding the pad as the game does on one.
     /// </summary>
     [Collection("app")]
@@ -64,26 +62,6 @@ namespace Tests
                 Assert.Same(InputComponent.ComputeMoveKeys(false, false, false, true), touch(0.9f, 0.65f));
             });
         }
-
-        [Fact]
-        public void RumbleWithoutAGamepadVibratesTheDevice()
-        {
-            _app.OnGameThread(() => Haptics.Rumble(250, 0.5f));
-            var last = Vibrator()[^1];
-            Assert.Equal((250L, 128), (last.Milliseconds, last.Amplitude));
-        }
-
-        [Fact]
-        public void ARumbleOfNoTimeLeavesVibrationOn()
-        {
-            _app.OnGameThread(() => Haptics.Rumble(0, 1f));
-            _app.OnGameThread(() => Haptics.Rumble(40, 1f));
-            var last = Vibrator()[^1];
-            Assert.Equal((40L, 255), (last.Milliseconds, last.Amplitude));
-        }
-
-        private System.Collections.Generic.IReadOnlyList<VibrationEffect> Vibrator() =>
-            ((Vibrator)((Android.Content.Context)game.AndroidGameActivity.INSTANCE).GetSystemService(Android.Content.Context.VibratorService)).Requests;
 
         /// <summary>
         /// As on a phone in a level: the pad shown, no screen over it. The action gets a finger: touching the pad at a

@@ -1,18 +1,8 @@
 using System;
 using System.Collections.Generic;
 using game.common;
-using game.item.beverage;
-using game.item.clothes;
-using game.item.creatable;
-using game.item.electronic;
 using game.item.equip;
 using game.item.food;
-using game.item.functional;
-using game.item.ingredient;
-using game.item.particle;
-using game.item.throwable;
-using game.item.traveling;
-using game.item.usable;
 using game.logger;
 using game.xml;
 
@@ -23,11 +13,10 @@ namespace game.item
     /// (Content/data/items):
     /// <code>
     /// &lt;items&gt;
-    ///   &lt;item name="coffee" class="beverage" type="HEALTH" texture="item_coffee" max="9" health="10"/&gt;
+    ///   &lt;item name="coffee" class="food" type="HEALTH" texture="item_coffee" max="9" health="10"/&gt;
     /// &lt;/items&gt;
     /// </code>
-    /// class picks the kind (equip, beverage, clothes, creatable, electronic, food, functional,
-    /// ingredient, particle, throwable, traveling, usable; none: a plain item), type is an
+    /// class picks the kind (equip, food; none: a plain item), type is an
     /// ItemType (default: the kind's), texture the icon (default: the name), max the most the
     /// inventory holds (default: no limit), familiar marks the familiar items. The plainest
     /// descriptor is &lt;items/&gt;.
@@ -45,17 +34,7 @@ namespace game.item
         private static readonly Dictionary<string, Func<Item>> Kinds = new Dictionary<string, Func<Item>>
         {
             { "equip", () => new EquipItem() },
-            { "beverage", () => new BeverageItem() },
-            { "clothes", () => new ClothesItem() },
-            { "creatable", () => new CreatableItem() },
-            { "electronic", () => new ElectronicItem() },
             { "food", () => new FoodItem() },
-            { "functional", () => new FunctionalItem() },
-            { "ingredient", () => new IngredientItem() },
-            { "particle", () => new ParticleItem() },
-            { "throwable", () => new ThrowableItem() },
-            { "traveling", () => new TravelingItem() },
-            { "usable", () => new UsableItem() },
         };
 
         private readonly Dictionary<string, Item> _items = new Dictionary<string, Item>();
