@@ -2,7 +2,7 @@
 // group events go through the plugins added (by type: Before, then Enrichment, then the others) and are recorded
 // on this machine, one JSON line per event, in PERSISTENT_DATA_PATH/segment.data/WRITE_KEY/events.jsonl (see
 // Utilities.Storage); nothing is sent over the network. The anonymous id is made once and kept there too; the user
-// id and traits are those of the last Identify.
+// id is that of the last Identify.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,17 +14,11 @@ namespace Segment.Analytics {
         public Configuration(string writeKey, string persistentDataPath, int flushAt = 20, int flushInterval = 30) {
             WriteKey = writeKey;
             PersistentDataPath = persistentDataPath;
-            FlushAt = flushAt;
-            FlushInterval = flushInterval;
         }
 
         public string WriteKey { get; }
 
         public string PersistentDataPath { get; }
-
-        public int FlushAt { get; }
-
-        public int FlushInterval { get; }
     }
 
     public enum PluginType {
@@ -127,23 +121,9 @@ namespace Segment.Analytics {
         private readonly List<Plugin> _plugins = new List<Plugin>();
         private readonly Storage _storage;
         private string _userId;
-        private JsonObject _traits = new JsonObject();
 
         public Analytics(Configuration configuration) {
-            Configuration = configuration;
             _storage = new Storage(configuration.PersistentDataPath, configuration.WriteKey);
-        }
-
-        public Configuration Configuration { get; }
-
-        public string AnonymousId => _storage.AnonymousId;
-
-        public string UserId {
-            get {
-                lock (_lock) {
-                    return _userId;
-                }
-            }
         }
 
         public Analytics Add(Plugin plugin) {
@@ -157,7 +137,6 @@ namespace Segment.Analytics {
         public void Identify(string userId, JsonObject traits = null) {
             lock (_lock) {
                 _userId = userId;
-                _traits = traits ?? new JsonObject();
             }
             Process(new IdentifyEvent { traits = traits });
         }

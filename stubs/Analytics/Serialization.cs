@@ -1,5 +1,5 @@
 // Stands in for Segment's Serialization.NET (Segment.Serialization) as the app calls it, over System.Text.Json:
-// JSON values (JsonElement: primitives, JsonNull, JsonObject, JsonArray) made implicitly from strings, numbers and
+// JSON values (JsonElement: primitives, JsonNull, JsonObject) made implicitly from strings, numbers and
 // booleans, written as JSON text by ToString; and JsonUtility, which reads a JSON text into a class's public fields
 // and properties (names as written) and writes one. FromJson is lenient as the app needs it: a member whose JSON
 // value does not fit its type keeps its default value instead of failing the whole text; text that is not JSON
@@ -7,7 +7,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -18,23 +17,6 @@ namespace Segment.Serialization {
 
         public override string ToString() {
             return ToNode()?.ToJsonString() ?? "null";
-        }
-
-        internal static JsonElement FromNode(JsonNode node) {
-            switch (node) {
-                case null:
-                    return JsonNull.Instance;
-                case System.Text.Json.Nodes.JsonObject obj:
-                    var result = new JsonObject();
-                    foreach (var pair in obj) {
-                        result[pair.Key] = FromNode(pair.Value);
-                    }
-                    return result;
-                case System.Text.Json.Nodes.JsonArray array:
-                    return new JsonArray(array.Select(FromNode));
-                default:
-                    return new JsonPrimitive(node.DeepClone().AsValue());
-            }
         }
 
         public static implicit operator JsonElement(string value) => value == null ? (JsonElement) JsonNull.Instance : new JsonPrimitive(JsonValue.Create(value));
@@ -57,13 +39,6 @@ namespace Segment.Serialization {
             _value = value;
         }
 
-        public bool IsString => _value.GetValueKind() == JsonValueKind.String;
-
-        /// <summary>
-        /// The value as text: a string's characters, other values as JSON.
-        /// </summary>
-        public string Content => IsString ? _value.GetValue<string>() : _value.ToJsonString();
-
         internal override JsonNode ToNode() {
             return _value.DeepClone();
         }
@@ -80,38 +55,6 @@ namespace Segment.Serialization {
         }
     }
 
-    public sealed class JsonArray : JsonElement, IEnumerable<JsonElement> {
-        private readonly List<JsonElement> _items;
-
-        public JsonArray() {
-            _items = new List<JsonElement>();
-        }
-
-        public JsonArray(IEnumerable<JsonElement> items) {
-            _items = new List<JsonElement>(items);
-        }
-
-        public int Count => _items.Count;
-
-        public JsonElement this[int index] => _items[index];
-
-        public void Add(JsonElement value) {
-            _items.Add(value ?? JsonNull.Instance);
-        }
-
-        public IEnumerator<JsonElement> GetEnumerator() {
-            return _items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator() {
-            return GetEnumerator();
-        }
-
-        internal override JsonNode ToNode() {
-            return new System.Text.Json.Nodes.JsonArray(_items.Select(i => i.ToNode()).ToArray());
-        }
-    }
-
     /// <summary>
     /// Named values in the order they were added. Adding a name already there replaces its value.
     /// </summary>
@@ -125,18 +68,12 @@ namespace Segment.Serialization {
 
         public ICollection<string> Keys => _content.Keys;
 
-        public int Count => _content.Count;
-
         public void Add(string key, JsonElement value) {
             this[key] = value;
         }
 
         public bool ContainsKey(string key) {
             return _content.ContainsKey(key);
-        }
-
-        public bool Remove(string key) {
-            return _content.Remove(key);
         }
 
         public IEnumerator<KeyValuePair<string, JsonElement>> GetEnumerator() {

@@ -11,13 +11,13 @@ namespace game.action
         private static readonly Dictionary<GameActionType, GameAction> Actions = new Dictionary<GameActionType, GameAction>();
 
         public static readonly GameAction WalkUpAction = new GameAction(GameActionType.WALK_UP, 0, 1);
-        public static readonly GameAction WalkDownAction = new GameAction(GameActionType.WALK_DOWN, 0, -1);
-        public static readonly GameAction WalkLeftAction = new GameAction(GameActionType.WALK_LEFT, -1, 0);
-        public static readonly GameAction WalkRightAction = new GameAction(GameActionType.WALK_RIGHT, 1, 0);
-        public static readonly GameAction WalkUpLeftAction = new GameAction(GameActionType.WALK_UP_LEFT, -1, 1);
-        public static readonly GameAction WalkUpRightAction = new GameAction(GameActionType.WALK_UP_RIGHT, 1, 1);
-        public static readonly GameAction WalkDownLeftAction = new GameAction(GameActionType.WALK_DOWN_LEFT, -1, -1);
-        public static readonly GameAction WalkDownRightAction = new GameAction(GameActionType.WALK_DOWN_RIGHT, 1, -1);
+        private static readonly GameAction WalkDownAction = new GameAction(GameActionType.WALK_DOWN, 0, -1);
+        private static readonly GameAction WalkLeftAction = new GameAction(GameActionType.WALK_LEFT, -1, 0);
+        private static readonly GameAction WalkRightAction = new GameAction(GameActionType.WALK_RIGHT, 1, 0);
+        private static readonly GameAction WalkUpLeftAction = new GameAction(GameActionType.WALK_UP_LEFT, -1, 1);
+        private static readonly GameAction WalkUpRightAction = new GameAction(GameActionType.WALK_UP_RIGHT, 1, 1);
+        private static readonly GameAction WalkDownLeftAction = new GameAction(GameActionType.WALK_DOWN_LEFT, -1, -1);
+        private static readonly GameAction WalkDownRightAction = new GameAction(GameActionType.WALK_DOWN_RIGHT, 1, -1);
         public static readonly GameAction ActivateObjectAction = new GameAction(GameActionType.ACTIVATE_OBJECT, 0, 0);
         public static readonly GameAction NextObject1Action = new GameAction(GameActionType.NEXT_OBJECT_1, 0, 0);
         public static readonly GameAction NextObject2Action = new GameAction(GameActionType.NEXT_OBJECT_2, 0, 0);

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using game.ability.behavior;
 using game.action;
 using game.input;
 using game.fsm.move.actor;
@@ -25,7 +23,6 @@ namespace game.actor
         public const string TEXTURE_STAND = "stand";
         public const string OPTION_PLAIN = "plain";
 
-        private readonly HashSet<AbilityType> _preventedAbilities = new HashSet<AbilityType>();
         private SpeedType _speedType = SpeedType.NORMAL;
 
         public Hero(int x, int y, float z = 0f) : base(HERO_ID, x, y, z)
@@ -85,32 +82,15 @@ namespace game.actor
         }
 
         /// <summary>
-        /// Player walks run while the run input is held, unless running is prevented.
+        /// Player walks run while the run input is held.
         /// </summary>
         public override void ReceiveAction(GameAction action, bool fromInput)
         {
             if (fromInput && action != null && action.IsWalkAction)
             {
-                Running = IsAbilityAllowed(AbilityType.RUN) && InputComponent.Instance.IsRunPressed();
+                Running = InputComponent.Instance.IsRunPressed();
             }
             base.ReceiveAction(action, fromInput);
-        }
-
-        public bool IsAbilityAllowed(AbilityType ability)
-        {
-            return !_preventedAbilities.Contains(ability);
-        }
-
-        public void SetAbilityAllowed(AbilityType ability, bool allowed)
-        {
-            if (allowed)
-            {
-                _preventedAbilities.Remove(ability);
-            }
-            else
-            {
-                _preventedAbilities.Add(ability);
-            }
         }
 
         /// <summary>

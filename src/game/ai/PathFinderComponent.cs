@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
-using System.Threading.Tasks;
 using game.common;
-using game.logger;
 using game.model;
 using game.zone;
 using Microsoft.Xna.Framework;
@@ -12,19 +9,16 @@ namespace game.ai
 {
     /// <summary>
     /// Finds paths on the current map's tile grid (A*, 8 directions, no corner cutting), around
-    /// the tiles covered by the map's static zones. Requests run on at most MaxThread worker
-    /// threads; their callbacks run on the game thread.
+    /// the tiles covered by the map's static zones.
     /// </summary>
     public class PathFinderComponent : MonogameComponent
     {
-        private static readonly Logger Logger = LogManager.GetLogger(typeof(PathFinderComponent));
-
         private static readonly Lazy<PathFinderComponent> Lazy = new Lazy<PathFinderComponent>(() => new PathFinderComponent());
 
         public static PathFinderComponent Instance => Lazy.Value;
 
         /// <summary>
-        /// Most paths computed at the same time.
+        /// Set by the activity; paths are computed on the game thread (FindPath).
         /// </summary>
         public static int MaxThread = 2;
 
@@ -33,9 +27,7 @@ namespace game.ai
         /// </summary>
         public static int MaxVisitedTiles = 20000;
 
-        private SemaphoreSlim _threads;
         private bool[,] _blocked = new bool[0, 0];
-        private int _generation;
 
         private PathFinderComponent()
         {
@@ -45,12 +37,10 @@ namespace game.ai
         public int Height { get; private set; }
 
         /// <summary>
-        /// Takes the blocked tiles of a new map (null: no map). Pending requests for the previous
-        /// map are dropped.
+        /// Takes the blocked tiles of a new map (null: no map).
         /// </summary>
         public void SetMap(Map map)
         {
-            Interlocked.Increment(ref _generation);
             if (map == null)
             {
                 Width = Height = 0;
@@ -78,41 +68,6 @@ namespace game.ai
         {
             bool[,] blocked = _blocked;
             return tileX < 0 || tileY < 0 || tileX >= blocked.GetLength(0) || tileY >= blocked.GetLength(1) || blocked[tileX, tileY];
-        }
-
-        /// <summary>
-        /// Computes a path in the background; the callback gets the tiles from the one after the
-        /// start to the goal, or null when there is none (or the map changed meanwhile).
-        /// </summary>
-        public void RequestPath(Point start, Point goal, Action<List<Point>> callback)
-        {
-            if (_threads == null)
-            {
-                _threads = new SemaphoreSlim(Math.Max(1, MaxThread));
-            }
-            int generation = _generation;
-            bool[,] blocked = _blocked;
-            Task.Run(async () =>
-            {
-                await _threads.WaitAsync();
-                List<Point> path = null;
-                try
-                {
-                    path = FindPath(blocked, start, goal);
-                }
-                catch (Exception e)
-                {
-                    Logger.Error(e, "Error while finding a path");
-                }
-                finally
-                {
-                    _threads.Release();
-                }
-                GAME?.QueueAction(() =>
-                {
-                    callback?.Invoke(generation == _generation ? path : null);
-                });
-            });
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ using game.xml;
 namespace game.am
 {
     /// <summary>
-    /// Makes actors from their kind ("actor", "being", or a kind registered by special actors),
+    /// Makes actors from their kind ("actor", "being", or a special actor's kind),
     /// and reads their settings from a map's object node:
     /// texture (a texture or texture pack name), state, zones (zone set name), visible, enabled,
     /// opaque, movable, orientation (DOWN, UP, LEFT, RIGHT), for beings pack_stand, pack_walk,
@@ -35,27 +35,15 @@ namespace game.am
             { actor.security.SecurityBoss.KIND, (id, x, y) => new actor.security.SecurityBoss(id, x, y) },
         };
 
-        public static void RegisterKind(string kind, Func<string, int, int, Actor> factory)
-        {
-            lock (Kinds)
-            {
-                Kinds[kind] = factory;
-            }
-        }
-
         /// <summary>
         /// A new actor of this kind (an unknown kind makes a plain actor, with a warning).
         /// </summary>
         public static Actor CreateActor(string kind, string id, int x, int y)
         {
-            Func<string, int, int, Actor> factory;
-            lock (Kinds)
+            if (!Kinds.TryGetValue(kind ?? KIND_ACTOR, out var factory))
             {
-                if (!Kinds.TryGetValue(kind ?? KIND_ACTOR, out factory))
-                {
-                    Logger.Warn("Unknown actor kind {0} for {1}, a plain actor is used", kind, id);
-                    factory = Kinds[KIND_ACTOR];
-                }
+                Logger.Warn("Unknown actor kind {0} for {1}, a plain actor is used", kind, id);
+                factory = Kinds[KIND_ACTOR];
             }
             return factory(id, x, y);
         }

@@ -22,12 +22,6 @@ namespace game.camera
         /// </summary>
         public const float FOLLOW_FACTOR = 0.15f;
 
-        private readonly Random _random = new Random();
-        private int _shakeTime;
-        private int _shakeAmplitude;
-        private float _shakeX;
-        private float _shakeY;
-
         public Camera()
         {
             _instance = this;
@@ -70,15 +64,6 @@ namespace game.camera
             BoundariesRight = right;
             BoundariesTop = top;
             HasBoundaries = true;
-        }
-
-        /// <summary>
-        /// Shakes the view by up to amplitude pixels for the given time.
-        /// </summary>
-        public void Shake(int amplitude, int milliseconds)
-        {
-            _shakeAmplitude = amplitude;
-            _shakeTime = milliseconds;
         }
 
         public override void Resize(Rectangle bounds)
@@ -124,17 +109,6 @@ namespace game.camera
                 if (Math.Abs(targetY - Y) < 0.5f) Y = targetY;
                 Clamp();
             }
-
-            if (_shakeTime > 0)
-            {
-                _shakeTime -= elapsedMilliseconds;
-                _shakeX = (float)(_random.NextDouble() * 2 - 1) * _shakeAmplitude;
-                _shakeY = (float)(_random.NextDouble() * 2 - 1) * _shakeAmplitude;
-            }
-            else
-            {
-                _shakeX = _shakeY = 0f;
-            }
         }
 
         private void Clamp()
@@ -157,10 +131,10 @@ namespace game.camera
         }
 
         /// <summary>
-        /// The view's left and bottom as drawn this frame (whole pixels, shake included).
+        /// The view's left and bottom as drawn this frame (whole pixels).
         /// </summary>
-        public int ViewLeft => (int)Math.Round(X + _shakeX);
-        public int ViewBottom => (int)Math.Round(Y + _shakeY);
+        public int ViewLeft => (int)Math.Round(X);
+        public int ViewBottom => (int)Math.Round(Y);
 
         public Matrix ViewMatrix => Matrix.CreateTranslation(-ViewLeft, -ViewBottom, 0f);
 
@@ -181,7 +155,6 @@ namespace game.camera
             Frozen = false;
             HasBoundaries = false;
             X = Y = 0f;
-            _shakeTime = 0;
         }
     }
 }

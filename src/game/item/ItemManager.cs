@@ -132,24 +132,5 @@ namespace game.item
                 }
             }
         }
-
-        /// <summary>
-        /// The owned items (quantity above 0).
-        /// </summary>
-        public List<Item> GetOwnedItems()
-        {
-            var owned = new List<Item>();
-            lock (_items)
-            {
-                foreach (Item item in _itemList)
-                {
-                    if (item.Quantity > 0)
-                    {
-                        owned.Add(item);
-                    }
-                }
-            }
-            return owned;
-        }
     }
 }

@@ -152,15 +152,6 @@ namespace game.texture
             }
         }
 
-        public TextureAtlas GetTextureAtlas(string name)
-        {
-            lock (_lock)
-            {
-                _atlasesByName.TryGetValue(name, out var atlas);
-                return atlas;
-            }
-        }
-
         /// <summary>
         /// Loads the image of an atlas (Content/atlas/&lt;name&gt;) and sets it on the atlas; an atlas
         /// already loaded is returned as it is. An atlas whose descriptor gave no size takes the

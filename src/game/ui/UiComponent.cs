@@ -777,8 +777,6 @@ namespace game.ui
             _effectCrt = false;
         }
 
-        public bool EffectCrt => _effectCrt;
-
         #endregion
 
         #region update and draw

@@ -12,7 +12,5 @@ public static class VersionUtil
     /// <summary>
     /// Whether this build is the demo (some content is locked); the full game here.
     /// </summary>
-    public static bool Demo { get; set; }
-
-    public static bool IsDemoVersion() => Demo;
+    public static bool IsDemoVersion() => false;
 }

@@ -110,26 +110,6 @@ namespace Android.Media {
             }
         }
 
-        /// <summary>
-        /// In milliseconds; 0 when the source's headers do not tell.
-        /// </summary>
-        public int Duration {
-            get {
-                lock (_lock) {
-                    return _file?.DurationMs ?? 0;
-                }
-            }
-        }
-
-        public int CurrentPosition {
-            get {
-                lock (_lock) {
-                    CheckEnd();
-                    return (int) Position();
-                }
-            }
-        }
-
         public bool IsPlaying {
             get {
                 lock (_lock) {
@@ -175,19 +155,6 @@ namespace Android.Media {
                 _positionMs = 0;
                 _state = State.Stopped;
                 CancelEnd();
-            }
-        }
-
-        public void SeekTo(int msec) {
-            lock (_lock) {
-                if (!Allowed(State.Prepared, State.Started, State.Paused, State.PlaybackCompleted)) {
-                    return;
-                }
-                _positionMs = Math.Clamp(msec, 0, Duration);
-                if (_state == State.Started) {
-                    _playingSince = Stopwatch.GetTimestamp();
-                    ScheduleEnd();
-                }
             }
         }
 

@@ -1,4 +1,4 @@
-// Stands in for ChaiFoxes.FMODAudio's Channel: one playback of a Sound. It keeps its volume, pitch,
+// Stands in for ChaiFoxes.FMODAudio's Channel: one playback of a Sound. It keeps its volume,
 // pause, loops, 3D placement and position in the sound, which moves on with the audio clock
 // (FMODManager); it stops by itself at the end of its last loop. Nothing is heard.
 using System;
@@ -27,28 +27,15 @@ namespace ChaiFoxes.FMODAudio
 
         private bool _paused;
         private bool _stopped;
-        private bool _ended;
-        private float _pitch;
 
         internal Channel(Sound sound, bool paused)
         {
             Sound = sound;
             _length = sound.Length;
             _paused = paused;
-            _pitch = sound.Pitch;
             _mark = FMODManager.Clock;
-            Volume = sound.Volume;
-            Mode3D = sound.Is3D;
-            MinDistance3D = sound.MinDistance3D;
-            MaxDistance3D = sound.MaxDistance3D;
-            ConeSettings3D = ConeSettings3D.Default;
-            SetLoops(sound.LoopCount, 0);
+            SetLoops(0, 0);
         }
-
-        /// <summary>
-        /// Raised by FMODManager.Update once the channel has played to its end (not when stopped).
-        /// </summary>
-        public event Action<Channel> OnEnd;
 
         public Sound Sound { get; }
 
@@ -80,25 +67,7 @@ namespace ChaiFoxes.FMODAudio
             }
         }
 
-        public float Volume { get; set; }
-
-        public bool Mute { get; set; }
-
-        /// <summary>
-        /// Playback speed: 2 plays twice as fast, so the channel ends in half the time.
-        /// </summary>
-        public float Pitch
-        {
-            get => _pitch;
-            set
-            {
-                lock (FMODManager.Sync)
-                {
-                    Advance();
-                    _pitch = Math.Max(0f, value);
-                }
-            }
-        }
+        public float Volume { get; set; } = 1f;
 
         /// <summary>
         /// Loops left after the current one; -1 loops until stopped. Setting 0 on a looping channel
@@ -132,86 +101,13 @@ namespace ChaiFoxes.FMODAudio
             }
         }
 
-        public bool Looping
-        {
-            get => LoopCount != 0;
-            set => LoopCount = value ? -1 : 0;
-        }
-
-        /// <summary>
-        /// Position in the sound, in milliseconds.
-        /// </summary>
-        public uint TrackPosition
-        {
-            get
-            {
-                lock (FMODManager.Sync)
-                {
-                    Advance();
-                    if (_length == 0)
-                    {
-                        return 0;
-                    }
-                    if (_stopped && _ended)
-                    {
-                        return _length;
-                    }
-                    return (uint)(_played % _length);
-                }
-            }
-            set
-            {
-                lock (FMODManager.Sync)
-                {
-                    Advance();
-                    if (!_stopped)
-                    {
-                        _played = (double)CurrentLoop * _length + Math.Min(value, _length);
-                    }
-                }
-            }
-        }
-
         public bool Mode3D { get; set; }
 
         public Vector3 Position3D { get; set; }
 
-        public Vector3 Velocity3D { get; set; }
+        public float MinDistance3D { get; set; } = 1f;
 
-        public float MinDistance3D { get; set; }
-
-        public float MaxDistance3D { get; set; }
-
-        public ConeSettings3D ConeSettings3D { get; set; }
-
-        /// <summary>
-        /// Volume the listener would hear: Volume, silenced by Mute and, for a 3D channel, faded with
-        /// the distance to Listener3D - full up to MinDistance3D, nothing from MaxDistance3D.
-        /// </summary>
-        public float Audibility
-        {
-            get
-            {
-                if (Mute || !IsPlaying)
-                {
-                    return 0f;
-                }
-                if (!Mode3D)
-                {
-                    return Volume;
-                }
-                float distance = Vector3.Distance(Position3D, Listener3D.Position);
-                if (distance <= MinDistance3D)
-                {
-                    return Volume;
-                }
-                if (distance >= MaxDistance3D || MaxDistance3D <= MinDistance3D)
-                {
-                    return 0f;
-                }
-                return Volume * (1f - (distance - MinDistance3D) / (MaxDistance3D - MinDistance3D));
-            }
-        }
+        public float MaxDistance3D { get; set; } = 10000f;
 
         public void Stop()
         {
@@ -220,13 +116,6 @@ namespace ChaiFoxes.FMODAudio
                 Advance();
                 _stopped = true;
             }
-        }
-
-        internal bool EndedNaturally => _ended;
-
-        internal void RaiseEnd()
-        {
-            OnEnd?.Invoke(this);
         }
 
         private int CurrentLoop => _length == 0 ? 0 : (int)Math.Min(int.MaxValue, Math.Floor(_played / _length));
@@ -248,14 +137,13 @@ namespace ChaiFoxes.FMODAudio
             double now = FMODManager.Clock;
             if (!_paused)
             {
-                _played += (now - _mark) * _pitch;
+                _played += now - _mark;
             }
             _mark = now;
             if (_played >= _endAt || Sound.IsDisposed)
             {
                 _played = Math.Min(_played, _endAt);
                 _stopped = true;
-                _ended = !Sound.IsDisposed;
             }
         }
     }

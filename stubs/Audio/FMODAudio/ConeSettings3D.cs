@@ -10,17 +10,5 @@ namespace ChaiFoxes.FMODAudio
         public float InsideConeAngle;
         public float OutsideConeAngle;
         public float OutsideVolume;
-
-        public ConeSettings3D(float insideConeAngle, float outsideConeAngle, float outsideVolume)
-        {
-            InsideConeAngle = insideConeAngle;
-            OutsideConeAngle = outsideConeAngle;
-            OutsideVolume = outsideVolume;
-        }
-
-        /// <summary>
-        /// The engine's default: no cone, the source is heard the same in every direction.
-        /// </summary>
-        public static ConeSettings3D Default => new ConeSettings3D(360f, 360f, 1f);
     }
 }

@@ -1,4 +1,4 @@
-// Stands in for ChaiFoxes.FMODAudio's CoreSystem: creates sounds from files or memory. The file's
+// Stands in for ChaiFoxes.FMODAudio's CoreSystem: creates sounds from files. The file's
 // headers are read for its length; the audio itself is never decoded (there is no sound device).
 using System.IO;
 
@@ -24,16 +24,6 @@ namespace ChaiFoxes.FMODAudio
             return Load(path, true);
         }
 
-        public static Sound LoadSound(byte[] buffer, string name = null)
-        {
-            return Load(buffer, name, false);
-        }
-
-        public static Sound LoadStreamedSound(byte[] buffer, string name = null)
-        {
-            return Load(buffer, name, true);
-        }
-
         private static Sound Load(string path, bool streamed)
         {
             FMODManager.CheckInitialized();
@@ -52,21 +42,6 @@ namespace ChaiFoxes.FMODAudio
                 info = AudioFileInfo.Read(stream);
             }
             return new Sound(path, info, streamed);
-        }
-
-        private static Sound Load(byte[] buffer, string name, bool streamed)
-        {
-            FMODManager.CheckInitialized();
-            if (buffer == null || buffer.Length == 0)
-            {
-                throw new AudioEngineException(FMOD.RESULT.ERR_INVALID_PARAM, "Empty sound buffer");
-            }
-            AudioFileInfo info;
-            using (var stream = new MemoryStream(buffer, false))
-            {
-                info = AudioFileInfo.Read(stream);
-            }
-            return new Sound(name ?? "(memory)", info, streamed);
         }
     }
 }

@@ -10,9 +10,7 @@ namespace ChaiFoxes.FMODAudio
 {
     /// <summary>
     /// Starts, pumps, suspends and closes the audio engine. Channels advance on the engine's audio
-    /// clock, which runs with real time (see <see cref="TimeSource"/>) and stands still while the
-    /// engine is suspended. <see cref="Update"/> raises the end events of the channels that finished
-    /// since the previous call, on the caller's thread, as the engine's update does.
+    /// clock, which runs with real time and stands still while the engine is suspended.
     /// </summary>
     public static class FMODManager
     {
@@ -22,7 +20,6 @@ namespace ChaiFoxes.FMODAudio
         private static readonly List<Channel> Channels = new List<Channel>();
         private static readonly List<Sound> Sounds = new List<Sound>();
 
-        private static Func<double> _timeSource = () => Stopwatch.Elapsed.TotalMilliseconds;
         private static double _clockBase;
         private static double _clockMark;
         private static bool _suspended;
@@ -42,27 +39,9 @@ namespace ChaiFoxes.FMODAudio
         public static bool Suspended => _suspended;
 
         /// <summary>
-        /// Milliseconds of real time the audio clock follows; tests may put a clock of their own here.
-        /// </summary>
-        public static Func<double> TimeSource
-        {
-            get => _timeSource;
-            set
-            {
-                lock (Sync)
-                {
-                    double now = Clock;
-                    _timeSource = value ?? (() => Stopwatch.Elapsed.TotalMilliseconds);
-                    _clockBase = now;
-                    _clockMark = _timeSource();
-                }
-            }
-        }
-
-        /// <summary>
         /// Audio clock in milliseconds: real time, less the time spent suspended.
         /// </summary>
-        internal static double Clock => _suspended ? _clockBase : _clockBase + (_timeSource() - _clockMark);
+        internal static double Clock => _suspended ? _clockBase : _clockBase + (Stopwatch.Elapsed.TotalMilliseconds - _clockMark);
 
         /// <summary>
         /// Starts the engine (its core part: banks and events are not stood in for here).
@@ -82,7 +61,7 @@ namespace ChaiFoxes.FMODAudio
                 RootDirectory = rootDirectory ?? "";
                 MaxChannels = maxChannels;
                 _clockBase = 0;
-                _clockMark = _timeSource();
+                _clockMark = Stopwatch.Elapsed.TotalMilliseconds;
                 _suspended = false;
                 Initialized = true;
             }
@@ -90,11 +69,10 @@ namespace ChaiFoxes.FMODAudio
 
         /// <summary>
         /// Pumps the engine once a frame: channels that reached their end since the last call are
-        /// released and their end events raised.
+        /// released.
         /// </summary>
         public static void Update()
         {
-            List<Channel> ended = null;
             lock (Sync)
             {
                 if (!Initialized)
@@ -107,18 +85,7 @@ namespace ChaiFoxes.FMODAudio
                     if (!channel.IsPlaying)
                     {
                         Channels.RemoveAt(i);
-                        if (channel.EndedNaturally)
-                        {
-                            (ended ??= new List<Channel>()).Insert(0, channel);
-                        }
                     }
-                }
-            }
-            if (ended != null)
-            {
-                foreach (Channel channel in ended)
-                {
-                    channel.RaiseEnd();
                 }
             }
         }
@@ -144,7 +111,7 @@ namespace ChaiFoxes.FMODAudio
             {
                 if (_suspended)
                 {
-                    _clockMark = _timeSource();
+                    _clockMark = Stopwatch.Elapsed.TotalMilliseconds;
                     _suspended = false;
                 }
             }
@@ -178,28 +145,6 @@ namespace ChaiFoxes.FMODAudio
                 Sounds.Clear();
                 _suspended = false;
                 Initialized = false;
-            }
-        }
-
-        /// <summary>
-        /// Channels currently held by the engine (playing or paused).
-        /// </summary>
-        public static int ChannelsPlaying
-        {
-            get
-            {
-                lock (Sync)
-                {
-                    int count = 0;
-                    foreach (Channel channel in Channels)
-                    {
-                        if (channel.IsPlaying)
-                        {
-                            count++;
-                        }
-                    }
-                    return count;
-                }
             }
         }
 

@@ -41,33 +41,6 @@ namespace ChaiFoxes.FMODAudio
         public bool IsDisposed { get; private set; }
 
         /// <summary>
-        /// Defaults given to each new channel of this sound.
-        /// </summary>
-        public float Volume { get; set; } = 1f;
-
-        public float Pitch { get; set; } = 1f;
-
-        /// <summary>
-        /// Times the sound repeats after its first play; -1 repeats it until stopped.
-        /// </summary>
-        public int LoopCount { get; set; }
-
-        public bool Looping
-        {
-            get => LoopCount != 0;
-            set => LoopCount = value ? -1 : 0;
-        }
-
-        /// <summary>
-        /// Whether new channels are placed in 3D (heard from Position3D relative to Listener3D).
-        /// </summary>
-        public bool Is3D { get; set; }
-
-        public float MinDistance3D { get; set; } = 1f;
-
-        public float MaxDistance3D { get; set; } = 10000f;
-
-        /// <summary>
         /// Starts a new channel of this sound, at the start of the sound.
         /// </summary>
         public Channel Play(bool paused = false)

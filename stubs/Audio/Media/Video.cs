@@ -1,6 +1,5 @@
 // Stands in for MonoGame's Microsoft.Xna.Framework.Media.Video, which MonoGame.Framework.DesktopGL
-// 3.8.1 does not have. It holds what the video's content file says (file, length, size, frame
-// rate); there is no video decoder on this host.
+// 3.8.1 does not have. It holds what the video's content file says (file, length, size); there is no video decoder on this host.
 using System;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -27,8 +26,6 @@ namespace Microsoft.Xna.Framework.Media
         public int Width { get; internal set; }
 
         public int Height { get; internal set; }
-
-        public float FramesPerSecond { get; internal set; }
 
         public VideoSoundtrackType VideoSoundtrackType { get; internal set; }
 

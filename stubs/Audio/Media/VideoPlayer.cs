@@ -1,6 +1,6 @@
 // Stands in for MonoGame's Microsoft.Xna.Framework.Media.VideoPlayer, which MonoGame.Framework.DesktopGL
 // 3.8.1 does not have. It plays a Video as time: the play position runs with real time, pauses,
-// resumes, and the player stops at the video's end (or starts over when looped). There is no video
+// resumes, and the player stops at the video's end. There is no video
 // decoder here, so each frame is a black picture.
 using System;
 using System.Diagnostics;
@@ -15,12 +15,6 @@ namespace Microsoft.Xna.Framework.Media
         private Texture2D _frame;
 
         public Video Video { get; private set; }
-
-        public bool IsLooped { get; set; }
-
-        public bool IsMuted { get; set; }
-
-        public float Volume { get; set; } = 1f;
 
         public bool IsDisposed { get; private set; }
 
@@ -45,10 +39,7 @@ namespace Microsoft.Xna.Framework.Media
                 {
                     return TimeSpan.Zero;
                 }
-                TimeSpan elapsed = _clock.Elapsed;
-                return IsLooped && Video.Duration > TimeSpan.Zero
-                    ? TimeSpan.FromTicks(elapsed.Ticks % Video.Duration.Ticks)
-                    : elapsed;
+                return _clock.Elapsed;
             }
         }
 
@@ -145,7 +136,7 @@ namespace Microsoft.Xna.Framework.Media
 
         private void CheckEnd()
         {
-            if (_state == MediaState.Playing && Video != null && !IsLooped && _clock.Elapsed >= Video.Duration)
+            if (_state == MediaState.Playing && Video != null && _clock.Elapsed >= Video.Duration)
             {
                 _clock.Reset();
                 _state = MediaState.Stopped;

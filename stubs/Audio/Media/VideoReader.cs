@@ -38,7 +38,7 @@ namespace Microsoft.Xna.Framework.Content
             int durationMilliseconds = input.ReadObject<int>();
             int width = input.ReadObject<int>();
             int height = input.ReadObject<int>();
-            float framesPerSecond = input.ReadObject<float>();
+            input.ReadObject<float>(); // frames per second
             int soundtrackType = input.ReadObject<int>();
 
             if (!string.IsNullOrEmpty(path) && !Path.IsPathRooted(path))
@@ -52,7 +52,6 @@ namespace Microsoft.Xna.Framework.Content
             {
                 Width = width,
                 Height = height,
-                FramesPerSecond = framesPerSecond,
                 VideoSoundtrackType = (VideoSoundtrackType)soundtrackType
             };
         }
