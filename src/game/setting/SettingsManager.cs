@@ -10,7 +10,7 @@ using game.persistence.pojo.datasource;
 namespace game.setting
 {
     /// <summary>
-    /// The user's settings (general options, keyboard and gamepad bindings), read from and saved to
+    /// The user's settings (general options), read from and saved to
     /// SETTINGS_FILE through the StorageManager as id → text records. A setting missing from the
     /// file, or every setting when there is no file, keeps its default value.
     /// </summary>
@@ -34,37 +34,13 @@ namespace game.setting
             Instance = this;
         }
 
-        /// <summary>
-        /// Every setting the file holds.
-        /// </summary>
-        public IEnumerable<Setting> AllSettings
-        {
-            get
-            {
-                foreach (Setting setting in SettingsGeneral.ALL)
-                {
-                    yield return setting;
-                }
-
-                foreach (Setting setting in SettingsKeyboard.ALL)
-                {
-                    yield return setting;
-                }
-
-                foreach (Setting setting in SettingsGamepad.ALL)
-                {
-                    yield return setting;
-                }
-            }
-        }
-
         public void ReadSettings()
         {
             Logger.Info("Reading settings");
             SettingsGeneral.LOCALE.DefaultValue = GetDefaultLocale();
 
             Records<string> records = StorageDataSource.Load<Records<string>>(SETTINGS_FILE);
-            foreach (Setting setting in AllSettings)
+            foreach (Setting setting in SettingsGeneral.ALL)
             {
                 setting.Reset();
                 if (records != null && records.Contains(setting.Id))
@@ -92,7 +68,7 @@ namespace game.setting
         {
             Logger.Info("Saving settings");
             Records<string> records = new Records<string>();
-            foreach (Setting setting in AllSettings)
+            foreach (Setting setting in SettingsGeneral.ALL)
             {
                 records[setting.Id] = setting.Value;
             }
