@@ -17,22 +17,9 @@ namespace bento
         public static T ExtractPayload<T>(string accessToken)
         {
             var parts = (accessToken ?? "").Split('.');
-            if (parts.Length < 2 || parts[1].Length == 0)
-            {
-                throw new ArgumentException("Not a JSON Web Token: expected header.payload.signature");
-            }
-
             var payload = parts[1].Replace('-', '+').Replace('_', '/');
             payload = payload.PadRight(payload.Length + (4 - payload.Length % 4) % 4, '=');
-            byte[] bytes;
-            try
-            {
-                bytes = Convert.FromBase64String(payload);
-            }
-            catch (FormatException e)
-            {
-                throw new ArgumentException("Not a JSON Web Token: its payload is not base64url", e);
-            }
+            byte[] bytes = Convert.FromBase64String(payload);
             return JsonUtility.FromJson<T>(Encoding.UTF8.GetString(bytes));
         }
 

@@ -116,16 +116,7 @@ namespace game.ninepatch
         {
             foreach (var data in _ninepatchMap.Values)
             {
-                // A ninepatch whose texture is missing is logged and left unsliced, so the loader
-                // goes on.
-                try
-                {
-                    data.ComputeTextures();
-                }
-                catch (Exception e)
-                {
-                    Logger.Error(e, "Error while computing textures for ninepatch {0}", data.Id);
-                }
+                data.ComputeTextures();
             }
         }
 

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using game.logger;
@@ -24,7 +23,7 @@ namespace game.persistence
 
         public PersistenceManager(IPersistenceManager impl)
         {
-            _impl = impl ?? throw new ArgumentNullException(nameof(impl));
+            _impl = impl;
             Instance = this;
             Logger.Info("Persistence manager set : {0}", impl.GetType().Name);
         }
@@ -42,11 +41,6 @@ namespace game.persistence
         /// </summary>
         public static T Deserialize<T>(Stream stream) where T : ISerializable, new()
         {
-            if (stream == null)
-            {
-                throw new ArgumentNullException(nameof(stream), "No data to deserialize");
-            }
-
             T serializable = new T();
             serializable.Import(new BinaryDeserializer(stream));
             return serializable;

@@ -23,10 +23,6 @@ namespace game.persistence
         public Records()
         {
             _readOnlyIds = _ids.AsReadOnly();
-            if (!IsString && !typeof(ISerializable).IsAssignableFrom(typeof(T)))
-            {
-                throw new ArgumentException(string.Format("Records of {0} can not be serialized", typeof(T)));
-            }
         }
 
         /// <summary>
@@ -56,11 +52,6 @@ namespace game.persistence
             }
             set
             {
-                if (id == null)
-                {
-                    throw new ArgumentNullException(nameof(id));
-                }
-
                 if (_indexes.TryGetValue(id, out int index))
                 {
                     Entries[index] = value;

@@ -13,9 +13,10 @@ namespace game.storage
     public abstract class AbstractStorageManager : IStorageManager
     {
         /// <summary>
-        /// Static: a subclass may replace it with its own logger.
+        /// Static and never assigned here, so a subclass must set it before any error or debug path
+        /// logs.
         /// </summary>
-        protected static Logger Logger = LogManager.GetLogger(typeof(AbstractStorageManager));
+        protected static Logger Logger;
         
         protected string SavePath = "saves";
 

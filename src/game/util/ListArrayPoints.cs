@@ -34,10 +34,6 @@ public class ListArrayPoints
 
     public void Get(int index, out int x, out int y)
     {
-        if (index < 0 || index >= _count)
-        {
-            throw new ArgumentOutOfRangeException(nameof(index), index, $"{Id} holds {_count} points");
-        }
         x = _coordinates[index * 2];
         y = _coordinates[index * 2 + 1];
     }

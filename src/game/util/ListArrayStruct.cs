@@ -25,18 +25,10 @@ public class ListArrayStruct<T> where T : struct
     {
         get
         {
-            if (index < 0 || index >= _size)
-            {
-                throw new ArgumentOutOfRangeException(nameof(index), index, $"{Name} holds {_size} items");
-            }
             return _items[index];
         }
         set
         {
-            if (index < 0 || index >= _size)
-            {
-                throw new ArgumentOutOfRangeException(nameof(index), index, $"{Name} holds {_size} items");
-            }
             _items[index] = value;
         }
     }

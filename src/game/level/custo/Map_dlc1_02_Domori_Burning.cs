@@ -9,13 +9,10 @@ namespace game.level.custo
   /// </summary>
   public class Map_dlc1_02_Domori_Burning : ReflectionMap
   {
-    private string[] _heroDamageSounds;
-
     public override void InitCustomMap()
     {
       this.ExtraPredicate = new Func<Being, bool>((Func<Being, bool>) (being => "snake" != being.Id));
       Hero hero = InteractivesComponent.Instance.GetHero(true);
-      this._heroDamageSounds = hero?.DamageSounds;
       if (hero != null)
         hero.DamageSounds = new string[3]
         {
@@ -24,17 +21,6 @@ namespace game.level.custo
           "Domori injure 03"
         };
       base.InitCustomMap();
-    }
-
-    /// <summary>
-    /// The hero outlives the map: he gets his own injury sounds back.
-    /// </summary>
-    public override void ExitCustomMap()
-    {
-      Hero hero = InteractivesComponent.Instance.GetHero(false);
-      if (hero != null)
-        hero.DamageSounds = this._heroDamageSounds;
-      base.ExitCustomMap();
     }
   }
 }

@@ -355,12 +355,6 @@ namespace game.level.custo
 		{
 			Logger.Debug ( "exit map" ) ;
 
-			// Leaving with the panel up: the panel's input and the frozen hero are given back.
-			if ( _panelDisplayed )
-			{
-				new HidePanelCallbackListener ( this ).OnFinish ( ) ;
-			}
-
 			base.ExitCustomMap ( ) ;
 		}
 
@@ -684,12 +678,7 @@ namespace game.level.custo
 		{
 			Logger.Debug ( "hide panel" ) ;
 
-			// Only one fade listener at a time, as when showing.
-			if ( ScreenFaderComponent.Instance.HasFadeListener ( ) )
-			{
-				TimerComponent.Instance.AddTimedCallback ( 50 , ( ) => { HidePanel ( ); } ) ;
-				return ;
-			}
+			// hide
 			ScreenFaderComponent.Instance.AddFadeListener ( new HidePanelCallbackListener ( this ) ) ;
 			InputComponent.Instance.FreezeInput ( 500 ) ;
 			ScreenFaderComponent.Instance.StartFadeIn ( 250 ) ;
