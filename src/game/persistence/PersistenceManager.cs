@@ -61,6 +61,14 @@ namespace game.persistence
             _impl.SaveState();
         }
 
+        /// <summary>
+        /// The pause menu's debug save: a new manual save.
+        /// </summary>
+        public void ManualSave()
+        {
+            SaveState();
+        }
+
         public void SaveState(string stateName)
         {
             _impl.SaveState(stateName);

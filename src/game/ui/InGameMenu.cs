@@ -205,7 +205,7 @@ namespace game.ui
                     {
                         if (Game.Debug)
                         {
-                            PersistenceManager.Instance.SaveState();
+                            PersistenceManager.Instance.ManualSave();
                             UiComponent.Instance.ShowToast("Game Saved ...");
                         }
                         else
