@@ -24,7 +24,7 @@ namespace game.ui
 {
     /// <summary>
     /// Title menu: continue (only when saves exist), new game, options, extras and the Zenmevo
-    /// account button and quit, driven by keyboard, gamepad or mouse.
+    /// account button, driven by keyboard, gamepad or mouse.
     /// </summary>
     public class StartMenu : UiItem
     {
@@ -225,16 +225,6 @@ namespace game.ui
             // Added before the sound loop below so it gets hover and use sounds and is attached as
             // a child.
             AddZenmevoButton();
-
-            // Quit is the last entry: it leaves the game activity, as the system back would.
-            _exitButton = new TextButton("exit",
-                buttonNinepatchBgData, buttonNinepatchBorderData, buttonNinepatchBorderData,
-                Color.White, Color.White, Color.White,
-                TextManager.Instance.GetText("button.exit"),
-                buttonBitmapFontData, Color.White, Color.White,
-                Pink, 0, 0, 0, _buttonWidth, _buttonHeight);
-            _buttons.Add(_exitButton);
-            _exitButton.Callback = () => { AndroidGameActivity.INSTANCE.Finish(); };
 
             var soundSwitch = SoundMusicComponent.Instance.GetSound("fx_ui_switch_options");
             var soundUse = SoundMusicComponent.Instance.GetSound("fx_ui_accept");
