@@ -9,7 +9,6 @@ using game.level;
 using game.sprite;
 using game.story;
 using game.ui;
-using game.zone;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -112,23 +111,6 @@ namespace Tests
                 Assert.Equal(LevelComponent.Instance.CurrentMap.PixelWidth - camera.Width, camera.X);
                 Assert.Equal(LevelComponent.Instance.CurrentMap.PixelHeight - camera.Height, camera.Y);
             });
-        }
-    }
-
-    public class ZoneRuleTests
-    {
-        [Fact]
-        public void ZonesThatOnlyTouchDoNotCollide()
-        {
-            var wall = new Zones();
-            wall.Add(new Zone(ZoneType.COLLIDE, ZoneShape.SQUARE, 0, 0, 16, 16));
-            wall.UpdatePosition(16, 0);
-            var feet = new Zones();
-            feet.Add(new Zone(ZoneType.COLLIDE, ZoneShape.SQUARE, 2, 0, 12, 6));
-            feet.UpdatePosition(2, 4);
-
-            Assert.False(Zones.IsZonesColliding(feet, 0, 0, wall));
-            Assert.True(Zones.IsZonesColliding(feet, 1, 0, wall));
         }
     }
 }

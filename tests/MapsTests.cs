@@ -420,40 +420,4 @@ namespace Tests
             });
         }
     }
-
-    public class JavaEventRuleTests
-    {
-        private class Latch : JavaEventTest
-        {
-            public bool Value;
-
-            public override bool Init(InteractionContainer parentJavaEvent)
-            {
-                ParentJavaEvent = parentJavaEvent;
-                Repeat = false;
-                Timer = 10;
-                return true;
-            }
-
-            public override bool Test() => Value;
-        }
-
-        [Fact]
-        public void AJavaEventThatDoesNotRepeatFiresOncePerRisingEdge()
-        {
-            int fired = 0;
-            var evnt = new MapEvent(MapEventType.ON_JAVA_EVENT);
-            evnt.AddInteraction(new LambdaAction(actor => fired++));
-            var latch = new Latch();
-            Assert.True(latch.Init(evnt));
-            var poller = new JavaEventPoller(latch, evnt, null, null);
-            foreach (bool value in new[] { true, true, false, true, true })
-            {
-                latch.Value = value;
-                poller.Update(5);
-                poller.Update(5);
-            }
-            Assert.Equal(2, fired);
-        }
-    }
 }

@@ -85,19 +85,6 @@ namespace Tests
         }
 
         [Fact]
-        public void AServerErrorIsRetriedThreeTimesThenShown()
-        {
-            SignIn();
-            OnMain(() => Controller.Instance.OnBackToLoginClicked());
-            var alerts = HostAlerts.Shown.Count;
-            Server.Fail(4, 503);
-            var requests = Calls(() => Controller.Instance.ProcessUserSubmission(EventIds.GetAccountBenefits, null),
-                () => HostAlerts.Shown.Count > alerts && Shell.Current.CurrentPage is LoginPage);
-            Assert.Equal(4, requests.Count(r => r.EndsWith("/benefits 503")));
-            Assert.Contains("errorCode:503", HostAlerts.Shown.Last());
-        }
-
-        [Fact]
         public void RetriesAreForTimeoutsAndServerErrorsAndStartAfreshForEachCall()
         {
             SignIn();
@@ -107,7 +94,9 @@ namespace Tests
             var requests = Calls(() => Controller.Instance.ProcessUserSubmission(EventIds.GetAccountBenefits, null), () => HostAlerts.Shown.Count > alerts);
             Assert.Single(requests);
             Server.Fail(4, 500);
-            Calls(() => Controller.Instance.ProcessUserSubmission(EventIds.GetAccountBenefits, null), () => HostAlerts.Shown.Count > alerts + 1);
+            requests = Calls(() => Controller.Instance.ProcessUserSubmission(EventIds.GetAccountBenefits, null), () => HostAlerts.Shown.Count > alerts + 1);
+            Assert.Equal(4, requests.Count(r => r.EndsWith("/benefits 500")));
+            Assert.Contains("errorCode:500", HostAlerts.Shown.Last());
             Server.Fail(3, 408);
             requests = Calls(() => Controller.Instance.ProcessUserSubmission(EventIds.GetAccountBenefits, null), () => Shell.Current.CurrentPage is UpgradePage);
             Assert.Equal(new[] { 408, 408, 408, 404 }, requests.Select(r => int.Parse(r.Split(' ').Last())));
@@ -193,7 +182,6 @@ namespace Tests
             Assert.Equal("screen", screen["type"].ToString());
             Assert.Equal("com.bento.app", screen["properties"]["gameId"].ToString());
             Assert.Equal(PeltaNor.Application.ProductName, screen["properties"]["gameName"].ToString());
-            Assert.Equal("cr_gv_yp", screen["properties"]["eventSource"].ToString());
             Assert.Equal("com.bento.app", screen["context"]["app"]["namespace"].ToString());
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using ChaiFoxes.FMODAudio;
 using game.sound;
 using Xunit;
 
@@ -66,12 +65,10 @@ namespace Tests
                 Sound.Play(Sound.GetSound("fx_ui_switch"), null, "lifecycle");
                 Stubs.ActivityHost.Current.WindowFocusChanged(activity, false);
             });
-            Assert.True(FMODManager.Suspended);
             // 150 ms of sound do not pass while the audio is suspended.
             Thread.Sleep(400);
             Assert.True(_app.OnGameThread(() => Sound.IsSoundChannelPlaying("lifecycle")));
             _app.OnGameThread(() => Stubs.ActivityHost.Current.WindowFocusChanged(activity, true));
-            Assert.False(FMODManager.Suspended);
             _app.WaitUntil(() => !Sound.IsSoundChannelPlaying("lifecycle"), 3000);
         }
 

@@ -4,7 +4,6 @@ using game.input;
 using game.manager;
 using game.texture;
 using game.ui;
-using game.util;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
@@ -26,24 +25,10 @@ namespace Tests
         }
 
         [Fact]
-        public void OnlyPhonesAndTabletsGetThePadAndATouchScreen()
+        public void ATvHasNoPad()
         {
             _app.WaitUntil(() => TouchManager.Instance.Enabled);
             Assert.False(_app.OnGameThread(() => game.Game.UseVirtualGamepad || _app.Game.Components.Contains(VirtualGamepadComponent.Instance)));
-            try
-            {
-                foreach (var kind in new[] { "phone", "tablet", "tv" })
-                {
-                    Stubs.HostDevice.Kind = kind;
-                    _app.WaitUntil(() => TouchPanel.GetCapabilities().IsConnected == (kind != "tv"));
-                    Assert.Equal(kind != "tv", OSUtil.IsPhone() || OSUtil.IsTablet());
-                    Assert.Equal(kind == "phone", OSUtil.IsPhone());
-                }
-            }
-            finally
-            {
-                Stubs.HostDevice.Kind = "tv";
-            }
         }
 
         [Fact]

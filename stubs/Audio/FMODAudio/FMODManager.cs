@@ -36,8 +36,6 @@ namespace ChaiFoxes.FMODAudio
         /// </summary>
         public static int MaxChannels { get; private set; } = 256;
 
-        public static bool Suspended => _suspended;
-
         /// <summary>
         /// Audio clock in milliseconds: real time, less the time spent suspended.
         /// </summary>
