@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using game.ability.behavior;
 using game.action;
 using game.input;
 using game.fsm.move.actor;
@@ -34,7 +33,6 @@ namespace game.actor
         public const string TEXTURE_STAND = "stand";
         public const string OPTION_PLAIN = "plain";
 
-        private readonly HashSet<AbilityType> _preventedAbilities = new HashSet<AbilityType>();
         private SpeedType _speedType = SpeedType.NORMAL;
         private Light _equipedLight;
 
@@ -95,8 +93,8 @@ namespace game.actor
         }
 
         /// <summary>
-        /// Player walks run while the run input is held, unless running is prevented. The next
-        /// object action takes the next equip item.
+        /// Player walks run while the run input is held. The next object action takes the next
+        /// equip item.
         /// </summary>
         public override void ReceiveAction(GameAction action, bool fromInput)
         {
@@ -107,7 +105,7 @@ namespace game.actor
             }
             if (fromInput && action != null && action.IsWalkAction)
             {
-                Running = IsAbilityAllowed(AbilityType.RUN) && InputComponent.Instance.IsRunPressed();
+                Running = InputComponent.Instance.IsRunPressed();
             }
             base.ReceiveAction(action, fromInput);
         }
@@ -146,23 +144,6 @@ namespace game.actor
             {
                 _equipedLight = new Light(item.Light) { AttachedActor = this };
                 LightComponent.Instance.AddLight(_equipedLight);
-            }
-        }
-
-        public bool IsAbilityAllowed(AbilityType ability)
-        {
-            return !_preventedAbilities.Contains(ability);
-        }
-
-        public void SetAbilityAllowed(AbilityType ability, bool allowed)
-        {
-            if (allowed)
-            {
-                _preventedAbilities.Remove(ability);
-            }
-            else
-            {
-                _preventedAbilities.Add(ability);
             }
         }
 
