@@ -116,7 +116,6 @@ namespace game.input
         public static readonly Button BUTTON_INVENTORY = new Button(GamepadButton.Y, GamepadButton.Select);
         public static readonly Button BUTTON_RUN = new Button(GamepadButton.X, GamepadButton.RT);
         public static readonly Button BUTTON_PREVIOUS = new Button(GamepadButton.LB);
-        public static readonly Button BUTTON_NEXT = new Button(GamepadButton.RB);
         public static readonly Button BUTTON_MENU = new Button(GamepadButton.Start);
         public static readonly Button BUTTON_UI_SELECT = new Button(GamepadButton.A);
         public static readonly Button BUTTON_UI_BACK = new Button(GamepadButton.B);

@@ -8,14 +8,6 @@ namespace game.setting
     public static class SettingsGamepad
     {
         public static readonly SettingButton BUTTON_ACTIVATE = new SettingButton(InputComponent.BUTTON_ACTIVATE);
-
-        public static readonly SettingButton BUTTON_INVENTORY = new SettingButton(InputComponent.BUTTON_INVENTORY);
-
-        public static readonly SettingButton BUTTON_RUN = new SettingButton(InputComponent.BUTTON_RUN);
-
-        public static readonly SettingButton BUTTON_PREVIOUS = new SettingButton(InputComponent.BUTTON_PREVIOUS);
-
-        public static readonly SettingButton BUTTON_NEXT = new SettingButton(InputComponent.BUTTON_NEXT);
     }
 
     /// <summary>

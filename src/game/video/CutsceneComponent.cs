@@ -40,6 +40,7 @@ namespace game.video
 
         public static CutsceneComponent Instance => Lazy.Value;
 
+        // Ids (lower case) of the videos started at least once, kept in storage.
         private List<string> _watchedVideos;
 
         private CutsceneComponent()
@@ -136,18 +137,6 @@ namespace game.video
         }
 
         #region watched videos
-
-        /// <summary>
-        /// Ids (lower case) of the videos started at least once, kept in storage.
-        /// </summary>
-        public IReadOnlyList<string> WatchedVideos
-        {
-            get
-            {
-                LoadWatchedVideos();
-                return _watchedVideos;
-            }
-        }
 
         /// <summary>
         /// Every video counts as watched when the videos are unlocked (debug switch).
