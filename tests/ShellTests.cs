@@ -124,7 +124,7 @@ namespace Tests
             var alerts = HostAlerts.Shown.Count;
             OnMain(() => ((IButtonController)view.UpgradeButton).SendClicked());
             _app.WaitUntil(() => HostAlerts.Shown.Count > alerts && Shell.Current.CurrentPage is UpgradePage && view.UpgradeButton.IsEnabled);
-            Assert.Contains("Purchase Failed. PaymentInvalid", HostAlerts.Shown.Last());
+            Assert.Contains("eventId:_None, errorCode:-1,", HostAlerts.Shown.Last());
             Assert.False(IAPManager.Instance.IsPurchased);
         }
 

@@ -51,8 +51,6 @@ namespace PeltaNor.Models
         /// </summary>
         public string message { get; set; }
 
-        public override string ToString() => code + " " + message;
-
         [Serializable]
         public class Links
         {
