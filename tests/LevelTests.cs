@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using game.actor;
+using game.actor.mine;
 using game.camera;
 using game.component;
 using game.input;
@@ -100,6 +101,22 @@ namespace Tests
             });
             // The pad's d-pad walks him too.
             _app.WaitUntil(() => Hero.X < 78 && Hero.CurrentOrientation == OrientationType.LEFT);
+        }
+
+        [Fact]
+        public void TheHeroPushesACartOntoAMineThatGoesOff()
+        {
+            _app.OnGameThread(() =>
+            {
+                UiComponent.Instance.ForceHideCurrentComponent();
+                LevelComponent.Instance.LoadLevel("07_Archives_Old_Mummy", 2, 4, 0);
+            });
+            _app.WaitUntil(() => LevelComponent.Instance.CurrentMapName == "07_Archives_Old_Mummy" && !ScreenFaderComponent.Instance.HasFadeOngoing() && !UiComponent.Instance.IsGameFrozen);
+            Actor cart = _app.OnGameThread(() => InteractivesComponent.Instance.GetInteractiveObject("cart").Actor);
+            int cartX = _app.OnGameThread(() => cart.X);
+            _app.OnGameThread(() => SetKey(Keys.Right, true));
+            _app.WaitUntil(() => ((MineStatic)InteractivesComponent.Instance.GetInteractiveObject("mine01").Actor).Exploded);
+            _app.OnGameThread(() => Assert.True(cart.X > cartX + 50 && Hero.X < cart.X));
         }
 
         [Fact]

@@ -26,6 +26,7 @@ namespace game.actor
         private bool _walkActionReceived;
         private float _stepRemainderX;
         private float _stepRemainderY;
+        private Actor _pushedActor;
 
         public Being(string id, int x, int y, float z = 0f) : base(id, x, y, z)
         {
@@ -176,6 +177,7 @@ namespace game.actor
             else
             {
                 MoveVectors.Clear();
+                StopPushing();
                 _stepRemainderX = _stepRemainderY = 0f;
                 ActorStateMachine?.TriggerTransition(ActorTransitions.STOP);
             }
@@ -204,19 +206,40 @@ namespace game.actor
             MoveVectors.Clear();
             int movedX = 0;
             int movedY = 0;
-            // Each axis is tried on its own, so a diagonal walk slides along a wall.
-            if (dx != 0 && !InteractivesComponent.Instance.IsBlocked(this, dx, 0))
+            Actor pushed = null;
+            // Each axis is tried on its own, so a diagonal walk slides along a wall; a movable
+            // object in the way is pushed by the step when it can move.
+            if (dx != 0 && (!InteractivesComponent.Instance.IsBlocked(this, dx, 0) || (pushed = InteractivesComponent.Instance.Push(this, dx, 0)) != null))
             {
                 MoveBy(dx, 0);
                 movedX = dx;
             }
-            if (dy != 0 && !InteractivesComponent.Instance.IsBlocked(this, 0, dy))
+            if (dy != 0 && (!InteractivesComponent.Instance.IsBlocked(this, 0, dy) || (pushed = InteractivesComponent.Instance.Push(this, 0, dy)) != null))
             {
                 MoveBy(0, dy);
                 movedY = dy;
             }
+            // A step that pushes nothing ends the push under way.
+            if ((dx != 0 || dy != 0) && pushed != _pushedActor)
+            {
+                StopPushing();
+                _pushedActor = pushed;
+            }
             // The walk goes on (animation, MoveVectors) even against a wall, as long as it is asked.
             MoveVectors.Add(new Vector2(movedX != 0 ? movedX : action.XOrientation, movedY != 0 ? movedY : action.YOrientation));
+        }
+
+        /// <summary>
+        /// The object pushed so far stops moving: its MoveVectors empty and ON_PUSH_END fires.
+        /// </summary>
+        private void StopPushing()
+        {
+            if (_pushedActor != null)
+            {
+                _pushedActor.MoveVectors.Clear();
+                _pushedActor.InteractiveObject?.FireEvent(TileEventType.ON_PUSH_END, this);
+                _pushedActor = null;
+            }
         }
     }
 }

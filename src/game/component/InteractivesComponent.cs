@@ -209,6 +209,39 @@ namespace game.component
             return false;
         }
 
+        /// <summary>
+        /// Pushes the movable, solid object in the way of the actor's move by (dx, dy) pixels by
+        /// the same move, when its next place is free and the actor may then move; the object's
+        /// MoveVectors hold the move and ON_PUSH_START fires as it starts moving. Returns the
+        /// pushed actor, or null when nothing was pushed.
+        /// </summary>
+        public Actor Push(Actor actor, int dx, int dy)
+        {
+            foreach (InteractiveObject other in _interactiveObjects.ToArray())
+            {
+                Actor pushed = other.Actor;
+                if (pushed == null || pushed == actor || !pushed.Movable || !pushed.Enabled || other.Solid != InteractiveObject.SolidTrue
+                    || !Zones.IsZonesColliding(actor.Zones, dx, dy, pushed.Zones) || IsBlocked(pushed, dx, dy))
+                {
+                    continue;
+                }
+                pushed.MoveBy(dx, dy);
+                if (IsBlocked(actor, dx, dy))
+                {
+                    pushed.MoveBy(-dx, -dy);
+                    continue;
+                }
+                if (pushed.MoveVectors.Count == 0)
+                {
+                    other.FireEvent(TileEventType.ON_PUSH_START, actor);
+                }
+                pushed.MoveVectors.Clear();
+                pushed.MoveVectors.Add(new Vector2(dx, dy));
+                return pushed;
+            }
+            return null;
+        }
+
         public override void Update(GameTime gameTime)
         {
             base.Update(gameTime);
