@@ -199,6 +199,24 @@ namespace Tests
         }
 
         [Fact]
+        public void LoadingASaveRunsTheExitHookOfTheMapLeft()
+        {
+            Open("start");
+            string name = _app.OnGameThread(() =>
+            {
+                PersistenceManager.Instance.SaveState();
+                return PersistenceManager.Instance.ListPojoByDate().Last(p => p.AutosaveId == 0).Name;
+            });
+            Open("08_Garden_River");
+            _app.OnGameThread(() =>
+            {
+                PersistenceManager.Instance.RestoreState(name);
+                Assert.Equal("start", LevelComponent.Instance.CurrentMapName);
+                Assert.Equal(1f, SoundMusicComponent.Instance.GetSound("Flies noise").MaxVolume);
+            });
+        }
+
+        [Fact]
         public void GardenRiverQuietsTheFliesUntilLeft()
         {
             Open("08_Garden_River");

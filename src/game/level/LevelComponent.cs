@@ -67,11 +67,12 @@ namespace game.level
         public UpdatableList Updatables => _updatables;
 
         /// <summary>
-        /// Forgets the current level without leaving it (no exit script, no actor save), so the
-        /// next load starts clean.
+        /// Forgets the current level without leaving it (no ON_END script, no actor save), so the
+        /// next load starts clean; its custom map's exit hook runs.
         /// </summary>
         public void ResetCurrentMap()
         {
+            CurrentCustomMap?.ExitCustomMap();
             CurrentMap = null;
             CurrentCustomMap = null;
             _updatables.Clear();
@@ -123,6 +124,8 @@ namespace game.level
             {
                 Logger.Error(e, "Error while leaving level " + CurrentMap.Name);
             }
+            // Its exit hook ran above.
+            CurrentCustomMap = null;
             ResetCurrentMap();
         }
 

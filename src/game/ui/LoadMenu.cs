@@ -431,12 +431,12 @@ namespace game.ui
                 Action action = () =>
                 {
                     SoundMusicComponent.Instance.StopAll(false);
+                    LevelComponent.Instance.ResetCurrentMap();
                     InteractivesComponent.Instance.Reset();
                     PersistenceManager.Instance.ResetCurrentState();
                     StoryManager.Instance.CurrentStoryId = null;
                     StoryManager.Instance.GameId = "";
                     StoryManager.Instance.TimePlayed = 0;    
-                    LevelComponent.Instance.ResetCurrentMap();
                     LevelComponent.Instance.LoadLevel("02_Glitch_Memory_Corridor", 5, 5, 0, 0, true, true, true);
                 };
 

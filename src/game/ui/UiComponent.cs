@@ -689,10 +689,11 @@ namespace game.ui
             TimerComponent.Instance.Reset();
             // The reset cleared the timer's freeze; it is applied again below.
             _appliedFreezeType = FreezeType.NONE;
+            // The map's exit hook runs while the hero and the state are still there.
+            LevelComponent.Instance.ResetCurrentMap();
             InteractivesComponent.Instance.Reset();
             PersistenceManager.Instance.ResetCurrentState();
             StoryManager.Instance.CurrentStorySet(null);
-            LevelComponent.Instance.ResetCurrentMap();
             UnfreezeGame();
 
             if (afterQuit != null)
