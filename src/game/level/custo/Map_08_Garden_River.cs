@@ -26,6 +26,7 @@ namespace game.level.custo
       SoundFx sound = SoundMusicComponent.Instance.GetSound("Flies noise");
       if (sound != null)
         sound.MaxVolume = 1f;
+      Logger.Info("Flies noise maximum volume back to {0}", sound?.MaxVolume);
       base.ExitCustomMap();
     }
   }
