@@ -219,7 +219,7 @@ namespace game.actor
                 MoveBy(0, dy);
                 movedY = dy;
             }
-            // A step that pushes nothing ends the push under way.
+            // A step that pushes nothing, or another object, ends the push under way.
             if ((dx != 0 || dy != 0) && pushed != _pushedActor)
             {
                 StopPushing();

@@ -217,7 +217,8 @@ namespace game.component
         /// </summary>
         public Actor Push(Actor actor, int dx, int dy)
         {
-            foreach (InteractiveObject other in _interactiveObjects.ToArray())
+            // The loop returns right after the event (whose script may change the list), so no copy.
+            foreach (InteractiveObject other in _interactiveObjects)
             {
                 Actor pushed = other.Actor;
                 if (pushed == null || pushed == actor || !pushed.Movable || !pushed.Enabled || other.Solid != InteractiveObject.SolidTrue
