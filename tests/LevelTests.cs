@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using game.action;
 using game.actor;
+using game.actor.mine;
 using game.camera;
 using game.component;
 using game.input;
@@ -113,6 +114,22 @@ namespace Tests
             _app.OnGameThread(() => InputComponent.Instance.ActionToDispatch = GameAction.NextObject1Action);
             _app.WaitUntil(() => Hero.EquipedItem == null);
             _app.OnGameThread(() => Assert.DoesNotContain(LightComponent.Instance.Lights, light => light.AttachedActor == Hero));
+        }
+
+        [Fact]
+        public void TheHeroPushesACartOntoAMineThatGoesOff()
+        {
+            _app.OnGameThread(() =>
+            {
+                UiComponent.Instance.ForceHideCurrentComponent();
+                LevelComponent.Instance.LoadLevel("07_Archives_Old_Mummy", 2, 4, 0);
+            });
+            _app.WaitUntil(() => LevelComponent.Instance.CurrentMapName == "07_Archives_Old_Mummy" && !ScreenFaderComponent.Instance.HasFadeOngoing() && !UiComponent.Instance.IsGameFrozen);
+            Actor cart = _app.OnGameThread(() => InteractivesComponent.Instance.GetInteractiveObject("cart").Actor);
+            int cartX = _app.OnGameThread(() => cart.X);
+            _app.OnGameThread(() => SetKey(Keys.Right, true));
+            _app.WaitUntil(() => ((MineStatic)InteractivesComponent.Instance.GetInteractiveObject("mine01").Actor).Exploded);
+            _app.OnGameThread(() => Assert.True(cart.X > cartX + 50 && Hero.X < cart.X));
         }
 
         [Fact]
