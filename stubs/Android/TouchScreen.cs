@@ -30,7 +30,7 @@ namespace Stubs {
 
         internal static void Attach(Game game) {
             Connect(Present);
-            game.Components.Add(new Pointer());
+            game.Components.Add(new Pointer(game));
         }
 
         private static GameWindow Window => (GameWindow) typeof(TouchPanel).GetField("PrimaryWindow", Internal).GetValue(null);
@@ -55,33 +55,15 @@ namespace Stubs {
         /// <summary>
         /// Each frame: the panel follows the device's kind; the pointer's left button is the finger.
         /// </summary>
-        private sealed class Pointer : IGameComponent, IUpdateable {
+        private sealed class Pointer : GameComponent {
             private bool _connected = Present;
             private bool _down;
             private Point _at;
 
-            public bool Enabled => true;
-
-            public int UpdateOrder => 0;
-
-            public event EventHandler<EventArgs> EnabledChanged {
-                add {
-                }
-                remove {
-                }
+            internal Pointer(Game game) : base(game) {
             }
 
-            public event EventHandler<EventArgs> UpdateOrderChanged {
-                add {
-                }
-                remove {
-                }
-            }
-
-            public void Initialize() {
-            }
-
-            public void Update(GameTime gameTime) {
+            public override void Update(GameTime gameTime) {
                 if (_connected != Present) {
                     _connected = Present;
                     Connect(Present);

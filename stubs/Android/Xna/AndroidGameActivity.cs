@@ -43,38 +43,17 @@ namespace Microsoft.Xna.Framework {
             _game?.Exit();
         }
 
-        private sealed class MainLooper : IGameComponent, IUpdateable {
+        private sealed class MainLooper : GameComponent {
             private readonly AndroidGameActivity _activity;
             private readonly Game _game;
             private bool _shown;
 
-            internal MainLooper(AndroidGameActivity activity, Game game) {
+            internal MainLooper(AndroidGameActivity activity, Game game) : base(game) {
                 _activity = activity;
                 _game = game;
             }
 
-            public bool Enabled => true;
-
-            public int UpdateOrder => 0;
-
-            public event EventHandler<EventArgs> EnabledChanged {
-                add {
-                }
-                remove {
-                }
-            }
-
-            public event EventHandler<EventArgs> UpdateOrderChanged {
-                add {
-                }
-                remove {
-                }
-            }
-
-            public void Initialize() {
-            }
-
-            public void Update(GameTime gameTime) {
+            public override void Update(GameTime gameTime) {
                 var host = Stubs.ActivityHost.Current;
                 if (host == null) {
                     return;
