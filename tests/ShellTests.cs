@@ -103,6 +103,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ARefusedTokenRefreshGoesToTheLoginPage()
+        {
+            Route("{\"total\":0,\"items\":[]}");
+            _app.WaitUntil(() => Shell.Current.CurrentPage is UpgradePage);
+            var refused = new UnityWebRequest { responseCode = 401, result = UnityWebRequest.Result.ProtocolError };
+            refused.downloadHandler.text = "{\"code\":\"auth.invalid_grant\"}";
+            OnMain(() =>
+            {
+                Controller.Instance.OnServiceCallStarted();
+                Controller.Instance.OnServiceCallComplete(EventIds.GetRefreshBenefits, refused);
+            });
+            _app.WaitUntil(() => Shell.Current.CurrentPage is LoginPage);
+        }
+
+        [Fact]
         public void BenefitsRouteByTier()
         {
             Route("{\"total\":1,\"items\":[{\"benefit\":\"cr_premium\",\"source\":\"google_play\"}]}");
@@ -154,6 +169,7 @@ namespace Tests
             OnMain(() => ((IMenuItemController)Shell.Current.CurrentPage.ToolbarItems.OfType<CogMenu>().Single()).Activate());
             _app.WaitUntil(() => Shell.Current.CurrentPage is LoginPage);
             Assert.False(OnMain(() => PlayerPrefs.HasKey("AccessToken") || PlayerPrefs.HasKey("AccountId")));
+            Assert.Equal("", OnMain(() => Controller.Instance.AccountId));
             Assert.Equal(1, OnMain(() => PlayerPrefs.GetInt("SkipIAPReceipt", 0)));
         }
 

@@ -481,7 +481,7 @@ namespace bento
                                           && (_currentPage.GetComponent<BentoPage>().ViewId == ViewIds.Login)
                                           && (responseCode == 401));
 
-            if (eventId != EventIds.GetRefreshBenefits) // this happens when we "Try again" after the session "Timed-out", just try again quietly
+            if (eventId != EventIds.GetRefreshBenefits) // a refused silent login goes quietly to the Login view
             {
                 if (TimedOut==true)
                 {
@@ -492,6 +492,11 @@ namespace bento
                 {
                     _currentPage.GetComponent<BentoPage>().PopulateWithError(eventId, responseCode, errorDetails);
                 }
+            }
+            else
+            {
+                Logger.Debug("Silent login refused, redirecting to Login view.");
+                DisplayView(ViewIds.Login);
             }
         }
 
@@ -522,7 +527,6 @@ namespace bento
         void InitUserCache()
         {
             _userData = new Dictionary<DataKeys, string>();
-            CheckForApplicationUpdate();
 
             Logger.Info("Checking if a previous user was logged");
             if (LoadPrevCachedData())
@@ -542,6 +546,7 @@ namespace bento
                     Coroutine.Start.StartCoroutine($"display view delayed {ViewIds.Login}", DisplayViewDelayed(ViewIds.Login));
                 }
             }
+            CheckForApplicationUpdate();
         }
 
         /// <summary>
@@ -630,12 +635,14 @@ namespace bento
                 if (cursor.MoveToFirst())
                 {
                     var result = cursor.GetString(0);
+                    cursor.Close();
                     Logger.Debug("> Query Cursor is existing");
                     return result;
                 }
                 else
                 {
                     Logger.Debug("> Query Cursor is empty");
+                    cursor.Close();
                 }
             }
             catch (Exception ex) //Not documented Exception type to catch
@@ -717,6 +724,7 @@ namespace bento
         public void OnLogoutClicked()
         {
             IAPManager.Instance.Reset();
+            _userData = new Dictionary<DataKeys, string>();
 
             DisplayLoginView();
             SegmentAPI.Instance.Track(Actions.AccountLoggedOut, new JsonObject() { { SegmentAPI.Instance.MetaDataKeys[MetaDataKeyNames.LogOutCode], "0" } });

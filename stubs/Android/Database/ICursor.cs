@@ -4,5 +4,7 @@ namespace Android.Database {
         bool MoveToFirst();
 
         string GetString(int columnIndex);
+
+        void Close();
     }
 }
