@@ -98,6 +98,7 @@ public class IAPManager
             if (purchase == null)
             {
                 Logger.Debug("Billing : purchase is null");
+                OnPurchaseFailed("Purchase is null");
             }
             else if (purchase.State == PurchaseState.Purchased)
             {

@@ -69,7 +69,7 @@ namespace bento
         }
 
         /// <summary>
-        /// Reports IsTraceEnabled, the same value as IsTrace.
+        /// True when not even Fatal is enabled, that is when logging is off.
         /// </summary>
         public bool IsOff
         {
@@ -79,7 +79,7 @@ namespace bento
                 {
                     _testLogger = NLog.LogManager.GetLogger(nameof(NLogManager));
                 }
-                return _testLogger.IsTraceEnabled;
+                return !_testLogger.IsFatalEnabled;
             }
         }
 
@@ -174,8 +174,8 @@ namespace bento
         }
 
         /// <summary>
-        /// Off disables logging globally; any other level re-enables it and widens every rule from
-        /// that level up to Fatal.
+        /// Off disables logging globally; any other level re-enables it and sets every rule to that
+        /// level up to Fatal.
         /// </summary>
         private void SetLevel(NLog.LogLevel level)
         {
@@ -191,11 +191,10 @@ namespace bento
                     NLog.LogManager.EnableLogging();
                 }
 
-                // Step 2. Enable every level from the requested one up to Fatal.
+                // Step 2. Enable every level from the requested one up to Fatal, and none below it.
                 foreach (var rule in NLog.LogManager.Configuration.LoggingRules)
                 {
-                    // Levels are only ever enabled here, never disabled, so asking for Warn after
-                    // Debug leaves Debug on.
+                    rule.DisableLoggingForLevels(NLog.LogLevel.Trace, NLog.LogLevel.Fatal);
                     for (var i = level.Ordinal; i <= NLog.LogLevel.Fatal.Ordinal; i++)
                     {
                         rule.EnableLoggingForLevel(NLog.LogLevel.FromOrdinal(i));

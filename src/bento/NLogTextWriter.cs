@@ -6,8 +6,8 @@ using System.Text;
 namespace bento
 {
     /// <summary>
-    /// Only WriteLine(string) is overridden; each call becomes one log entry at the level given to
-    /// the constructor.
+    /// Only Write(string) and WriteLine(string) are overridden; each call becomes one log entry at the
+    /// level given to the constructor.
     /// </summary>
     public class NLogTextWriter : TextWriter
     {
@@ -19,6 +19,11 @@ namespace bento
         {
             _logLevel = logLevel;
             _logger = NLog.LogManager.GetLogger("System Console");
+        }
+
+        public override void Write(string text)
+        {
+            _logger.Log(_logLevel, text);
         }
 
         public override void WriteLine(string text)

@@ -242,7 +242,7 @@ namespace PeltaNor.Analytics
 
 		public void SetGlobalMetaData(MetaDataKeyNames metaDataKey, int value)
 		{
-			globalMetaData.Add(metaDataKeys[metaDataKey], value);
+			globalMetaData[metaDataKeys[metaDataKey]] = value;
 		}
 
 		public void SetGlobalMetaData(MetaDataKeyNames metaDataKey, string value)
@@ -304,7 +304,7 @@ namespace PeltaNor.Analytics
 				{ "id", deviceId },
 				{ "model", DeviceInfo.Model },
 				{ "name", DeviceInfo.Name },
-				{ "type", "android" }
+				{ "type", DeviceInfo.Platform.ToString().ToLowerInvariant() }
 				});
 
 			// set os

@@ -28,6 +28,6 @@ public class CtaTier2ViewModel : INotifyPropertyChanged
     public int FontFooter1Size => (int)(11 * BentoProgram.Scale);
 
     public float ButtonWidth => 200 * BentoProgram.Scale;
-    public float ButtonHeight => 48 / 12f * BentoProgram.Scale;
+    public float ButtonHeight => 48 * BentoProgram.Scale;
     public int ButtonFontSize => (int)(12 * BentoProgram.Scale);
 }

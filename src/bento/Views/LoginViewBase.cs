@@ -143,10 +143,10 @@ namespace bento.Views
 
 
             }
-            catch (TaskCanceledException ex)
+            catch (TaskCanceledException ex) when (ex.InnerException is not TimeoutException)
             {
-                // This catches a browser closed by the user, and also an HttpClient timeout, which
-                // throws the same exception type.
+                // This catches a browser closed by the user; an HttpClient timeout, the same exception
+                // type around a TimeoutException, is reported below as any other failure.
                 Logger.Error(ex, "Error while processing auth");
                 OnAuthError(USERCANCELLEDERROR, "cancel");
             }

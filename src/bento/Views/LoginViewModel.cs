@@ -43,6 +43,6 @@ public class LoginViewModel : INotifyPropertyChanged
     public int FontHeader2Size => (int)(13 * BentoProgram.Scale);
     public int FontFooter1Size => (int)(11 * BentoProgram.Scale);
     public float ButtonWidth => 200 * BentoProgram.Scale;
-    public float ButtonHeight => 48/12f * BentoProgram.Scale;
+    public float ButtonHeight => 48 * BentoProgram.Scale;
     public int ButtonFontSize => (int)(12 * BentoProgram.Scale);
 }

@@ -23,7 +23,7 @@ public partial class UpgradePage
         #if ANDROID
         var verticalView = (UpgradeViewLandscape)OrientationView.Content;
         #else
-        var verticalView = (UpgradeViewPortrait)OrientationView.Content;
+        var verticalView = (UpgradeViewBase)OrientationView.Content;
         #endif
         
         verticalView.UpgradeButton.IsVisible = false;
