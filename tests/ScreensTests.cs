@@ -143,5 +143,89 @@ namespace Tests
             Assert.True(_app.OnGameThread(() => closed));
             WaitForScreen<StartMenu>(_app);
         }
+
+        private static (float Bottom, float Top) Extent(UiItem text) =>
+            (text.Quads.Min(q => q.Y), text.Quads.Max(q => q.Y + q.Height));
+
+        [Fact]
+        public void ASubtitleOfTwoLinesIsCentredInItsStrip()
+        {
+            ShowStartMenu(_app);
+            var player = new game.video.SlideshowCutscenePlayer();
+            var dialog = _app.OnGameThread(() =>
+            {
+                var subtitle = player.GetSubtitle();
+                subtitle.Setup(game.text.TextManager.Instance.GetText("subtitle.cutscene_01.02"), false);
+                player.ShowSubtitle(subtitle);
+                return subtitle;
+            });
+            WaitForScreen<SubtitleDialog>(_app);
+            _app.WaitUntil(() => !dialog.TextBitmapText.IsRevealing());
+            var (strip, text, lines) = _app.OnGameThread(() =>
+            {
+                var background = dialog.Children[0];
+                return (background.Y + background.Height / 2f, Extent(dialog.TextBitmapText),
+                    dialog.TextBitmapText.Quads.OfType<BitmapChar>().Select(c => c.LineIndex).Distinct().Count());
+            });
+            Assert.Equal(2, lines);
+            Assert.InRange((text.Bottom + text.Top) / 2, strip - 1, strip + 1);
+            _app.OnGameThread(() => player.HideSubtitle(dialog));
+        }
+
+        [Fact]
+        public void AToastOfOneLineAfterOneOfTwoFillsItsBox()
+        {
+            ShowStartMenu(_app);
+            foreach (var message in new[] { "Game Saved ...\nTwice", "Game Saved ..." })
+            {
+                var (text, box) = _app.OnGameThread(() =>
+                {
+                    UiComponent.Instance.ShowToast(message);
+                    var toast = (Toast)typeof(UiComponent).GetField("_toast", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(UiComponent.Instance);
+                    return (Extent(toast.ContentItem.Children.OfType<BitmapText>().Single()), toast.ContentItem.Height);
+                });
+                Assert.Equal((0f, (float)box), text);
+            }
+        }
+
+        [Fact]
+        public void TextKeepsItsIconsShadowsPlaceAndRevealWhenRedrawn()
+        {
+            ShowStartMenu(_app);
+            _app.OnGameThread(() =>
+            {
+                var font = game.font.BitmapFontsManager.Instance.GetFont();
+                var label = new Label("legend", font, "{ui_dialog2_border} Back : ");
+                label.SetShadow(Microsoft.Xna.Framework.Color.Black);
+                for (int i = 0; i < 20; i++)
+                {
+                    label.Text = i % 2 == 0 ? "{ui_dialog2_border} Back : " : "{ui_dialog2_border} Back :";
+                    label.Update(0);
+                }
+                Assert.Contains(label.Quads, q => q.Texture?.Name == "ui_dialog2_border");
+
+                int taken = BitmapText.PoolBitmapChar.CreatedCount - BitmapText.PoolBitmapChar.Count;
+                for (int i = 0; i < 5; i++)
+                {
+                    label.Need3DUpdate = true;
+                    label.Update(0);
+                }
+                Assert.Equal(taken, BitmapText.PoolBitmapChar.CreatedCount - BitmapText.PoolBitmapChar.Count);
+
+                float left = label.Quads.Min(q => q.X);
+                label.X = 10;
+                label.X = 30;
+                label.Update(0);
+                Assert.Equal(left + 30, label.Quads.Min(q => q.X));
+
+                // Three lines after an empty one: their six letters are not all out after three letters' time.
+                var text = new BitmapText("reveal", font, "ab\n\ncd\nef\ngh", 0, 0, 0, 200, 0);
+                text.StartReveal(0, 3, 40);
+                text.Update(48);
+                Assert.True(text.IsRevealing());
+                label.Hide();
+                text.Hide();
+            });
+        }
     }
 }

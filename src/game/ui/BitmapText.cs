@@ -215,7 +215,7 @@ public class BitmapText : UiItem {
                         // Icons taller than a line are scaled down to line height, keeping their
                         // aspect ratio; a 64x32 icon on a 16-high font becomes 8x16.
                         if (bitmapCharData.Height > _font.UiHeight) {
-                            float reduction = texture.Height / _font.UiHeight;
+                            float reduction = (float) texture.Height / _font.UiHeight;
                             bitmapCharData.Height = _font.UiHeight;
                             bitmapCharData.Width = (int) (texture.Width / reduction);
                         }
@@ -337,6 +337,8 @@ public class BitmapText : UiItem {
 
     protected string ParseFormatting() {
         string process = _text;
+        // Slots are handed out again on each parse, so rebuilding the same text reuses them.
+        _charTexturesMap.Clear();
 
         while (process.Contains("{") && process.Contains("}")) {
             try {
@@ -643,7 +645,12 @@ public class BitmapText : UiItem {
     public override void Update3DObject() {
         UpdateColor(0);
         Quads.Clear();
-        // Shadows are drawn first so the glyphs end up on top.
+        // Shadows are drawn first so the glyphs end up on top; the previous redraw's shadow quads
+        // go back to the pool first.
+        for (var index = 0; index < _bitmapCharsShadow.Count; index++) {
+            PoolBitmapChar.GiveBack(_bitmapCharsShadow[index]);
+        }
+        _bitmapCharsShadow.Clear();
         if (_shadowed) {
             for (int index = 0; index < _bitmapChars.Count; index++) {
                 var bitmapChar = _bitmapChars[index];
@@ -821,7 +828,8 @@ public class BitmapText : UiItem {
             if (newLine) {
                 lines.Add(charList);
                 charList = new List<BitmapChar>();
-                currentLine++;
+                // Follows the char's own line, as an empty line has no chars.
+                currentLine = bitmapChar.LineIndex;
             }
 
             charList.Add(bitmapChar);
@@ -845,8 +853,9 @@ public class BitmapText : UiItem {
             return base.X;
         }
         set {
-            // The old value is kept so that UpdatePosition can move the quads by the difference.
-            _previousX = X;
+            // The old value is kept so that UpdatePosition can move the quads by the difference;
+            // while a move is pending, the value the quads are still placed at is kept.
+            if (!PositionChanged) _previousX = X;
             base.X = value;
         }
         
@@ -857,7 +866,7 @@ public class BitmapText : UiItem {
             return base.Y;
         }
         set {
-            _previousY = Y;
+            if (!PositionChanged) _previousY = Y;
             base.Y = value;
         }
     }

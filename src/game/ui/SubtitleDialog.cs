@@ -216,9 +216,9 @@ namespace game.ui
             // Centres the 90 % wide text. Example: strip 802 wide, text 721, X = 40.
             _textBitmapText.X = (_container.Width - _textBitmapText.Width) / 2;
             _textBitmapText.Height = _container.Height;
-            // The Y position depends on the measured text height, so the vertical position changes
-            // with the line count.
-            _textBitmapText.Y = _textBitmapText.GetRealTextHeight() - _textBitmapText.Font.UiHeight / 2;
+            // Y is the first line's; lines go down from it, so the block of lines is centred in the
+            // strip whatever their count. Example: strip 44 high, 2 lines of 12, Y = 34 - 12 = 22.
+            _textBitmapText.Y = (_container.Height + _textBitmapText.GetTextHeight()) / 2 - _textBitmapText.Font.UiHeight;
 
             _textShadowBitmapText.Width = _textBitmapText.Width;
             _textShadowBitmapText.X = _textBitmapText.X + 1;

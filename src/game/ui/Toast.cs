@@ -51,10 +51,10 @@ namespace game.ui
             textBitmapText.Text = text;
             textBitmapText.Width = ContentItem.Width;
             textBitmapText.X = 0;
-            // Positions the text using its measured height, before Update(0) lays it out with the
-            // new string.
-            textBitmapText.Y = textBitmapText.GetTextHeight() - textBitmapText.Font.UiHeight;
             textBitmapText.Update(0);
+            // Positions the text using its measured height, once Update(0) has laid it out with the
+            // new string; the Update(0) below moves it there.
+            textBitmapText.Y = textBitmapText.GetTextHeight() - textBitmapText.Font.UiHeight;
 
             // Shrinks or grows the toast to fit the text, replacing the fixed height set above.
             Height = textBitmapText.GetTextHeight();

@@ -490,12 +490,12 @@ namespace game.ui
         }
 
         /// <summary>
-        /// Double clicks skip the inside test, so every visible, inputable item in the tree
-        /// receives them.
+        /// Like the other pointer events, double clicks reach this item only while the pointer is
+        /// inside it.
         /// </summary>
         public void MouseDoubleClicked(MouseEvent e)
         {
-            if (!_visible || !Inputable)
+            if (!_visible || !Inputable || !_mouseInside)
             {
                 return;
             }
