@@ -184,5 +184,23 @@ namespace Tests
             Assert.Contains(_app.OnGameThread(() => new CompactPersistenceManager().ListPojoByDate()), save => save.Name == name);
             Assert.True(_app.OnGameThread(() => StorageDataSource.Load<Records<CompactPojo>>(CompactPersistenceManager.SAVE_FILE).Contains(name)));
         }
+
+        [Fact]
+        public void EnterOrPadSelectAfterThePointerClearedTheSelectionLoadsNothing()
+        {
+            EnterLevel();
+            _app.OnGameThread(() => PersistenceManager.Instance.SaveState());
+            QuitToTitle();
+
+            LoadMenu menu = ShowLoadMenu(true);
+            _app.OnGameThread(() => menu.SelectItem(0));
+            // the pointer's first move, away from the back button, clears the selection
+            _app.OnGameThread(() => UiComponent.Instance.MouseMoved(new MouseEvent { MoveEvent = true, InputX = 1, InputY = 1 }));
+            _app.OnGameThread(() => UiComponent.Instance.KeyPressed(new KeyEvent { Key = Keys.Enter, Pressed = true }));
+            _app.OnGameThread(() => UiComponent.Instance.ButtonPressed(new GamepadEvent { Button = GamepadButton.A, Pressed = true }));
+
+            Assert.Same(menu, _app.OnGameThread(() => UiComponent.Instance.NextUiItem ?? UiComponent.Instance.CurrentUiItem));
+            Show(() => UiComponent.Instance.ShowStartMenu(), typeof(StartMenu));
+        }
     }
 }

@@ -264,13 +264,13 @@ namespace game.ui
                         else if (InputComponent.KEY_INTERACT.IsTriggeredFor(e) || e.Key == Keys.Enter || e.Key == Keys.Space)
                         {
                             // Enter acts on the back button while it has the pointer. Otherwise it
-                            // loads the current item, which expects _itemIndex to be inside the
-                            // list.
+                            // loads the current item; with no item selected (-1, or an empty list)
+                            // it does nothing.
                             if (_closeButton.IsMouseOver())
                             {
                                 _closeButton.OnUse();
                             }
-                            else
+                            else if (_itemIndex >= 0 && _itemIndex < _menuItems.Count)
                             {
                                 _menuItems[_itemIndex].Load();
                             }
@@ -302,7 +302,7 @@ namespace game.ui
                             {
                                 _closeButton.OnUse();
                             }
-                            else
+                            else if (_itemIndex >= 0 && _itemIndex < _menuItems.Count)
                             {
                                 _menuItems[_itemIndex].Load();
                             }
