@@ -93,6 +93,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AGalleryOfTwoPicturesShowsThemFromTheTopWithNoUpArrow()
+        {
+            _app.WaitUntil(() => UiComponent.Instance.CurrentUiItem is StartMenu or ExtrasMenu);
+            _app.OnGameThread(() => UiComponent.Instance.ShowImagesScreen("button.gallery", "ui_ico_gallery", "ui_start_background_02", new List<string> { "art_01_lobby", "art_02_office" }));
+            var gallery = WaitForScreen<ImagesScreen>(_app);
+            var (top, firstY, upArrow) = _app.OnGameThread(() =>
+            {
+                var list = Tree(gallery).OfType<Ninepatch>().Single(item => item.Id == "load-container");
+                var first = Tree(gallery).OfType<ImageItem>().First();
+                return (list.ContentItem.Height - first.Height, first.Y, Tree(gallery).OfType<Image>().Single(image => image.Id.StartsWith("arrow-up-")).Visible);
+            });
+            Assert.Equal(top, firstY);
+            Assert.False(upArrow);
+            BackToExtrasThenStart(_app);
+        }
+
+        [Fact]
         public void SoundtrackPlaysATrackStopsItAgainAndGoesOnToTheNextWhenItEnds()
         {
             var ost = OpenFromExtras<OstScreen>(_app, Soundtrack);

@@ -367,8 +367,8 @@ namespace game.ui
 				_yTop = ContentNinepatch.ContentItem.Height - _items[0].Height;
 				// Lower scroll bound, derived from the first item's height: with 30 px items, 1 px
 				// padding and 5 items it is 31 * 4 + 3 = 127. Items of differing height would make
-				// this bound inaccurate.
-				_yBottom = (_items[0].Height + _itemPadding) * (_items.Count - 1) + 3;
+				// this bound inaccurate. A list shorter than the area stays at the top.
+				_yBottom = Math.Max((_items[0].Height + _itemPadding) * (_items.Count - 1) + 3, _yTop);
 				_yScroll = _yTop;
 				// Scroll(0) only applies the clamped position to the items and updates the arrows;
 				// Init must have filled _items before Display.
@@ -564,14 +564,14 @@ namespace game.ui
 					_itemIndex = _items.Count - 1;
 					SelectItem(_itemIndex);
 				}
-				else if (_itemIndex != 0)
+				else if (_itemIndex > 0)
 				{
 					SelectItem(--_itemIndex);
 				}
 				else
 				{
-					// Moving up from the first item passes focus to the back button and clears the
-					// list selection.
+					// Moving up from the first item (or from no selection) passes focus to the back
+					// button and clears the list selection.
 					SelectItem(-1);
 					_closeButton.OnEnter();
 				}
