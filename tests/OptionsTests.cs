@@ -1,9 +1,9 @@
 using System.IO;
+using System.Linq;
 using game.input;
 using game.setting;
 using game.sound;
 using game.text;
-using game.timer;
 using game.ui;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -105,17 +105,19 @@ namespace Tests
         public void EachShortPressOfAVolumeArrowStepsOnceUpTo99()
         {
             var (volume, maxVolume) = _app.OnGameThread(() => (SettingsManager.Instance.MusicVolume, SoundMusicComponent.Instance.MaxMusicVolume));
-            _app.OnGameThread(() => SettingsManager.Instance.MusicVolume = 97);
-            OpenOptions(Music);
-            for (int i = 0; i < 3; i++)
+            _app.OnGameThread(() => SettingsManager.Instance.MusicVolume = 96);
+            var menu = OpenOptions(Music);
+            var arrow = _app.OnGameThread(() => ExtrasTests.Tree(menu).OfType<TextButton>().Single(button => button.Id == "next-music"));
+            for (int i = 0; i < 4; i++)
             {
-                ulong start = _app.OnGameThread(() =>
+                // a press and a release, each followed by a frame of no time, so no repeat is due
+                _app.OnGameThread(() =>
                 {
                     UiComponent.Instance.KeyPressed(new KeyEvent { Key = Keys.Right, Pressed = true, AutoRepeat = true });
-                    return GameTimer.TotalMilliseconds;
+                    arrow.Update(0);
+                    UiComponent.Instance.KeyReleased(new KeyEvent { Key = Keys.Right, Released = true });
+                    arrow.Update(0);
                 });
-                _app.WaitUntil(() => GameTimer.TotalMilliseconds > start);
-                _app.OnGameThread(() => UiComponent.Instance.KeyReleased(new KeyEvent { Key = Keys.Right, Released = true }));
             }
             Assert.Equal((99, 0.99f), _app.OnGameThread(() => (SettingsManager.Instance.MusicVolume, SoundMusicComponent.Instance.MaxMusicVolume)));
 
