@@ -208,11 +208,10 @@ namespace game.ui
                             }
                             else
                             {
-                                if (Game.Debug && keyEvent.AltDown && keyEvent.CtrlDown && keyEvent.ShiftDown)
+                                // _itemIndex is -1 when nothing is selected; then nothing is
+                                // unlocked.
+                                if (Game.Debug && keyEvent.AltDown && keyEvent.CtrlDown && keyEvent.ShiftDown && _itemIndex >= 0)
                                 {
-                                    // _itemIndex becomes -1 when nothing is selected, and indexing
-                                    // with it would throw. This path therefore assumes an item is
-                                    // selected.
                                     var achievementItem = _achievementItems[_itemIndex];
                                     achievementItem.Unlock();
                                 }
@@ -223,7 +222,7 @@ namespace game.ui
                         {
                             if (!_closeButton.IsMouseOver())
                             {
-                                if (Game.Debug && keyEvent.AltDown && keyEvent.CtrlDown && keyEvent.ShiftDown)
+                                if (Game.Debug && keyEvent.AltDown && keyEvent.CtrlDown && keyEvent.ShiftDown && _itemIndex >= 0)
                                 {
                                     var achievementItem = _achievementItems[_itemIndex];
                                     achievementItem.Lock();
@@ -255,7 +254,7 @@ namespace game.ui
                         }
                         else if (InputComponent.BUTTON_ACTIVATE.IsTriggeredFor(gamepadEvent))
                         {
-                            if (Game.Debug)
+                            if (Game.Debug && _itemIndex >= 0)
                             {
                                 var achievementItem = _achievementItems[_itemIndex];
                                 achievementItem.Unlock();

@@ -89,11 +89,15 @@ namespace game.ui
 			_closeButton = new TextButton("back", ninepatchBtnSelected, ninepatchBtnDisabled, backButtonText, _simpleFont, Microsoft.Xna.Framework.Color.White, UiItem.Blue, _contentPadding + 1, 0, 0, dummyLabel.Width + TITLE_PADDING * 4, _simpleFont.UiHeight + ninepatchBtnSelected.InsetBottom + ninepatchBtnSelected.InsetTop);
 			_closeButton.Callback = () =>
 			{
-				// Pressing the back button does nothing when no CloseCallback is set. Key and pad
-				// presses instead fall back to the in-game menu.
+				// Without a CloseCallback the back button, like key and pad presses, falls back to
+				// the in-game menu.
 				if (CloseCallback != null)
 				{
 					CloseCallback();
+				}
+				else
+				{
+					UiComponent.Instance.ShowInGameMenu();
 				}
 			};
 			_menu.AddChildComponent(_closeButton);

@@ -80,7 +80,7 @@ namespace game.ui
                 _buttonHeight = buttonBitmapFontData.UiHeight + bordeButtonNormal.InsetBottom + bordeButtonNormal.InsetTop;
                 _buttonWidth = BUTTON_WIDTH;
                 // max button width autosized by text width
-                int maxButtonWidth = (new[] {"button.resume", "button.load", "button.inventory", "button.options", "button.startMenu.quit", "button.exit"}
+                int maxButtonWidth = (new[] {"button.resume", "button.load", "button.inventory", "button.options", "achievements.title", "button.startMenu.quit", "button.exit"}
                     .Select(texte => new Label("temp", buttonBitmapFontData, TextManager.Instance.GetText(texte), 0, 0))
                     .Select(label => label.Width).Max());
                 // This replaces BUTTON_WIDTH, so every button gets the widest translated label
@@ -367,10 +367,15 @@ namespace game.ui
                 ActivityManager;
             ActivityManager.MemoryInfo memoryInfo = new ActivityManager.MemoryInfo();
             activityManager.GetMemoryInfo(memoryInfo);
-            // The memory report turns orange when Android reports low memory.
+            // The memory report turns orange when Android reports low memory, and gray again
+            // when it does not.
             if (memoryInfo.LowMemory)
             {
                 _bottomInfo.ColorSet(Microsoft.Xna.Framework.Color.Orange);
+            }
+            else
+            {
+                _bottomInfo.ColorSet(Microsoft.Xna.Framework.Color.Gray);
             }
 
             _bottomInfo.Text = String.Format("{0} - {1}", MemUtil.LastMemoryReport, MemUtil.CollectReport);

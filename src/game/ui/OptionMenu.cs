@@ -1090,7 +1090,7 @@ namespace game.ui
         /// <summary>
         /// Cycles to the previous (-1) or next (+1) available locale, wrapping at both ends. If the
         /// current locale is not in the list, the scan ends with the index equal to the list count,
-        /// so +1 runs past the end and -1 lands on the last entry.
+        /// so +1 wraps to the first entry and -1 lands on the last entry.
         /// </summary>
         private void ChangeLang(int offsetValue)
         {
@@ -1112,13 +1112,13 @@ namespace game.ui
 
             currentLocaleIndex += offsetValue;
 
-            // Wraps around: with 3 locales, index -1 becomes 2 and index 3 becomes 0. Only the
-            // exact count is caught, so the offset must stay at -1 or +1.
+            // Wraps around: with 3 locales, index -1 becomes 2 and index 3 (or 4, from a locale
+            // not in the list) becomes 0. The offset must stay at -1 or +1.
             if (currentLocaleIndex < 0)
             {
                 currentLocaleIndex = SettingsManager.Instance.AvailableLocales.Count - 1;
             }
-            else if (currentLocaleIndex == SettingsManager.Instance.AvailableLocales.Count)
+            else if (currentLocaleIndex >= SettingsManager.Instance.AvailableLocales.Count)
             {
                 currentLocaleIndex = 0;
             }

@@ -631,15 +631,15 @@ namespace game.ui
         }
         else
         {
-          if (_itemIndex != 0)
+          if (_itemIndex > 0)
           {
             _itemIndex--;
             SelectItem(_itemIndex);
           }
           else
           {
-            // Moving past either end of the list clears the track selection and hands focus to the
-            // close button.
+            // Moving past either end of the list, or up from no selection, clears the track
+            // selection and hands focus to the close button.
             SelectItem(-1);
             _closeButton.OnEnter();
           }
@@ -706,7 +706,7 @@ namespace game.ui
 
         if (autoscroll)
         {
-          if (_itemIndex == 0)
+          if (item.Index == 0)
           {
             ResetScroll();
           }

@@ -163,8 +163,8 @@ namespace game.ui
             _gamepadTextOk.SetShadow(LegendTextShadowColor, 1, 0);
             AddChildComponent(_gamepadTextOk);
 
-            // The legend is shown only when a gamepad is known at build time. Display can turn it
-            // on later, but nothing here turns it off again.
+            // The legend is shown only when a gamepad is known at build time. Display shows or
+            // hides it again from the refreshed gamepad list.
             if (GamepadManager.Instance.HasGamepad)
             {
                 _gamepadButtonOk.Visible = true;
@@ -270,6 +270,11 @@ namespace game.ui
             {
                 _gamepadButtonOk.Visible = true;
                 _gamepadTextOk.Visible = true;
+            }
+            else
+            {
+                _gamepadButtonOk.Visible = false;
+                _gamepadTextOk.Visible = false;
             }
 
             // Layout runs before base.Display so children already have their positions when first
