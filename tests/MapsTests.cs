@@ -372,6 +372,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ElevatorPanelPressesTheShownFloorOnEnterStraightAway()
+        {
+            _app.OnGameThread(() => Variables.SetVariable("FLOOR", "0"));
+            Open("elevator", 12, 10);
+            _app.OnGameThread(() => InteractivesComponent.Instance.GetInteractiveObject("control").FireEvent(TileEventType.ON_ACTIVATE, Hero));
+            _app.WaitUntil(() => !Hero.Enabled && Get("background").ParentGrid.Visible && Get("number_0").Visible);
+            _app.OnGameThread(() => ((IKeyListener)LevelComponent.Instance.CurrentCustomMap).KeyPressed(new KeyEvent { Key = Microsoft.Xna.Framework.Input.Keys.Enter }));
+            _app.WaitUntil(() => Hero.Enabled && !Get("background").ParentGrid.Visible);
+        }
+
+        [Fact]
         public void ElevatorForbidsEatingElsewhereAllowed()
         {
             var apple = (FoodItem)ItemManager.Instance.GetItem("apple");

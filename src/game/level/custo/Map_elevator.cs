@@ -320,8 +320,10 @@ namespace game.level.custo
 			if ( elevatorZero != null )
 			{
 				elevatorZero.SetSelected ( true , false ) ;
-				// Selection index follows the current floor, so navigation starts there.
+				// Selection index and button follow the current floor, so navigation and a press
+				// start there.
 				_selectedIndex = _buttonList.IndexOf ( elevatorZero ) ;
+				_selectedButton = elevatorZero ;
 			}
 
 		}
@@ -344,10 +346,10 @@ namespace game.level.custo
 				{
 					Logger.Warn ( "Stop the spamming already" ) ;
 				}
-
-				// Base update runs only on frames where a press was queued.
-				base.Update ( elapsedMilliseconds ) ;
 			}
+
+			// Base update runs on every frame, a press queued or not.
+			base.Update ( elapsedMilliseconds ) ;
 
 		}
 
