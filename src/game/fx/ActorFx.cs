@@ -62,9 +62,9 @@ namespace game.fx
         {
             _id = node.GetAttribute("id", null);
             _on = node.GetBoolAttribute("state", false);
-            // fps defaults to 0. Init divides 1000 by Fps, so an effect with no fps attribute
-            // throws on integer division by zero.
-            _fps = node.GetIntAttribute("fps", 0);
+            // fps defaults to 10 steps a second: Init divides 1000 by Fps, so an effect with no
+            // fps attribute still starts.
+            _fps = node.GetIntAttribute("fps", 10);
         }
         
         public bool On {
@@ -365,10 +365,13 @@ namespace game.fx
                         }
                         
                         // With backAndForth, the direction flips at each end. Otherwise direction
-                        // is never set here, so the fade starts over from color_1.
+                        // is never set here, so each loop but the last starts over from color_1.
                         _sourceColor = direction ? _color2 : _color1;
                         _targetColor = direction ? _color1 : _color2;
-                        if (!backAndForth) Actor.Color = _sourceColor;
+                        if (!backAndForth && loopCount + 1 != loop)
+                        {
+                            Actor.Color = _sourceColor;
+                        }
                         // The quad colour is refreshed only on the frames handled here. The
                         // snapped colour from the branch above needs this call.
                         Actor.UpdateQuadColor();
