@@ -99,6 +99,18 @@ namespace Tests
         }
 
         [Fact]
+        public void InitReportsTheLocalManagersSuccessAndKeepsTheUnlocks()
+        {
+            _app.OnGameThread(() =>
+            {
+                AchievementManager.Instance.ResetAchievements();
+                Assert.True(AchievementManager.Instance.UnlockAchievement("achievement_floor"));
+                Assert.True(AchievementManager.Instance.Init());
+                Assert.True(AchievementManager.Instance.ListAchievements()["achievement_floor"]);
+            });
+        }
+
+        [Fact]
         public void ABrokenSaveReadsAsNothingUnlocked()
         {
             _app.OnGameThread(() => AchievementManager.Instance.UnlockAllAchievements());

@@ -22,10 +22,7 @@ namespace game.manager
 
         public bool Init()
         {
-            AchievementManagerImpl?.Init();
-
-            // Always returns false, whatever the implementation reports.
-            return false;
+            return AchievementManagerImpl != null && AchievementManagerImpl.Init();
         }
 
         public void Update(int elapsedMilliseconds)

@@ -94,9 +94,9 @@ public class DisplayManager
 	    widthZoom = widthZoom < 1 ? 1 : widthZoom;
 	    Logger.Debug("Accurate zoom for width is {0}", widthZoom);
 
-	    // Rounding can pick a scale slightly larger than the fit: a fit of 2.6 becomes 3 and
-	    // overflows the screen by about 15%.
-	    int zoom = (int) Math.Round(heightZoom <= widthZoom ? heightZoom : widthZoom);
+	    // The fit is rounded down, so the virtual area never overflows the screen: a fit of 2.6
+	    // becomes 2.
+	    int zoom = (int) Math.Floor(heightZoom <= widthZoom ? heightZoom : widthZoom);
 	    Logger.Info("Computed scale : {0}", zoom);
 	    return zoom;
     }
