@@ -608,10 +608,9 @@ public class GamepadManager
                                          (int)stateToUpdate.RightStick.State + (int)stateToUpdate.Select.State +
                                          (int)stateToUpdate.Start.State + (int)stateToUpdate.LB.State + (int)stateToUpdate.RB.State +
                                          (int)stateToUpdate.LT.State + (int)stateToUpdate.RT.State >= 1;
-        // Uses > 1, so this is true only when two or more directions are held, for example a
-        // diagonal; one direction alone leaves it false.
+        // True when any direction is held, one alone or two for a diagonal.
         stateToUpdate.HasPressedDirection = (int)stateToUpdate.Up.State + (int)stateToUpdate.Down.State + (int)stateToUpdate.Left.State +
-                                            (int)stateToUpdate.Right.State > 1;
+                                            (int)stateToUpdate.Right.State >= 1;
     }
 
     /// <summary>

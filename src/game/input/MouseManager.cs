@@ -76,8 +76,9 @@ namespace game.input {
             MouseState mouseState = GetMgMouseState();
             
             // One event object is shared by every button, move and scroll check this frame; flags
-            // set earlier stay set for later listeners.
-            MouseEvent e = new MouseEvent() { MouseState = mouseState };
+            // set earlier stay set for later listeners. It carries the pointer position even when
+            // the pointer did not move, with Y flipped as for a move.
+            MouseEvent e = new MouseEvent() { MouseState = mouseState, InputX = mouseState.X, InputY = DisplayManager.Instance.WindowFrame.Height - mouseState.Y };
             
             // LEFT BUTTON
             

@@ -174,8 +174,9 @@ namespace game.text
                 else
                 {
                     Logger.Info("No localization fallback this locale");
-                    // Returning here leaves _fallbackBundles as it was, so bundles from an earlier
-                    // locale that had an underscore stay in use as the fallback.
+                    // Bundles from an earlier locale that had an underscore are dropped, so
+                    // missing texts fall back to English.
+                    _fallbackBundles = null;
                     return;
                 }
             }
