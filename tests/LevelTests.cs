@@ -1,17 +1,22 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using game.action;
 using game.actor;
 using game.actor.mine;
 using game.camera;
 using game.component;
+using game.fx;
 using game.input;
 using game.level;
 using game.light;
+using game.manager;
 using game.sprite;
 using game.story;
 using game.ui;
+using game.xml;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -130,6 +135,78 @@ namespace Tests
             _app.OnGameThread(() => SetKey(Keys.Right, true));
             _app.WaitUntil(() => ((MineStatic)InteractivesComponent.Instance.GetInteractiveObject("mine01").Actor).Exploded);
             _app.OnGameThread(() => Assert.True(cart.X > cartX + 50 && Hero.X < cart.X));
+        }
+
+        /// <summary>
+        /// A colour effect read from its attributes (name, value, ...) on the level's table, started as the level
+        /// reader starts one.
+        /// </summary>
+        private static ColorChangingActorFx ColourEffect(Color start, params string[] attributes)
+        {
+            Actor table = InteractivesComponent.Instance.GetInteractiveObject("table").Actor;
+            table.Color = start;
+            var node = new Xmlnode { Name = "fx" };
+            for (int i = 0; i < attributes.Length; i += 2)
+            {
+                node.Attributes[attributes[i]] = attributes[i + 1];
+            }
+            var effect = (ColorChangingActorFx)ActorFx.GetActorFx(ActorFxType.COLOR_CHANGE, table);
+            effect.ImportAttributes(node);
+            effect.Init();
+            return effect;
+        }
+
+        /// <summary>
+        /// The actor's colour after each step of the effect (1 ms at 1000 fps) until it stops, at most 200 steps.
+        /// </summary>
+        private static List<Color> Steps(ColorChangingActorFx effect)
+        {
+            var colours = new List<Color>();
+            for (int i = 0; i < 200 && effect.On; i++)
+            {
+                effect.Update(1);
+                colours.Add(effect.Actor.Color);
+            }
+            return colours;
+        }
+
+        [Fact]
+        public void ASmoothColourFadeStopsEachChannelAtItsTarget()
+        {
+            OpenLevel(2, 2);
+            var colours = _app.OnGameThread(() => Steps(ColourEffect(new Color(250, 0, 0), "state", "true", "fps", "1000",
+                "move", "smooth", "speed", "5", "color_2", "#FFC800", "loop", "1")));
+            Assert.All(colours, colour => Assert.InRange(colour.R, 250, 255));
+            Assert.Equal(new Color(255, 200, 0), colours.Last());
+        }
+
+        [Fact]
+        public void AColourFadeLoopedWithoutBackAndForthStartsOverFromItsFirstColour()
+        {
+            OpenLevel(2, 2);
+            var colours = _app.OnGameThread(() => Steps(ColourEffect(Color.Black, "state", "true", "fps", "1000",
+                "speed", "10", "color_1", "#000000", "color_2", "#646464", "loop", "2")));
+            var end = new Color(100, 100, 100);
+            Assert.Contains(new Color(50, 50, 50), colours.Skip(colours.IndexOf(end)));
+            Assert.Equal(end, colours.Last());
+        }
+
+        [Fact]
+        public void AColourEffectWithoutFpsStarts()
+        {
+            OpenLevel(2, 2);
+            _app.OnGameThread(() =>
+            {
+                ColorChangingActorFx effect = ColourEffect(Color.White, "state", "true", "speed", "10", "color_2", "#000000");
+                effect.Update(100);
+                Assert.NotEqual(Color.White, effect.Actor.Color);
+            });
+        }
+
+        [Fact]
+        public void A2560x1440ScreenShowsTheWholeLevelHeight()
+        {
+            Assert.Equal(5, DisplayManager.ComputeScale(2560, 1440));
         }
 
         [Fact]
