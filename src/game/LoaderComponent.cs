@@ -288,7 +288,13 @@ namespace game
 				var task = new Task (() => {
 					if (loadTask.Action != null) {
 						Logger.Debug ("Invoking load task : {0}", loadTask.Name);
-						loadTask.Action.Invoke ();
+						// A failing action is logged and counted as done, so the loader goes on
+						// instead of waiting forever on its count and slot.
+						try {
+							loadTask.Action.Invoke ();
+						} catch (Exception e) {
+							Logger.Error (e, "Error in load task : {0}", loadTask.Name);
+						}
 					}
 					// This is counted even when Action is null, matching CountLoadTasks, which
 					// skips null actions; so a null-action task would push the done count past the
@@ -334,7 +340,11 @@ namespace game
 				var task = new Task ( () => {
 					if(loadTask.Action != null) {
 						Logger.Info ("Invoking load task : {0}", loadTask.Name);
-						loadTask.Action.Invoke();
+						try {
+							loadTask.Action.Invoke();
+						} catch (Exception e) {
+							Logger.Error (e, "Error in load task : {0}", loadTask.Name);
+						}
 					}
 					++_textureDoneCount;
 					Logger.Info ("Texture loaded {0}/{1}", _textureDoneCount, _textureTotalCount);
