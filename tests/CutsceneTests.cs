@@ -54,12 +54,16 @@ namespace Tests
             Assert.True(Play("cutscene_01", () => ended = true));
             Assert.True(_app.OnGameThread(() => CutsceneComponent.Instance.IsVideoWatched("cutscene_01")));
             _app.WaitUntil(() => Subtitle() == "Another morning at the office.", 3000);
+            VideoView video = _app.OnGameThread(() => WindowViews().OfType<VideoView>().Single());
+            Assert.True(video.SurfaceReady);
             _app.WaitUntil(() => Subtitle() == "The letter said to come at once.\nNobody told me why.", 3000);
             _app.WaitUntil(() => Subtitle() == "", 3000);
             _app.WaitUntil(() => Subtitle() == "Then the lights went out.", 3000);
             Assert.False(ended);
             _app.WaitUntil(() => ended, 3000);
             Assert.False(_app.OnGameThread(() => CutsceneComponent.Instance.IsPlaying || WindowViews().Count() > 1));
+            // The removed video view has let go of its surface.
+            Assert.False(video.SurfaceReady);
             _app.OnGameThread(() => UiComponent.Instance.ShowStartMenu());
         }
 

@@ -661,10 +661,16 @@ namespace game.video
 
         /// <summary>
         /// Called when the surface is destroyed: playback pauses and waits in PAUSED for a new
-        /// surface.
+        /// surface. At the cutscene's end (END), whose cleanup removes the view, the player is
+        /// left as it is.
         /// </summary>
         public void DetachedMediaPlayerFromView()
         {
+            if (_videoState == VideoState.END)
+            {
+                return;
+            }
+
             _mediaPlayer.Pause();
 
             _videoState = VideoState.PAUSED;
@@ -979,6 +985,7 @@ namespace game.video
         protected override void OnDetachedFromWindow()
         {
             Logger.Debug("View detached to window");
+            base.OnDetachedFromWindow();
         }
 
         public void SurfaceChanged(ISurfaceHolder holder, [GeneratedEnum] Format format, int width, int height)
