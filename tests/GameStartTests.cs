@@ -34,6 +34,23 @@ namespace Tests
         }
 
         [Fact]
+        public void LoggingSwitchedOffReportsOffUntilALevelIsSetAgain()
+        {
+            ILogManager logs = LogManager.LogManagr;
+            try
+            {
+                logs.SetToOff();
+                Assert.True(logs.IsOff);
+            }
+            finally
+            {
+                logs.SetToDebug();
+            }
+            Assert.False(logs.IsOff);
+            Assert.True(logs.IsDebug);
+        }
+
+        [Fact]
         public void EveryLoadTaskRunsBeforeLoadingDone()
         {
             Assert.Equal(1, _app.LoadingDoneCount);

@@ -76,10 +76,9 @@ namespace game.logger
 		}
 
 		/// <summary>
-		/// Reports trace as enabled rather than checking for Off, relying on a disabled setup
-		/// reporting trace as enabled, as its own comment says.
+		/// True while SetToOff has NLog's logging disabled.
 		/// </summary>
-		public bool IsOff => GetTestLogger().IsTraceEnabled; //TRACE is trace, but when i disable nlog, its set to trace
+		public bool IsOff => !NLog.LogManager.IsLoggingEnabled();
 
 		public bool IsTrace => GetTestLogger().IsTraceEnabled;
 		
@@ -136,7 +135,8 @@ namespace game.logger
 			}
 
 
-			if (!NLog.LogManager.IsLoggingEnabled())
+			// NLog counts the disabling calls, so one enabling call per SetToOff is needed.
+			while (!NLog.LogManager.IsLoggingEnabled())
 			{
 				NLog.LogManager.EnableLogging();
 			}
@@ -166,8 +166,8 @@ namespace game.logger
 
 
 	/// <summary>
-	/// Console writer that turns each WriteLine into one NLog entry at a fixed level under the
-	/// "System Console" logger name; only WriteLine(string) is overridden.
+	/// Console writer that turns each WriteLine and Write of a string into one NLog entry at a
+	/// fixed level under the "System Console" logger name.
 	/// </summary>
 	public class NLogTextWriter : TextWriter
 	{
@@ -182,6 +182,11 @@ namespace game.logger
 		}
 
 		public override void WriteLine(string text)
+		{
+			_logger.Log(_logLevel, text);
+		}
+
+		public override void Write(string text)
 		{
 			_logger.Log(_logLevel, text);
 		}
