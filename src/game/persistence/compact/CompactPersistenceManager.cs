@@ -521,14 +521,22 @@ namespace game.persistence.compact {
         } else {
           Logger.Info("Autosave file consistency - autosave info present in data and file existing, checking ...");
 
-          using (System.IO.Stream file2 = StorageManager.Instance.Read(SAVE_AUTO_FILE).Item1) {
-            CompactPojo? pojo = PersistenceManager.Deserialize<CompactPojo>(file2);
-            // If the id differs, the index entry and the file come from different autosaves.
-            if (autosaveRecord.AutosaveId != pojo.AutosaveId) {
-              Logger.Info("Autosave ids inconsistency - removing ... son, i am disappoint -_-");
-              return false;
+          Tuple<System.IO.Stream, Action> stuff = StorageManager.Instance.Read(SAVE_AUTO_FILE);
+          try {
+            using (System.IO.Stream file2 = stuff.Item1) {
+              CompactPojo? pojo = PersistenceManager.Deserialize<CompactPojo>(file2);
+              // If the id differs, the index entry and the file come from different autosaves.
+              if (autosaveRecord.AutosaveId != pojo.AutosaveId) {
+                Logger.Info("Autosave ids inconsistency - removing ... son, i am disappoint -_-");
+                return false;
+              }
+              Logger.Debug(" - Autosave consistency ok");
             }
-            Logger.Debug(" - Autosave consistency ok");
+          } finally {
+            // The second tuple item releases the storage handle, on every way out.
+            if (stuff.Item2 != null) {
+              stuff.Item2.Invoke();
+            }
           }
         }
       } catch (Exception e) {
