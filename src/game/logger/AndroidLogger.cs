@@ -41,7 +41,7 @@ namespace game.logger
 					}
 					catch {
 						//most likely string format is having more placeholders than vals
-						allLog = string.Join(" ", log, vals);
+						allLog = string.Join(" ", log, string.Join(" ", vals));
 					}
 					
 					// Only the five listed levels reach the system log; any other level value
