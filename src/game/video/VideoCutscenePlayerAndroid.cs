@@ -346,9 +346,10 @@ namespace game.video
 
                         // The media player reads the packaged file straight from the APK assets
                         // through an offset and length, using the file name the content loader
-                        // resolved.
+                        // resolved; it keeps its own copy of the descriptor, so ours is closed.
                         AssetFileDescriptor fileDescriptor = AndroidGameActivity.INSTANCE.Assets.OpenFd(_video.VideoXna.FileName);
                         _mediaPlayer.SetDataSource(fileDescriptor.FileDescriptor, fileDescriptor.StartOffset, fileDescriptor.Length);
+                        fileDescriptor.Close();
                     }
 
                     Logger.Debug("> Preparing playback");

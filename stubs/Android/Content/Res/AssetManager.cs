@@ -36,5 +36,11 @@ namespace Android.Content.Res {
         public long StartOffset { get; }
 
         public long Length { get; }
+
+        /// <summary>
+        /// Nothing is held open on this host.
+        /// </summary>
+        public void Close() {
+        }
     }
 }
