@@ -346,9 +346,10 @@ namespace game.video
 
                         // The media player reads the packaged file straight from the APK assets
                         // through an offset and length, using the file name the content loader
-                        // resolved.
+                        // resolved; it keeps its own copy of the descriptor, so ours is closed.
                         AssetFileDescriptor fileDescriptor = AndroidGameActivity.INSTANCE.Assets.OpenFd(_video.VideoXna.FileName);
                         _mediaPlayer.SetDataSource(fileDescriptor.FileDescriptor, fileDescriptor.StartOffset, fileDescriptor.Length);
+                        fileDescriptor.Close();
                     }
 
                     Logger.Debug("> Preparing playback");
@@ -661,10 +662,16 @@ namespace game.video
 
         /// <summary>
         /// Called when the surface is destroyed: playback pauses and waits in PAUSED for a new
-        /// surface.
+        /// surface. At the cutscene's end (END), whose cleanup removes the view, the player is
+        /// left as it is.
         /// </summary>
         public void DetachedMediaPlayerFromView()
         {
+            if (_videoState == VideoState.END)
+            {
+                return;
+            }
+
             _mediaPlayer.Pause();
 
             _videoState = VideoState.PAUSED;
@@ -979,6 +986,7 @@ namespace game.video
         protected override void OnDetachedFromWindow()
         {
             Logger.Debug("View detached to window");
+            base.OnDetachedFromWindow();
         }
 
         public void SurfaceChanged(ISurfaceHolder holder, [GeneratedEnum] Format format, int width, int height)
