@@ -43,11 +43,11 @@ namespace bento.Views
 
         /// <summary>
         /// Landscape is reapplied on every appearance, not only the first, so returning to a page
-        /// restores it. The cast throws if MainActivity.Instance is not an Android Activity.
+        /// restores it.
         /// </summary>
         protected override void OnAppearing()
         {
-            ((Android.App.Activity)MainActivity.Instance).RequestedOrientation
+            MainActivity.Instance.RequestedOrientation
                 = Android.Content.PM.ScreenOrientation.Landscape;
 
             if (!_appeared)
