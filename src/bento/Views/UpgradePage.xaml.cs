@@ -21,13 +21,13 @@ public partial class UpgradePage
         base.OnAppearing();
         
         #if ANDROID
-        var verticalView = (UpgradeViewLandscape)OrientationView.Content;
+        var upgradeView = (UpgradeViewLandscape)OrientationView.Content;
         #else
-        var verticalView = (UpgradeViewBase)OrientationView.Content;
+        var upgradeView = (UpgradeViewBase)OrientationView.Content;
         #endif
         
-        verticalView.UpgradeButton.IsVisible = false;
-        verticalView.UpgradeIndicator.IsVisible = true;
+        upgradeView.UpgradeButton.IsVisible = false;
+        upgradeView.UpgradeIndicator.IsVisible = true;
         
         Menu.IsEnabled = false;
 
@@ -40,16 +40,16 @@ public partial class UpgradePage
         }
         else
         {
-            verticalView.UpgradeButton.IsVisible = true;
-            verticalView.UpgradeButton.IsEnabled = false;
-            verticalView.UpgradeIndicator.IsVisible = false;
+            upgradeView.UpgradeButton.IsVisible = true;
+            upgradeView.UpgradeButton.IsEnabled = false;
+            upgradeView.UpgradeIndicator.IsVisible = false;
             Menu.IsEnabled = true;
         }
 
         if (!IAPManager.Instance.IsPurchased)
         {
-            verticalView.UpgradeButton.IsVisible = true;
-            verticalView.UpgradeIndicator.IsVisible = false;
+            upgradeView.UpgradeButton.IsVisible = true;
+            upgradeView.UpgradeIndicator.IsVisible = false;
             Menu.OnAppearing(this);
             Menu.IsEnabled = true;
         }
@@ -62,9 +62,9 @@ public partial class UpgradePage
     protected override async void OnAppearingFirst()
     {
         await PeltaNor.IAPManager.Instance.GetInAppProductsPricing();
-        var price2 = IAPManager.Instance.LocalizedPrice;
-        Logger.Info($"First appearing of upgrade page. Updating price to {price2}");
-        ((UpgradeViewModel)(this.Content).BindingContext).UpdatePriceText(price2);
+        var price = IAPManager.Instance.LocalizedPrice;
+        Logger.Info($"First appearing of upgrade page. Updating price to {price}");
+        ((UpgradeViewModel)(this.Content).BindingContext).UpdatePriceText(price);
         base.OnAppearingFirst();
 
         SegmentAPI.Instance.Screen(Actions.GameUpsell, new JsonObject()
