@@ -22,7 +22,6 @@ public partial class CtaTier2Page : BentoPage
     {
         base.OnAppearing();
 
-        _ = (CtaTier2ViewLandscape)OrientationView.Content;
         Menu.IsEnabled = false;
         if (!IAPManager.Instance.IsPurchased)
         {
