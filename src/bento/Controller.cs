@@ -100,8 +100,7 @@ namespace bento
         {
             Logger.Debug("DisplaySplashScreen");
 
-            float actualWaitTime = 0.1f;
-            yield return new WaitForSeconds(actualWaitTime);
+            yield return new WaitForSeconds(0.1f);
 
             InitUserCache();
         }
