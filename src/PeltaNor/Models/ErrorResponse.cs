@@ -23,8 +23,7 @@ namespace PeltaNor.Models
             try
             {
                 // Detect and parse properties from valid json error response.
-                var payloadString = JsonUtility.FromJson<ErrorResponse>(responseJson);
-                return payloadString;
+                return JsonUtility.FromJson<ErrorResponse>(responseJson);
             }
             catch
             {
