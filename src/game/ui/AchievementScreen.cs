@@ -58,9 +58,9 @@ namespace game.ui
         {
             // window
             Visible = false;
-            var ninepatchData = NinepatchManager.Instance.GetNinepatchData("ui_box_white");
-            var backgroundBlue = NinepatchManager.Instance.GetNinepatchData("ui_box_pink");
-            var backgroundWhite = NinepatchManager.Instance.GetNinepatchData("ui_box_blue");
+            var boxWhite = NinepatchManager.Instance.GetNinepatchData("ui_box_white");
+            var boxPink = NinepatchManager.Instance.GetNinepatchData("ui_box_pink");
+            var boxBlue = NinepatchManager.Instance.GetNinepatchData("ui_box_blue");
             
             _achievementItems = new List<AchievementItem>();
             
@@ -79,11 +79,11 @@ namespace game.ui
             AddChildComponent(_menu);
             
             // back button
-            var buttonHeight = _simpleFont.UiHeight + backgroundBlue.InsetBottom + backgroundBlue.InsetTop;
+            var buttonHeight = _simpleFont.UiHeight + boxPink.InsetBottom + boxPink.InsetTop;
             var buttonTextPadding = 2;
             var backButtonText = "<   " + TextManager.Instance.GetText("button.back");
             var tmpLabel = new Label("dummy", _simpleFont, backButtonText);
-            _closeButton = new TextButton("back", backgroundBlue, backgroundWhite, backButtonText, _simpleFont, Color.White, Blue, _contentPadding + 1, 0, 0, tmpLabel.Width + buttonTextPadding * 4, buttonHeight);
+            _closeButton = new TextButton("back", boxPink, boxBlue, backButtonText, _simpleFont, Color.White, Blue, _contentPadding + 1, 0, 0, tmpLabel.Width + buttonTextPadding * 4, buttonHeight);
             _closeButton.Callback = () =>
             {
                 if (CloseCallback != null)
@@ -119,31 +119,31 @@ namespace game.ui
             _arrowUp.Visible = false;
             
             // title
-            var title2Text = TextManager.Instance.GetText("achievements.title");
-            var title2 = new Label("title-text", _boldFont, title2Text.ToUpperInvariant());
-            title2.ColorSet(Blue);
+            var titleString = TextManager.Instance.GetText("achievements.title");
+            var titleText = new Label("title-text", _boldFont, titleString.ToUpperInvariant());
+            titleText.ColorSet(Blue);
             
-            var title1 = new Image("title-image", TextureManager.Instance.GetTexture("ui_ico_load"), 0, 0, 0);
+            var titleImage = new Image("title-image", TextureManager.Instance.GetTexture("ui_ico_load"), 0, 0, 0);
 
             var padding = 2;
             
-            var titleWidth = title1.Width + title2.Width + (4 + 8) + padding * 3;
-            var titleHeight = title1.Height + ninepatchData.InsetTop + ninepatchData.InsetBottom;
-            _title = new Ninepatch("title-container", ninepatchData, 0, 0, 0, titleWidth, titleHeight);
+            var titleWidth = titleImage.Width + titleText.Width + (4 + 8) + padding * 3;
+            var titleHeight = titleImage.Height + boxWhite.InsetTop + boxWhite.InsetBottom;
+            _title = new Ninepatch("title-container", boxWhite, 0, 0, 0, titleWidth, titleHeight);
             _title.X = _contentPadding + 1;
             _title.Y = _achNinepatch.Y + _achNinepatch.Height + _contentPadding;
             _menu.AddChildComponent(_title);
-            _title.AddChildComponent(title2);
-            _title.AddChildComponent(title1);
+            _title.AddChildComponent(titleText);
+            _title.AddChildComponent(titleImage);
             
-            var italicPadding = title1.Width + padding * 2;
+            var titleImageWidth = titleImage.Width + padding * 2;
             // The title text is centred in the space that remains to the right of the icon and its
             // padding.
-            title2.X = italicPadding + (_title.Width - italicPadding - title2.Width) / 2;
+            titleText.X = titleImageWidth + (_title.Width - titleImageWidth - titleText.Width) / 2;
             // CJK fonts sit lower in their line box, so they are nudged further.
-            title2.Y = (BitmapFontsManager.Instance.IsCJK() ? -3 : -1);
-            title1.X = padding;
-            title1.Y = 0;
+            titleText.Y = (BitmapFontsManager.Instance.IsCJK() ? -3 : -1);
+            titleImage.X = padding;
+            titleImage.Y = 0;
             
             // legend
             BitmapFontData legendFont = BitmapFontsManager.Instance.GetFont();
@@ -401,7 +401,7 @@ namespace game.ui
         {
             Width = ParentItem.Width;
             Height = ParentItem.Height;
-            Y = -0;
+            Y = 0;
             
             _blackBackgroundImage.X = 0;
             _blackBackgroundImage.Y = 0;
@@ -451,10 +451,10 @@ namespace game.ui
             }
 
             y = _yScroll;
-            foreach (var loadItem in _achievementItems)
+            foreach (var achievementItem in _achievementItems)
             {
-                loadItem.Y = y;
-                y -= loadItem.Height + _itemPadding;
+                achievementItem.Y = y;
+                y -= achievementItem.Height + _itemPadding;
             }
             // The up arrow shows whenever the list has moved off its top position, and the down
             // arrow whenever it has not reached the bottom limit.
@@ -475,23 +475,23 @@ namespace game.ui
         }
         
         /// <summary>
-        /// Exactly one item ends up selected, or none when loadItem is null. Hovering with the
-        /// mouse passes autoScroll = false so the list does not jump under the pointer.
+        /// Exactly one item ends up selected, or none when achievementItem is null. Hovering with
+        /// the mouse passes autoScroll = false so the list does not jump under the pointer.
         /// </summary>
-        public void SelectItem(AchievementItem loadItem, bool autoScroll)
+        public void SelectItem(AchievementItem achievementItem, bool autoScroll)
         {
             if(_achievementItems.Count > 0)
             {
-                foreach(var otherLoadItem in _achievementItems)
+                foreach(var otherItem in _achievementItems)
                 {
-                    otherLoadItem.Selected = otherLoadItem == loadItem;
+                    otherItem.Selected = otherItem == achievementItem;
                 }
                 // IndexOf returns -1 for null or for an item not in the list, so selecting nothing
                 // also resets _itemIndex to -1.
-                _itemIndex = _achievementItems.IndexOf(loadItem);
-                if (autoScroll && loadItem != null)
+                _itemIndex = _achievementItems.IndexOf(achievementItem);
+                if (autoScroll && achievementItem != null)
                 {
-                    int ys = loadItem.Y;
+                    int ys = achievementItem.Y;
                     // A negative Y means the item sits under the visible area, so the list is
                     // scrolled by exactly that amount to bring it back to y = 0.
                     if (ys < 0)
@@ -501,7 +501,7 @@ namespace game.ui
                     // Moves the list in steps of 29 until the item is no higher than the top slot.
                     // This relies on Scroll clamping at _yTop, because an item that can never get
                     // below _yTop would keep the loop going.
-                    while (loadItem.Y > _yTop)
+                    while (achievementItem.Y > _yTop)
                     {
                         Scroll(-29);
                     }
