@@ -65,23 +65,23 @@ namespace game.ui
 		{
 			Visible = false;
 
-			NinepatchData ninepatchBtnNormal = NinepatchManager.Instance.GetNinepatchData("ui_box_white");
-			NinepatchData ninepatchBtnSelected = NinepatchManager.Instance.GetNinepatchData("ui_box_pink");
-			NinepatchData ninepatchBtnDisabled = NinepatchManager.Instance.GetNinepatchData("ui_box_blue");
+			NinepatchData boxWhite = NinepatchManager.Instance.GetNinepatchData("ui_box_white");
+			NinepatchData boxPink = NinepatchManager.Instance.GetNinepatchData("ui_box_pink");
+			NinepatchData boxBlue = NinepatchManager.Instance.GetNinepatchData("ui_box_blue");
 
 			BitmapFontData buttonBitmapFontData = BitmapFontsManager.Instance.GetFont();
 			BitmapFontData buttonBoldBitmapFontData = BitmapFontsManager.Instance.GetBoldFont();
 
-			// Button height is the font's UI height plus the vertical insets of the selected
-			// ninepatch, so the text fits inside the highlighted frame.
-			_buttonHeight = buttonBitmapFontData.UiHeight + (ninepatchBtnSelected.InsetBottom + ninepatchBtnSelected.InsetTop);
+			// Button height is the font's UI height plus the vertical insets of the pink button
+			// ninepatch, so the text fits inside the frame.
+			_buttonHeight = buttonBitmapFontData.UiHeight + (boxPink.InsetBottom + boxPink.InsetTop);
 			_buttonWidth = ButtonWidth;
 
-			IEnumerable<Label> buttyParasLabels = new[] { "button.credits", "button.cutscenes", "button.videoclub", "button.exit" }
+			IEnumerable<Label> measuredLabels = new[] { "button.credits", "button.cutscenes", "button.videoclub", "button.exit" }
 				.Select(txt => new Label("", buttonBitmapFontData, TextManager.Instance.GetText(txt), 0, 0));
 			// Width is measured from these four labels only, so a longer translation of another
 			// button's text is not taken into account here.
-			int maxButtonWidth = buttyParasLabels.Select(label => label.Width).Max();
+			int maxButtonWidth = measuredLabels.Select(label => label.Width).Max();
 			// A short widest label gets a fixed 80 px; otherwise 40 px of padding is added. For
 			// example, a widest label of 60 gives 80, and one of 120 gives 160.
 			_buttonWidth = maxButtonWidth < 80 ? 80 : maxButtonWidth + 40;
@@ -95,7 +95,7 @@ namespace game.ui
 			AddChildComponent(_backgroundImage);
 
 			// Buttons
-			_achievementsButton = new TextButton("ach", ninepatchBtnSelected, ninepatchBtnDisabled, TextManager.Instance.GetText("achievements.title"), buttonBitmapFontData, Microsoft.Xna.Framework.Color.White, UiItem.Pink, 0, 0, 0, _buttonWidth, _buttonHeight);
+			_achievementsButton = new TextButton("ach", boxPink, boxBlue, TextManager.Instance.GetText("achievements.title"), buttonBitmapFontData, Microsoft.Xna.Framework.Color.White, UiItem.Pink, 0, 0, 0, _buttonWidth, _buttonHeight);
 			// The achievements button is created in every case but only joins the navigation list
 			// when allowed, so when it is skipped every later index shifts down by one.
 			if (Game.Debug || AchievementManager.Instance.DisplayScreen())
@@ -108,7 +108,7 @@ namespace game.ui
 				UiComponent.Instance.ShowAchievementScreen(() => UiComponent.Instance.ShowExtrasMenu());
 			};
 
-			_videoclubButton = new TextButton("video", ninepatchBtnSelected, ninepatchBtnDisabled, TextManager.Instance.GetText("button.videoclub"), buttonBitmapFontData, Microsoft.Xna.Framework.Color.White, UiItem.Pink, 0, 0, 0, _buttonWidth, _buttonHeight);
+			_videoclubButton = new TextButton("video", boxPink, boxBlue, TextManager.Instance.GetText("button.videoclub"), buttonBitmapFontData, Microsoft.Xna.Framework.Color.White, UiItem.Pink, 0, 0, 0, _buttonWidth, _buttonHeight);
 			_buttons.Add(_videoclubButton);
 
 			_videoclubButton.Callback = () =>
@@ -116,7 +116,7 @@ namespace game.ui
 				UiComponent.Instance.ShowVideosScreen("button.videoclub", "ui_ico_videoclub", "ui_start_background_videoclub", new List<string>{"Tape_01", "Tape_02", "Tape_03", "Tape_04", "Tape_05", "Tape_06", "Tape_07", "Tape_08", "Tape_09", "Tape_10", "Tape_losttape1", "Tape_losttape2", "Tape_losttape3", "mirror_crests"});
 			};
 
-			_cutscenesButton = new TextButton("cut", ninepatchBtnSelected, ninepatchBtnDisabled, TextManager.Instance.GetText("button.cutscenes"), buttonBitmapFontData, Microsoft.Xna.Framework.Color.White, UiItem.Pink, 0, 0, 0, _buttonWidth, _buttonHeight);
+			_cutscenesButton = new TextButton("cut", boxPink, boxBlue, TextManager.Instance.GetText("button.cutscenes"), buttonBitmapFontData, Microsoft.Xna.Framework.Color.White, UiItem.Pink, 0, 0, 0, _buttonWidth, _buttonHeight);
 			_buttons.Add(_cutscenesButton);
 
 			_cutscenesButton.Callback = () =>
@@ -124,7 +124,7 @@ namespace game.ui
 				UiComponent.Instance.ShowVideosScreen("button.cutscenes", "ui_ico_cutscenes", "ui_start_background_cutscenes", new List<string>{"cutscene_01", "cutscene_02", "cutscene_03_atia", "cutscene_04_cave", "cutscene_05_awakes", "cutscene_06_buildings", "cutscene_07_back", "cutscene_08_dream", "cutscene_09_poison", "cutscene_10_reborn", "cutscene_11_goodbye", "cutscene_12_boss", "cutscene_13_chapman"});
 			};
 
-			_artButton = new TextButton("art", ninepatchBtnSelected, ninepatchBtnDisabled, TextManager.Instance.GetText("button.gallery"), buttonBitmapFontData, Microsoft.Xna.Framework.Color.White, UiItem.Pink, 0, 0, 0, _buttonWidth, _buttonHeight);
+			_artButton = new TextButton("art", boxPink, boxBlue, TextManager.Instance.GetText("button.gallery"), buttonBitmapFontData, Microsoft.Xna.Framework.Color.White, UiItem.Pink, 0, 0, 0, _buttonWidth, _buttonHeight);
 			_buttons.Add(_artButton);
 			// The gallery list is built once from the textures loaded when this menu is
 			// constructed; art textures loaded later will not appear.
@@ -138,7 +138,7 @@ namespace game.ui
 				UiComponent.Instance.ShowImagesScreen("button.gallery", "ui_ico_gallery", "ui_start_background_02", artList);
 			};
 
-			_ostButton = new TextButton("ost", ninepatchBtnSelected, ninepatchBtnDisabled, TextManager.Instance.GetText("button.ost"), buttonBitmapFontData, Microsoft.Xna.Framework.Color.White, UiItem.Pink, 0, 0, 0, _buttonWidth, _buttonHeight);
+			_ostButton = new TextButton("ost", boxPink, boxBlue, TextManager.Instance.GetText("button.ost"), buttonBitmapFontData, Microsoft.Xna.Framework.Color.White, UiItem.Pink, 0, 0, 0, _buttonWidth, _buttonHeight);
 			_buttons.Add(_ostButton);
 
 			_ostButton.Callback = () =>
@@ -146,7 +146,7 @@ namespace game.ui
 				UiComponent.Instance.ShowOstScreen();
 			};
 
-			_creditsButton = new TextButton("credits", ninepatchBtnSelected, ninepatchBtnDisabled, TextManager.Instance.GetText("button.credits"), buttonBitmapFontData, Microsoft.Xna.Framework.Color.White, UiItem.Pink, 0, 0, 0, _buttonWidth, _buttonHeight);
+			_creditsButton = new TextButton("credits", boxPink, boxBlue, TextManager.Instance.GetText("button.credits"), buttonBitmapFontData, Microsoft.Xna.Framework.Color.White, UiItem.Pink, 0, 0, 0, _buttonWidth, _buttonHeight);
 			_buttons.Add(_creditsButton);
 
 			_creditsButton.Callback = () =>
@@ -154,7 +154,7 @@ namespace game.ui
 				UiComponent.Instance.ShowCreditsScreen();
 			};
 
-			_socialButton = new TextButton("social", ninepatchBtnSelected, ninepatchBtnDisabled, TextManager.Instance.GetText("button.social"), buttonBitmapFontData, Microsoft.Xna.Framework.Color.White, UiItem.Pink, 0, 0, 0, _buttonWidth, _buttonHeight);
+			_socialButton = new TextButton("social", boxPink, boxBlue, TextManager.Instance.GetText("button.social"), buttonBitmapFontData, Microsoft.Xna.Framework.Color.White, UiItem.Pink, 0, 0, 0, _buttonWidth, _buttonHeight);
 			_buttons.Add(_socialButton);
 
 			_socialButton.Callback = () =>
@@ -195,8 +195,8 @@ namespace game.ui
 			Image titleImage = new Image("title-image", TextureManager.Instance.GetTexture("ui_ico_menu"), 0, 0, 0);
 			const int TITLE_PADDING = 2;
 			int titleContainerWidth = titleImage.Width + titleText.Width + 12 + (TITLE_PADDING * 3);
-			int titleContainerHeight = titleImage.Height + ninepatchBtnNormal.InsetTop + ninepatchBtnNormal.InsetBottom;
-			_title = new Ninepatch("title-container", ninepatchBtnNormal, 0, 0, 0, titleContainerWidth, titleContainerHeight);
+			int titleContainerHeight = titleImage.Height + boxWhite.InsetTop + boxWhite.InsetBottom;
+			_title = new Ninepatch("title-container", boxWhite, 0, 0, 0, titleContainerWidth, titleContainerHeight);
 			_title.X = 0;
 			// The title sits one gap below the last button row, using the Y left over from the
 			// loop.
@@ -217,7 +217,7 @@ namespace game.ui
 			var dummyLabel = new Label("dummy", buttonBitmapFontData, backButtonText, 0, 0);
 			// The back button is sized to its own label plus 8 px rather than to _buttonWidth. The
 			// label is built only to measure that width.
-			_closeButton = new TextButton("back", ninepatchBtnSelected, ninepatchBtnDisabled, backButtonText, buttonBitmapFontData, Microsoft.Xna.Framework.Color.White, UiItem.Blue, 0, 0, 0, dummyLabel.Width + TITLE_PADDING * 4, buttonBitmapFontData.UiHeight + ninepatchBtnSelected.InsetBottom + ninepatchBtnSelected.InsetTop);
+			_closeButton = new TextButton("back", boxPink, boxBlue, backButtonText, buttonBitmapFontData, Microsoft.Xna.Framework.Color.White, UiItem.Blue, 0, 0, 0, dummyLabel.Width + TITLE_PADDING * 4, buttonBitmapFontData.UiHeight + boxPink.InsetBottom + boxPink.InsetTop);
 			_closeButton.Callback = () =>
 			{
 				UiComponent.Instance.ShowStartMenu();

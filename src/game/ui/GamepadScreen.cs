@@ -61,9 +61,9 @@ namespace game.ui
 		{
 			Visible = false;
 
-			NinepatchData ninepatchBtnNormal = NinepatchManager.Instance.GetNinepatchData("ui_box_white");
-			NinepatchData ninepatchBtnSelected = NinepatchManager.Instance.GetNinepatchData("ui_box_pink");
-			NinepatchData ninepatchBtnDisabled = NinepatchManager.Instance.GetNinepatchData("ui_box_blue");
+			NinepatchData boxWhite = NinepatchManager.Instance.GetNinepatchData("ui_box_white");
+			NinepatchData boxPink = NinepatchManager.Instance.GetNinepatchData("ui_box_pink");
+			NinepatchData boxBlue = NinepatchManager.Instance.GetNinepatchData("ui_box_blue");
 
 			_simpleFont = BitmapFontsManager.Instance.GetFont();
 			_boldFont = BitmapFontsManager.Instance.GetBoldFont();
@@ -86,7 +86,7 @@ namespace game.ui
 
 			string backButtonText = "<   " + TextManager.Instance.GetText("button.back");
 			var dummyLabel = new Label("dummy", _simpleFont, backButtonText, 0, 0);
-			_closeButton = new TextButton("back", ninepatchBtnSelected, ninepatchBtnDisabled, backButtonText, _simpleFont, Microsoft.Xna.Framework.Color.White, UiItem.Blue, _contentPadding + 1, 0, 0, dummyLabel.Width + TITLE_PADDING * 4, _simpleFont.UiHeight + ninepatchBtnSelected.InsetBottom + ninepatchBtnSelected.InsetTop);
+			_closeButton = new TextButton("back", boxPink, boxBlue, backButtonText, _simpleFont, Microsoft.Xna.Framework.Color.White, UiItem.Blue, _contentPadding + 1, 0, 0, dummyLabel.Width + TITLE_PADDING * 4, _simpleFont.UiHeight + boxPink.InsetBottom + boxPink.InsetTop);
 			_closeButton.Callback = () =>
 			{
 				// Without a CloseCallback the back button, like key and pad presses, falls back to
@@ -153,8 +153,8 @@ namespace game.ui
 			titleText.ColorSet(UiItem.Blue);
 			Image titleImage = new Image("title-image", TextureManager.Instance.GetTexture("ui_ico_options"), 0, 0, 0);
 			int titleContainerWidth = titleImage.Width + titleText.Width + 12 + (TITLE_PADDING * 3);
-			int titleContainerHeight = titleImage.Height + ninepatchBtnNormal.InsetTop + ninepatchBtnNormal.InsetBottom;
-			_title = new Ninepatch("title-container", ninepatchBtnNormal, 0, 0, 0, titleContainerWidth, titleContainerHeight);
+			int titleContainerHeight = titleImage.Height + boxWhite.InsetTop + boxWhite.InsetBottom;
+			_title = new Ninepatch("title-container", boxWhite, 0, 0, 0, titleContainerWidth, titleContainerHeight);
 			_title.X = _contentPadding + 1;
 			// The title sits at the bottom of the menu's content area, measured from the content
 			// height.
