@@ -68,9 +68,9 @@ namespace game.ui
         {
             Visible = false;
             
-            var loadNormalNinepatch = NinepatchManager.Instance.GetNinepatchData("ui_box_white");
-            var loadHoverNinepatch  = NinepatchManager.Instance.GetNinepatchData("ui_box_pink");
-            var loadSelectNinepatch = NinepatchManager.Instance.GetNinepatchData("ui_box_blue");
+            var boxWhite = NinepatchManager.Instance.GetNinepatchData("ui_box_white");
+            var boxPink = NinepatchManager.Instance.GetNinepatchData("ui_box_pink");
+            var boxBlue = NinepatchManager.Instance.GetNinepatchData("ui_box_blue");
 
             _menuItems = new List<LoadMenuItem>();
 
@@ -96,8 +96,8 @@ namespace game.ui
             var backLabel = new Label("dummy", SimpleFont, backText);
             // The button's width fits the back label plus some margin, and its height fits one
             // font line plus the vertical insets of the hover box.
-            _closeButton = new InnerCloseButton(this, "back", loadHoverNinepatch, loadSelectNinepatch, backText, SimpleFont, Color.White, Blue,
-                _contentPadding + 1, 0, 0, backLabel.Width + closeButtonOffset * 4, SimpleFont.UiHeight + loadHoverNinepatch.InsetBottom + loadHoverNinepatch.InsetTop);
+            _closeButton = new InnerCloseButton(this, "back", boxPink, boxBlue, backText, SimpleFont, Color.White, Blue,
+                _contentPadding + 1, 0, 0, backLabel.Width + closeButtonOffset * 4, SimpleFont.UiHeight + boxPink.InsetBottom + boxPink.InsetTop);
             _closeButton.OnEnter();
             _closeButton.Callback = () =>
             {
@@ -134,27 +134,27 @@ namespace game.ui
             _arrowUp.UpdateGeometry(0);
             _arrowUp.Visible = false;
             
-            var menuTitle        = TextManager.Instance.GetText("button.load").ToUpperInvariant();
-            var titleImageTower  = new Image("title-image", TextureManager.Instance.GetTexture("ui_ico_load"));
-            var titleTextTower   = new Label("title-text",  BoldFont, menuTitle);
-            titleTextTower.ColorSet(Blue);
+            var menuTitle  = TextManager.Instance.GetText("button.load").ToUpperInvariant();
+            var titleImage = new Image("title-image", TextureManager.Instance.GetTexture("ui_ico_load"));
+            var titleText  = new Label("title-text",  BoldFont, menuTitle);
+            titleText.ColorSet(Blue);
 
             closeButtonOffset = 2;
-            var titleContainerWidth  = titleImageTower.Width + titleTextTower.Width + 12+closeButtonOffset*3;
-            var titleContainerHeight = titleImageTower.Height+loadNormalNinepatch.InsetTop+loadNormalNinepatch.InsetBottom;
-            _title = new Ninepatch("title-container", loadNormalNinepatch, 0, 0, 0, titleContainerWidth, titleContainerHeight);
+            var titleContainerWidth  = titleImage.Width + titleText.Width + 12+closeButtonOffset*3;
+            var titleContainerHeight = titleImage.Height+boxWhite.InsetTop+boxWhite.InsetBottom;
+            _title = new Ninepatch("title-container", boxWhite, 0, 0, 0, titleContainerWidth, titleContainerHeight);
             _title.X = _contentPadding + 1;
             _title.Y = LoadNinepatch.Y+LoadNinepatch.Height+_contentPadding;
             _menu.AddChildComponent(_title);
 
-            _title.AddChildComponent(titleTextTower);
-            _title.AddChildComponent(titleImageTower);
+            _title.AddChildComponent(titleText);
+            _title.AddChildComponent(titleImage);
 
-            var offsetX = titleImageTower.Width + closeButtonOffset * 2;
-            titleTextTower.X = offsetX + (_title.Width - offsetX - titleTextTower.Width) / 2;
-            titleTextTower.Y = (BitmapFontsManager.Instance.IsCJK()) ? -3 : -1;
-            titleImageTower.X = closeButtonOffset;
-            titleImageTower.Y = 0;
+            var offsetX = titleImage.Width + closeButtonOffset * 2;
+            titleText.X = offsetX + (_title.Width - offsetX - titleText.Width) / 2;
+            titleText.Y = (BitmapFontsManager.Instance.IsCJK()) ? -3 : -1;
+            titleImage.X = closeButtonOffset;
+            titleImage.Y = 0;
 
             // gamepad legend
             var legendFont = BitmapFontsManager.Instance.GetFont();
@@ -377,7 +377,7 @@ namespace game.ui
                     {
                         // The touch drag is negated and divided by the UI scale, turning screen
                         // pixels into UI units.
-                        Scroll( (int) -evnt.ScrollVDiff / DisplayManager.Instance.UiScale);
+                        Scroll(-evnt.ScrollVDiff / DisplayManager.Instance.UiScale);
                     }
                 }
             };
@@ -682,10 +682,10 @@ namespace game.ui
         {
             private readonly LoadMenu _loadMenu;
 
-            public InnerCloseButton(LoadMenu loadMenu, string back, NinepatchData buttonNormalNinepatchData,
-                NinepatchData buttonHoverNinepatchData, string text, BitmapFontData bitmapFontData, Color white, Color blue, int contentPadding,
-                int i, int i1, int dummyLabelWidth, int simpleFontUiHeight) : base(back, buttonNormalNinepatchData,
-                buttonHoverNinepatchData, text, bitmapFontData, white, blue, contentPadding, i, i1, dummyLabelWidth, simpleFontUiHeight)
+            public InnerCloseButton(LoadMenu loadMenu, string id, NinepatchData buttonNormalNinepatchData,
+                NinepatchData buttonHoverNinepatchData, string text, BitmapFontData bitmapFontData, Color normalTextColor, Color clickTextColor, int x,
+                int y, int z, int width, int height) : base(id, buttonNormalNinepatchData,
+                buttonHoverNinepatchData, text, bitmapFontData, normalTextColor, clickTextColor, x, y, z, width, height)
             {
                 this._loadMenu = loadMenu;
             }
