@@ -100,13 +100,13 @@ namespace game.ui
 
 			_menu.AddChildComponent(_closeButton);
 			
-			// create objectives list group
-			var objectivesListWidth = _menu.ContentItem.Width - _contentPadding * 2;
-			var objectivesListX = _contentPadding;
-			var objectivesListHeight = 146;
-			var objectivesListY = _contentPadding + _closeButton.Height/2;
-			objectivesListY += _closeButton.Y + _closeButton.Height / 2;
-			ContentNinepatch = new Ninepatch("load-container", NinepatchManager.Instance.GetNinepatchData("ui_box_blue2"), objectivesListX, objectivesListY, DEFAULT_Z, objectivesListWidth, objectivesListHeight);
+			// create the image list group
+			var listWidth = _menu.ContentItem.Width - _contentPadding * 2;
+			var listX = _contentPadding;
+			var listHeight = 146;
+			var listY = _contentPadding + _closeButton.Height/2;
+			listY += _closeButton.Y + _closeButton.Height / 2;
+			ContentNinepatch = new Ninepatch("load-container", NinepatchManager.Instance.GetNinepatchData("ui_box_blue2"), listX, listY, DEFAULT_Z, listWidth, listHeight);
 			_menu.AddChildComponent(ContentNinepatch);
 			
 			_arrowDown = new Image("arrow-down-" + Id, TextureManager.Instance.GetTexture("ui_dialog_arrow_down"), 0, 0, DEFAULT_Z);
@@ -131,9 +131,9 @@ namespace game.ui
 
 			// Icon, label, fixed spacing and margins together; Init recomputes this when the title
 			// text changes.
-			var titleWidht = _titleImage.Width + _titleLabel.Width + 3 * 4 + 3 * titleMargin;
+			var titleWidth = _titleImage.Width + _titleLabel.Width + 3 * 4 + 3 * titleMargin;
 			var titleHeight = _titleImage.Height + data.InsetTop + data.InsetBottom;
-			_title = new Ninepatch("title-container", data, 0, 0, 0, titleWidht, titleHeight);
+			_title = new Ninepatch("title-container", data, 0, 0, 0, titleWidth, titleHeight);
 			_title.X = 0;
 			_title.Y = ContentNinepatch.Y + ContentNinepatch.Height + _contentPadding;
 			_menu.AddChildComponent(_title);
@@ -489,19 +489,19 @@ namespace game.ui
 			_arrowDown.Visible = _yScroll != _yBottom;
 		}
 
-		private void ScrollTo(ImageItem videoItem)
+		private void ScrollTo(ImageItem imageItem)
 		{
-			if (videoItem != null)
+			if (imageItem != null)
 			{
 				// An item with a negative Y is outside the top of the view, so scrolling by its
 				// distance brings it back to the edge.
-				var diff = videoItem.Y;
+				var diff = imageItem.Y;
 				if (diff < 0)
 				{
 					Scroll(-diff);
 				}
 				// A fixed 29 px step back is used when the item ends up above _yTop.
-				if (videoItem.Y > _yTop)
+				if (imageItem.Y > _yTop)
 				{
 					Scroll(-29);
 				}
@@ -521,14 +521,14 @@ namespace game.ui
 			}
 		}
 		
-		public void SelectItem(ImageItem videoItem, bool autoScroll = true) 
+		public void SelectItem(ImageItem imageItem, bool autoScroll = true) 
 		{
 			if (_items.Count > 0)
 			{
 				foreach (var item in _items)
 				{
 					// Passing null deselects every item; _itemIndex then becomes -1 from IndexOf.
-					item.Selected = item == videoItem;
+					item.Selected = item == imageItem;
 				}
 
 				// Leaving the back button here keeps at most one focused element between the list
@@ -536,7 +536,7 @@ namespace game.ui
 				_closeButton.OnExit();
 				
 				// store index
-				_itemIndex = _items.IndexOf(videoItem);
+				_itemIndex = _items.IndexOf(imageItem);
 				
 				if (autoScroll)
 				{
@@ -548,7 +548,7 @@ namespace game.ui
 					}
 					else
 					{
-						ScrollTo(videoItem);
+						ScrollTo(imageItem);
 					}
 				}
 			}
@@ -633,7 +633,7 @@ namespace game.ui
 
 			// Old items are removed from _menu, while Display adds items to ContentNinepatch and
 			// clears that container itself.
-			_items.ForEach(imageName => _menu.RemoveChildComponent(imageName));
+			_items.ForEach(item => _menu.RemoveChildComponent(item));
 			_items.Clear();
 			
 			var i = 0;
