@@ -114,9 +114,9 @@ namespace game.ui
             // Buttons
             string buttonText = "<   " + TextManager.Instance.GetText("button.back");
             // Built only to measure the button text's width; it is never added to the screen.
-            Label tempoWidth = new Label("dummy", bitmapFont, buttonText, 0, 0, 0);
+            Label backLabel = new Label("dummy", bitmapFont, buttonText, 0, 0, 0);
 
-            _closeButton = new TextButton("back", buttonUpData, buttonHoverData, buttonText, bitmapFont, Microsoft.Xna.Framework.Color.White, UiItem.Blue, 0, 0, 0, tempoWidth.Width + titlePadding * 4, bitmapFont.UiHeight + buttonUpData.InsetBottom + buttonUpData.InsetTop);
+            _closeButton = new TextButton("back", buttonUpData, buttonHoverData, buttonText, bitmapFont, Microsoft.Xna.Framework.Color.White, UiItem.Blue, 0, 0, 0, backLabel.Width + titlePadding * 4, bitmapFont.UiHeight + buttonUpData.InsetBottom + buttonUpData.InsetTop);
             _closeButton.Callback = () => { UiComponent.Instance.ShowExtrasMenu(); };
             AddChildComponent(_closeButton);
 
