@@ -125,7 +125,7 @@ namespace game.ui
 			this.dialogNinePatch.Height = height;
 			this.dialogNinePatch.UpdateGeometry(0);
 
-			this.arrowDownDetail = new ImageButton("arrow-down-" + Id, TextureManager.Instance.GetTexture("ui_dialog_arrow_down"), Color.White, new Color(255, 140, 00, 255), new Color(255, 140, 0, 255), 0, 0, DefaultZ);
+			this.arrowDownDetail = new ImageButton("arrow-down-" + Id, TextureManager.Instance.GetTexture("ui_dialog_arrow_down"), Color.White, Color.DarkOrange, Color.DarkOrange, 0, 0, DefaultZ);
 			AddChildComponent(arrowDownDetail);
 			this.arrowDownDetail.X = (this.Width - this.arrowDownDetail.Width) / 2;
 			// Placed once here; Update repositions the arrow beside the panel whenever it is
@@ -134,7 +134,7 @@ namespace game.ui
 			this.arrowDownDetail.UpdateGeometry(0);
 			this.arrowDownDetail.Visible = false;
 
-			this.arrowUpDetail = new ImageButton("arrow-up-" + Id, TextureManager.Instance.GetTexture("ui_dialog_arrow_up"), Color.White, new Color(255, 140, 00, 255), new Color(255, 140, 0, 255), 0, 0, DefaultZ);
+			this.arrowUpDetail = new ImageButton("arrow-up-" + Id, TextureManager.Instance.GetTexture("ui_dialog_arrow_up"), Color.White, Color.DarkOrange, Color.DarkOrange, 0, 0, DefaultZ);
 			this.AddChildComponent(this.arrowUpDetail);
 			this.arrowUpDetail.X = (this.Width - this.arrowUpDetail.Width) / 2;
 			this.arrowUpDetail.Y = this.dialogNinePatch.Y;
@@ -204,12 +204,12 @@ namespace game.ui
 
             this.MouseListener = new MouseAdapter
             {
-            	MouseScrolledAction = (evet) => {
-            		if(evet.ScrollVDiff > 0)
+            	MouseScrolledAction = (evnt) => {
+            		if(evnt.ScrollVDiff > 0)
             		{
             			this.OnInputUp();
             		}
-            		else if(evet.ScrollVDiff < 0)
+            		else if(evnt.ScrollVDiff < 0)
             		{
             			this.OnInputDown();
             		}
@@ -218,7 +218,7 @@ namespace game.ui
 	                Inputable = false;
 	                this.timeBeforeInputable = InputBlockTime;
             	},
-            	MouseClickedAction = (evet) => {
+            	MouseClickedAction = (evnt) => {
             		if(Inputable)
 					{
 						// Clicks on the arrows are left to their own callbacks so one click does
@@ -272,12 +272,12 @@ namespace game.ui
 
             TouchListener = new TouchAdapter
             {
-            	TouchScrolledAction = (evet) => {
-            		if(evet.ScrollVDiff > 0)
+            	TouchScrolledAction = (evnt) => {
+            		if(evnt.ScrollVDiff > 0)
             		{
             			this.OnInputUp();
             		}
-            		else if(evet.ScrollVDiff < 0)
+            		else if(evnt.ScrollVDiff < 0)
             		{
             			this.OnInputDown();
             		}
@@ -628,18 +628,18 @@ namespace game.ui
 					{
 						// Old picture fades four times faster: over 500 ms it stays fully opaque
 						// until 125 ms remain, then goes to 0.
-						float value1 = (float) this.remainingFadeCenterImagesTimer / (float) this.fadeCenterImagesTimer * 4f;
-						value1 = MathUtils.Constraint(value1, 0f, 1f);
-						this.centerImagePrevious.ColorSet(new Color(1f, 1f, 1f, value1));
+						float alpha = (float) this.remainingFadeCenterImagesTimer / (float) this.fadeCenterImagesTimer * 4f;
+						alpha = MathUtils.Constraint(alpha, 0f, 1f);
+						this.centerImagePrevious.ColorSet(new Color(1f, 1f, 1f, alpha));
 					}
 
 					if(this.centerImageCurrent != null && this.centerImageCurrent.Visible)
 					{
 						// New picture fades in linearly, e.g. 250 of 500 ms remaining gives alpha
 						// 0.5.
-						float value1 = 1f - (float) this.remainingFadeCenterImagesTimer / (float) this.fadeCenterImagesTimer;
-						value1 = MathUtils.Constraint(value1, 0f, 1f);
-						this.centerImageCurrent.ColorSet(new Color(1f, 1f, 1f, value1));
+						float alpha = 1f - (float) this.remainingFadeCenterImagesTimer / (float) this.fadeCenterImagesTimer;
+						alpha = MathUtils.Constraint(alpha, 0f, 1f);
+						this.centerImageCurrent.ColorSet(new Color(1f, 1f, 1f, alpha));
 					}
 				}
 			}
@@ -797,8 +797,8 @@ namespace game.ui
 		{
 			if(this.textBitmapText != null)
 			{
-				// Scrolls three lines, matching DefaultLineCount, so each step shows a new page.
-				this.textBitmapText.ScrollDown(3, true);
+				// Scrolls DefaultLineCount lines, so each step shows a new page.
+				this.textBitmapText.ScrollDown(DefaultLineCount, true);
 				this.arrowDownDetail.Visible = this.textBitmapText.HasTextDown;
 				this.arrowUpDetail.Visible = this.textBitmapText.HasTextUp;
 			}
@@ -808,7 +808,7 @@ namespace game.ui
 		{
 			if(this.textBitmapText != null)
 			{
-				this.textBitmapText.ScrollUp(3);
+				this.textBitmapText.ScrollUp(DefaultLineCount);
 				this.arrowDownDetail.Visible = this.textBitmapText.HasTextDown;
 				this.arrowUpDetail.Visible = this.textBitmapText.HasTextUp;
 			}
