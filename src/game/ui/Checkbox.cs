@@ -27,7 +27,7 @@ namespace game.ui
         private Action _callback;
 
         public Checkbox(string id, Texture checkboxTexture, Texture checkboxCheckedTexture, int x, int y, int z) :
-            this(id, checkboxTexture, checkboxCheckedTexture, new Color(255, 255, 255), new Color(255, 255, 255), x, y, z)
+            this(id, checkboxTexture, checkboxCheckedTexture, Color.White, Color.White, x, y, z)
         {
         }
 
@@ -76,9 +76,9 @@ namespace game.ui
 
             MouseListener = new MouseAdapter
             {
-                MouseClickedAction = (MouseEvent evet) => OnUse(),
-                MouseEnteredAction = (MouseEvent evet) => OnEnter(),
-                MouseExitedAction = (MouseEvent evet) => OnExit()
+                MouseClickedAction = (MouseEvent evnt) => OnUse(),
+                MouseEnteredAction = (MouseEvent evnt) => OnEnter(),
+                MouseExitedAction = (MouseEvent evnt) => OnExit()
             };
 
             // Shows the unchecked, non-hover image, since the checked flag starts false.
