@@ -347,7 +347,7 @@ public class BitmapText : UiItem {
                 // Each texture placeholder gets the next free mapped char. Every occurrence of the
                 // same {name} is replaced by a single Replace, so each distinct name uses one
                 // slot.
-                char mappedChar = (char) ((char) _charTextureIndex + _charTexturesMap.Count);
+                char mappedChar = (char) (_charTextureIndex + _charTexturesMap.Count);
                 var textFormatting = process.Substring(openIndex, closeIndex - openIndex + 1);
                 process = process.Replace(textFormatting, mappedChar.ToString());
                 var texture = TextureManager.Instance.GetTexture(textFormatting.Substring(1, textFormatting.Length - 2));
