@@ -212,8 +212,7 @@ namespace game.ui
                                 // unlocked.
                                 if (Game.Debug && keyEvent.AltDown && keyEvent.CtrlDown && keyEvent.ShiftDown && _itemIndex >= 0)
                                 {
-                                    var achievementItem = _achievementItems[_itemIndex];
-                                    achievementItem.Unlock();
+                                    _achievementItems[_itemIndex].Unlock();
                                 }
                             }
                             keyEvent.Consumed = true;
@@ -224,8 +223,7 @@ namespace game.ui
                             {
                                 if (Game.Debug && keyEvent.AltDown && keyEvent.CtrlDown && keyEvent.ShiftDown && _itemIndex >= 0)
                                 {
-                                    var achievementItem = _achievementItems[_itemIndex];
-                                    achievementItem.Lock();
+                                    _achievementItems[_itemIndex].Lock();
                                 }
                             }
                             keyEvent.Consumed = true;
@@ -256,8 +254,7 @@ namespace game.ui
                         {
                             if (Game.Debug && _itemIndex >= 0)
                             {
-                                var achievementItem = _achievementItems[_itemIndex];
-                                achievementItem.Unlock();
+                                _achievementItems[_itemIndex].Unlock();
                             }
                         }
                     }

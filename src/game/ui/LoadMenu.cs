@@ -639,8 +639,7 @@ namespace game.ui
         public void DeleteItem(LoadMenuItem itemToDelete)
         {
             var currentItem = _itemIndex;
-            var name = itemToDelete.StateName;
-            PersistenceManager.Instance.DeleteState(name);
+            PersistenceManager.Instance.DeleteState(itemToDelete.StateName);
             // Display rebuilds the whole list from storage and resets _itemIndex through
             // SelectItem, so the index is saved beforehand and put back afterwards.
             Display();
