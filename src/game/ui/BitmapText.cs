@@ -166,13 +166,11 @@ public class BitmapText : UiItem {
         Quads.Clear();
 
         for (var index = 0; index < _bitmapChars.Count; index++) {
-            var bitmapChar = _bitmapChars[index];
-            PoolBitmapChar.GiveBack(bitmapChar);
+            PoolBitmapChar.GiveBack(_bitmapChars[index]);
         }
         _bitmapChars.Clear();
         for (var index = 0; index < _bitmapCharsShadow.Count; index++) {
-            var bitmapChar = _bitmapCharsShadow[index];
-            PoolBitmapChar.GiveBack(bitmapChar);
+            PoolBitmapChar.GiveBack(_bitmapCharsShadow[index]);
         }
         _bitmapCharsShadow.Clear();
         _textOffsetX = 0;
@@ -313,13 +311,11 @@ public class BitmapText : UiItem {
 
     public override void Hide() {
         for (var index = 0; index < _bitmapChars.Count; index++) {
-            var bitmapChar = _bitmapChars[index];
-            PoolBitmapChar.GiveBack(bitmapChar);
+            PoolBitmapChar.GiveBack(_bitmapChars[index]);
         }
         _bitmapChars.Clear();
         for (var index = 0; index < _bitmapCharsShadow.Count; index++) {
-            var bitmapChar = _bitmapCharsShadow[index];
-            PoolBitmapChar.GiveBack(bitmapChar);
+            PoolBitmapChar.GiveBack(_bitmapCharsShadow[index]);
         }
         _bitmapCharsShadow.Clear();
         base.Hide();
@@ -771,8 +767,7 @@ public class BitmapText : UiItem {
             var indexStart = _bitmapChars.IndexOf(lineStartCharList[0]);
             var indexEnd = _bitmapChars.IndexOf(lineEndCharList[lineEndCharList.Count - 1]);
             for (int index = 0; index < _bitmapChars.Count; index++) {
-                var bitmapChar = _bitmapChars[index];
-                bitmapChar.Visible = false;
+                _bitmapChars[index].Visible = false;
             }
 
             Need3DUpdate = true;
@@ -798,8 +793,7 @@ public class BitmapText : UiItem {
         for (int index = 0;
              index < _bitmapChars.Count;
              index++) {
-            var bitmapChar = _bitmapChars[index];
-            bitmapChar.Visible = true;
+            _bitmapChars[index].Visible = true;
         }
 
         Need3DUpdate = true;
