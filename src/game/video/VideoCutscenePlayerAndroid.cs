@@ -166,10 +166,10 @@ namespace game.video
                         // vertically. Example: a 1920x1080 video in a 2400 px wide view gives
                         // 2400x1350, and on a 1600 px high window an offset of (1600-1350)/2 =
                         // 125.
-                        float mVideoRatio = (float)_mediaPlayer.VideoWidth / (float)_mediaPlayer.VideoHeight;
+                        float videoRatio = (float)_mediaPlayer.VideoWidth / (float)_mediaPlayer.VideoHeight;
 
                         int holderWidth = _videoView.Width;
-                        int holderHeight = (int)(_videoView.Width / mVideoRatio);
+                        int holderHeight = (int)(_videoView.Width / videoRatio);
                         _videoView.Holder.SetFixedSize(holderWidth, holderHeight);
 
                         float offsetY = (DisplayManager.Instance.GameWindow.ClientBounds.Height - holderHeight) / 2f;
@@ -289,8 +289,8 @@ namespace game.video
             {
                 // Any id starting with "https" is streamed from that URL; it does not have to be
                 // in the parsed video table, and ids are looked up lower-cased.
-                var isYoutube = id.StartsWith("https");
-                if (_videos.TryGetValue(id.ToLowerInvariant(), out Video video) || isYoutube)
+                var isWebLink = id.StartsWith("https");
+                if (_videos.TryGetValue(id.ToLowerInvariant(), out Video video) || isWebLink)
                 {
                     _mediaPlayer = new MediaPlayer();
                     MediaListener listener = new MediaListener(Logger);
@@ -300,7 +300,7 @@ namespace game.video
                     _mediaPlayer.SetOnCompletionListener(listener);
                     _mediaPlayer.SetOnErrorListener(listener);
                     
-                    if (isYoutube)
+                    if (isWebLink)
                     {
                         _mediaPlayer.SetDataSource(Application.Context, global::Android.Net.Uri.Parse(id));
                     } else {
@@ -421,11 +421,11 @@ namespace game.video
                                     ViewGroup.LayoutParams.MatchParent
                                 ));
                             
-                            LinearLayout linearLayout0 = new LinearLayout(Application.Context);
-                            linearLayout0.Orientation = Orientation.Vertical;
-                            linearLayout0.SetHorizontalGravity(GravityFlags.Center);
-                            linearLayout0.SetVerticalGravity(GravityFlags.Bottom);
-                            _subtitleContainer.AddView(linearLayout0,
+                            LinearLayout outerLayout = new LinearLayout(Application.Context);
+                            outerLayout.Orientation = Orientation.Vertical;
+                            outerLayout.SetHorizontalGravity(GravityFlags.Center);
+                            outerLayout.SetVerticalGravity(GravityFlags.Bottom);
+                            _subtitleContainer.AddView(outerLayout,
                                 new LinearLayout.LayoutParams(
                                     ViewGroup.LayoutParams.MatchParent,
                                     ViewGroup.LayoutParams.MatchParent
@@ -438,7 +438,7 @@ namespace game.video
                             // Semi-transparent black band behind the subtitle lines, kept at the
                             // bottom by the outer layout.
                             linearLayout.SetBackgroundColor(new Color(0, 0, 0, 100));
-                            linearLayout0.AddView(linearLayout,
+                            outerLayout.AddView(linearLayout,
                                 new LinearLayout.LayoutParams(
                                     ViewGroup.LayoutParams.MatchParent,
                                     ViewGroup.LayoutParams.WrapContent
@@ -787,8 +787,7 @@ namespace game.video
             Paint paint = new Paint();
             Rect result = new Rect();
             paint.SetTypeface(_subtitleViewBottom.Typeface);  
-            float testTextSize = _subtitleViewBottom.TextSize;
-            paint.TextSize = testTextSize;  
+            paint.TextSize = _subtitleViewBottom.TextSize;  
             paint.GetTextBounds(line, 0, line.Length, result);
             return result.Width();
         }
@@ -963,7 +962,6 @@ namespace game.video
         private static readonly Logger Logger = LogManager.GetLogger(typeof(VideoView));
 
         private readonly VideoCutscenePlayerAndroid _player;
-        private readonly MediaPlayer _mediaPlayer;
 
         /// <summary>
         /// SurfaceReady follows the surface lifetime; SurfaceJustCreated stays true until the
