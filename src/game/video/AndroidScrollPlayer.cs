@@ -32,7 +32,7 @@ namespace game.video
     /// </summary>
     public class AndroidScrollPlayer
     {
-        private static readonly Logger Logger = LogManager.GetLogger(typeof(ScrollerPlayer));
+        private static readonly Logger Logger = LogManager.GetLogger(typeof(AndroidScrollPlayer));
 
         private ScrollView _viewToScroll;
         private LinearLayout _scrollsLayout;
@@ -55,9 +55,9 @@ namespace game.video
                 if (scrolls.Count > 0) {
                     // Screen-high empty views before and after the text make it enter from the
                     // bottom edge and scroll fully off the top.
-                    View emptyView0 = new View(Application.Context);
-                    emptyView0.SetMinimumHeight(DisplayManager.Instance.WindowFrame.Height);
-                    _scrollsLayout.AddView(emptyView0, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
+                    View emptyViewBefore = new View(Application.Context);
+                    emptyViewBefore.SetMinimumHeight(DisplayManager.Instance.WindowFrame.Height);
+                    _scrollsLayout.AddView(emptyViewBefore, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
 
                     Scroll scroll = scrolls[0];
                     String text = TextManager.Instance.GetText(scroll.Text);
@@ -95,9 +95,9 @@ namespace game.video
                     } catch (IOException) {
                     }
 
-                    View emptyView1 = new View(Application.Context);
-                    emptyView1.SetMinimumHeight(DisplayManager.Instance.WindowFrame.Height);
-                    _scrollsLayout.AddView(emptyView1, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
+                    View emptyViewAfter = new View(Application.Context);
+                    emptyViewAfter.SetMinimumHeight(DisplayManager.Instance.WindowFrame.Height);
+                    _scrollsLayout.AddView(emptyViewAfter, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
                 }
                 return scrolls.Count > 0;
             } catch (Exception e) {
