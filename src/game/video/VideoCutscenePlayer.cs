@@ -15,7 +15,7 @@ using game.timer;
 using game.input;
 
 using XnaVideo = Microsoft.Xna.Framework.Media.Video;
-using MonoVideo = Microsoft.Xna.Framework.Media.VideoPlayer;
+using XnaVideoPlayer = Microsoft.Xna.Framework.Media.VideoPlayer;
 
 namespace game.video
 {
@@ -41,7 +41,7 @@ namespace game.video
         private game.batch.Batches _videoBatches;
         private game.sprite.Quad _videoQuad;
 
-        private MonoVideo _videoPlayer;
+        private XnaVideoPlayer _videoPlayer;
         private SubtitlePlayer _subtitlePlayer;
         private ScrollerPlayer _scrollerPlayer;
         private Video _video;
@@ -60,9 +60,6 @@ namespace game.video
 
         public static Texture2D VideoTexture;
         public static Texture2D VideoTextureDefault;
-
-        private double _timer;
-        private int retries;
 
         public bool Inputable { get; set; }
 
@@ -380,7 +377,7 @@ namespace game.video
                     _video.VideoXna = xnaVideo;
 
                     if (_videoPlayer == null) {
-                        _videoPlayer = new MonoVideo();
+                        _videoPlayer = new XnaVideoPlayer();
                         Logger.Debug("> Instanced new video player");
                     } else {
                         Logger.Debug("> Reusing already instanced video player");
