@@ -16,8 +16,8 @@ namespace game.sound
 
     public void Parse ()
     {
-      string fileTestPath = string.Format(DescriptorPath, game.common.SettingsGlobal.ContentDirectory);
-      Logger.Info (" - descriptor path : {0}", fileTestPath);
+      string descriptorPath = string.Format(DescriptorPath, game.common.SettingsGlobal.ContentDirectory);
+      Logger.Info (" - descriptor path : {0}", descriptorPath);
 
       // A missing "name" attribute makes ToLowerInvariant throw, assuming GetAttribute returns the
       // given null default.
@@ -62,7 +62,7 @@ namespace game.sound
       };
 
       // Parse errors are logged only; entries read before the error stay registered.
-      XmlParser.Parse (fileTestPath, onReadNode, null, (s, exception) =>
+      XmlParser.Parse (descriptorPath, onReadNode, null, (s, exception) =>
       {
         Logger.Error (exception, s);
       });
