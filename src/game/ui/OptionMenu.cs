@@ -19,7 +19,6 @@ namespace game.ui
 
         private static readonly int DefaultZ = 1;
 
-        private static readonly int DEFAULT_Z = 1;
         private static readonly int MENU_WIDTH = 340;
         private static readonly int MENU_HEIGHT = 220;
 
@@ -190,7 +189,7 @@ namespace game.ui
             _langLeftArrow.Y = yMenu;
 
             // Lang ninepatch
-            var langNinepatch = new Ninepatch("lang-ninepatch", ninepatchDataWhite, xMenu + _langLeftArrow.Width + 2, yMenu, DEFAULT_Z, 70 + COMPONENT_EXTRA_WIDTH, _buttonHeight, false);
+            var langNinepatch = new Ninepatch("lang-ninepatch", ninepatchDataWhite, xMenu + _langLeftArrow.Width + 2, yMenu, DefaultZ, 70 + COMPONENT_EXTRA_WIDTH, _buttonHeight, false);
             xMenu += TEXT_OFFSET_X + _langLeftArrow.Width;
 
             _langText = new BitmapText("lang-text", bitmapFontData, "-", 0, 0);
@@ -273,7 +272,7 @@ namespace game.ui
             _soundLeftArrow.Y = yMenu;
 
             // Sound ninepatch
-            var soundNinepatch = new Ninepatch("sound-ninepatch", ninepatchDataWhite, xMenu + _soundLeftArrow.Width + 2, yMenu, DEFAULT_Z, 70 + COMPONENT_EXTRA_WIDTH, _buttonHeight, false);
+            var soundNinepatch = new Ninepatch("sound-ninepatch", ninepatchDataWhite, xMenu + _soundLeftArrow.Width + 2, yMenu, DefaultZ, 70 + COMPONENT_EXTRA_WIDTH, _buttonHeight, false);
             xMenu += TEXT_OFFSET_X + _soundLeftArrow.Width;
 
             _soundText = new BitmapText("sound-text", bitmapSmallFontData, "000", 0, 0);
@@ -319,7 +318,7 @@ namespace game.ui
             _musicLeftArrow.Y = yMenu;
 
             // Music ninepatch
-            var musicNinepatch = new Ninepatch("music-ninepatch", ninepatchDataWhite, xMenu + _musicLeftArrow.Width + 2, yMenu, DEFAULT_Z, 70 + COMPONENT_EXTRA_WIDTH, _buttonHeight, false);
+            var musicNinepatch = new Ninepatch("music-ninepatch", ninepatchDataWhite, xMenu + _musicLeftArrow.Width + 2, yMenu, DefaultZ, 70 + COMPONENT_EXTRA_WIDTH, _buttonHeight, false);
             xMenu += TEXT_OFFSET_X + _musicLeftArrow.Width;
 
             _musicText = new BitmapText("music-text", bitmapSmallFontData, "000", 0, 0);
@@ -437,7 +436,7 @@ namespace game.ui
             // advancing yMenu.
             _menu.Height = yMenu;
 
-            // _labels is filled here; the code shown reads it nowhere else.
+            // _labels is filled here and read nowhere else.
             _labels.Add(musicLabel);
             _labels.Add(soundLabel);
             _labels.Add(controlsLabel);
@@ -454,18 +453,18 @@ namespace game.ui
             _buttons.Add(_langLeftArrow);
             _buttons.Add(_closeButton);
 
-            var bitmapCapFont = BitmapFontsManager.Instance.GetFont();
+            var legendFont = BitmapFontsManager.Instance.GetFont();
 
             _gamepadButtonOk = new Image("legend_ok_image", TextureManager.Instance.GetTexture(InputComponent.BUTTON_UI_SELECT.TextureLegendName), 0, 0, 0);
             AddChildComponent(_gamepadButtonOk);
-            _gamepadTextOk = new Label("legend_ok_text", bitmapCapFont, " : " + TextManager.Instance.GetText("button.select"), 0, 0);
+            _gamepadTextOk = new Label("legend_ok_text", legendFont, " : " + TextManager.Instance.GetText("button.select"), 0, 0);
             _gamepadTextOk.ColorSet(UiItem.LegendTextColor);
             _gamepadTextOk.SetShadow(UiItem.LegendTextShadowColor, 1, 0);
             AddChildComponent(_gamepadTextOk);
 
             _gamepadButtonCancel = new Image("legend_cancel_image", TextureManager.Instance.GetTexture(InputComponent.BUTTON_UI_BACK.TextureLegendName), 0, 0, 0);
             AddChildComponent(_gamepadButtonCancel);
-            _gamepadTextCancel = new Label("legend_cancel_text", bitmapCapFont, $"{TextManager.Instance.GetText("button.back")} : ", 0, 0);
+            _gamepadTextCancel = new Label("legend_cancel_text", legendFont, $"{TextManager.Instance.GetText("button.back")} : ", 0, 0);
             _gamepadTextCancel.ColorSet(UiItem.LegendTextColor);
             _gamepadTextCancel.SetShadow(UiItem.LegendTextShadowColor, 1, 0);
             AddChildComponent(_gamepadTextCancel);
