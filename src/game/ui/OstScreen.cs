@@ -131,12 +131,12 @@ namespace game.ui
       
       int contentWidth = _menu.ContentItem.Width - _contentPadding * 2;
       int contentX = _contentPadding;
-      int contentHeigth = 146;
+      int contentHeight = 146;
       // Places the content box below the close button, which sits on the menu's top edge.
       int contentY = _contentPadding + _closeButton.Height / 2;
       contentY += _closeButton.Y + _closeButton.Height  / 2;
       ContentNinepatch = new Ninepatch("load-container", NinepatchManager.Instance.GetNinepatchData("ui_box_blue2"), contentX, contentY,
-        DEFAULT_Z, contentWidth, contentHeigth, false);
+        DEFAULT_Z, contentWidth, contentHeight, false);
       _menu.AddChildComponent(ContentNinepatch);
 
       _arrowDown = new ImageButton("arrow-down-" + Id,
@@ -237,14 +237,14 @@ namespace game.ui
       imageTexture.X = inset;
       imageTexture.Y = 0;
 
-      var c2 = BitmapFontsManager.Instance.GetFont();
+      var legendFont = BitmapFontsManager.Instance.GetFont();
       _gamepadButtonOk = new Image(
         "legend_ok_image",
         TextureManager.Instance.GetTexture(InputComponent.BUTTON_UI_SELECT.TextureLegendName),
         0, 0, 0
       );
       AddChildComponent(_gamepadButtonOk);
-      _gamepadTextOk = new Label("legend_ok_text", c2,
+      _gamepadTextOk = new Label("legend_ok_text", legendFont,
         " : " + TextManager.Instance.GetText("button.select"), 0, 0, 0);
       _gamepadTextOk.ColorSet(LegendTextColor, false);
       _gamepadTextOk.SetShadow(LegendTextShadowColor, 1, 0);
@@ -256,7 +256,7 @@ namespace game.ui
         0, 0, 0
       );
       AddChildComponent(_gamepadButtonCancel);
-      _gamepadTextCancel = new Label("legend_cancel_text", c2,
+      _gamepadTextCancel = new Label("legend_cancel_text", legendFont,
         TextManager.Instance.GetText("button.back") + " : ", 0, 0, 0);
       _gamepadTextCancel.ColorSet(LegendTextColor, false);
       _gamepadTextCancel.SetShadow(LegendTextShadowColor, 1, 0);
@@ -562,10 +562,10 @@ namespace game.ui
       {
         // A negative Y means the item sits below the visible area, so scrolling by -Y brings it
         // back to the edge.
-        int i = ostItem.Y;
-        if (i < 0)
+        int itemY = ostItem.Y;
+        if (itemY < 0)
         {
-          Scroll(-i);
+          Scroll(-itemY);
         }
 
         // Above _yTop the item is past the top edge; scrolling by -29 moves the list back by a
