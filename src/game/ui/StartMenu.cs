@@ -37,7 +37,6 @@ namespace game.ui
         private readonly Image _blackBackgroundImage;
         private readonly Image _backgroundImage;
         private readonly Image _logoImage;
-        private readonly Image _catechesisImage;
         private readonly TextButton _newButton;
         private readonly TextButton _continueButton;
         private readonly TextButton _optionsButton;
@@ -114,11 +113,8 @@ namespace game.ui
             var textMaxWidth = new[]
             {
                 "button.continue", "button.new", "button.options", "button.extras", "button.exit"
-            }.Select(text =>
-            {
-                var label = new Label("", buttonBitmapFontData, TextManager.Instance.GetText(text), 0, 0);
-                return label;
-            }).Select((label) => label.Width).Max();
+            }.Select(text => new Label("", buttonBitmapFontData, TextManager.Instance.GetText(text), 0, 0))
+                .Select(label => label.Width).Max();
             // Same width rule as the account menu: at least 80, otherwise the widest label plus
             // 12, so 90 gives 102.
             _buttonWidth = textMaxWidth < 80 ? 80 : textMaxWidth + 12;
@@ -432,16 +428,16 @@ namespace game.ui
 
             // The version label hangs 16 pixels inside the background's right edge, or inside the
             // screen edge when the background is wider: with width 400 and background right at
-            // 360, x3 is 344; with background right at 390, x3 is 384.
-            var x4 = _backgroundImage.X + _backgroundImage.Width;
-            var x3 = (x4 < (Width - 16) ? x4 : Width) - 16;
-            _versionLabel.X = x3 - _versionLabel.Width;
-            var y1 = _backgroundImage.Y;
+            // 360, labelRight is 344; with background right at 390, labelRight is 384.
+            var backgroundRight = _backgroundImage.X + _backgroundImage.Width;
+            var labelRight = (backgroundRight < (Width - 16) ? backgroundRight : Width) - 16;
+            _versionLabel.X = labelRight - _versionLabel.Width;
+            var labelY = _backgroundImage.Y;
             // Keep the labels at least 16 pixels from the top, even when the background starts
             // above the screen.
-            if (y1 < 16) y1 = 16;
-            _versionLabel.Y = y1;
-            _userLabel.X = x3 - _userLabel.Width;
+            if (labelY < 16) labelY = 16;
+            _versionLabel.Y = labelY;
+            _userLabel.X = labelRight - _userLabel.Width;
             // The user tag sits directly under the version text, right-aligned to the same edge.
             _userLabel.Y = _versionLabel.Y + _versionLabel.GetRealTextHeight();
 
