@@ -25,7 +25,7 @@ namespace game.ui
     /// </summary>
     public class ZenmevoMenu : UiItem
     {
-        private static readonly Logger Logger = LogManager.GetLogger(typeof(StartMenu));
+        private static readonly Logger Logger = LogManager.GetLogger(typeof(ZenmevoMenu));
         
         private static readonly int DefaultZ = 1;
         private static readonly int ButtonWidth = 160;
@@ -86,11 +86,8 @@ namespace game.ui
             var textMaxWidth = new[]
             {
                 "button.cr.logout", "button.cr.manage", "button.cr.delete", "button.back"
-            }.Select(text =>
-            {
-                var label = new Label("", buttonBitmapFontData, TextManager.Instance.GetText(text), 0, 0);
-                return label;
-            }).Select((label) => label.Width).Max();
+            }.Select(text => new Label("", buttonBitmapFontData, TextManager.Instance.GetText(text), 0, 0))
+                .Select(label => label.Width).Max();
             // The width is never below 80. Wider labels get 12 pixels of padding: a widest label
             // of 100 gives 112, and one of 60 gives 80.
             _buttonWidth = textMaxWidth < 80 ? 80 : textMaxWidth + 12;
