@@ -65,7 +65,7 @@ namespace game.ninepatch
                             currentData = new NinepatchData(id, TextureManager.Instance.GetTexture(texture));
 
                             // A repeated id replaces the earlier entry.
-                            _ninepatchMap[id] = (currentData);
+                            _ninepatchMap[id] = currentData;
                         }
                         catch (Exception e)
                         {

@@ -271,9 +271,9 @@ namespace game.text
         /// counts, then input prompts. Any backslash left at the end is removed whether or not raw
         /// is set.
         /// </summary>
-        public string GetText(string name, string defaut = null, bool throwExIfNotFound = false, bool raw = false)
+        public string GetText(string name, string defaultValue = null, bool throwExIfNotFound = false, bool raw = false)
         {
-            if (LogManager.IsTrace) Logger.Trace("Looking for text with key '{0}', defaulting to '{1}' if not found", name, defaut ?? name);
+            if (LogManager.IsTrace) Logger.Trace("Looking for text with key '{0}', defaulting to '{1}' if not found", name, defaultValue ?? name);
 
             // check if locale has changed
             if (SettingsManager.Instance.Locale != _currentLanguage)
@@ -334,15 +334,15 @@ namespace game.text
                     throw new KeyNotFoundException();
                 }
                 
-                if (defaut == null)
+                if (defaultValue == null)
                 {
                     Logger.Debug("text not found, default is null, using key - {0}", name);
                     value = name;
                 }
                 else
                 {
-                    Logger.Debug("text not found, using default - {0}", defaut);
-                    value = defaut;
+                    Logger.Debug("text not found, using default - {0}", defaultValue);
+                    value = defaultValue;
                 }
             }
 
@@ -431,10 +431,10 @@ namespace game.text
                         int inputIndex = value.IndexOf(Input, StringComparison.Ordinal);
 
                         // get closing index
-                        int invEndIndex = value.IndexOf("}", inputIndex, StringComparison.Ordinal);
+                        int inputEndIndex = value.IndexOf("}", inputIndex, StringComparison.Ordinal);
 
                         // input name
-                        string inputName = value.Substring(inputIndex + Input.Length, invEndIndex - (inputIndex + Input.Length));
+                        string inputName = value.Substring(inputIndex + Input.Length, inputEndIndex - (inputIndex + Input.Length));
 
                         // replace key
                         var replace = Input + inputName + "}";
