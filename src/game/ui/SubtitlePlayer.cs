@@ -87,17 +87,17 @@ namespace game.ui
                     }));
                 }
 
-                bool delayHide = false;
+                bool skipHide = false;
 
                 if (nextSubtitle != null)
                 {
                     // If the gap to the next subtitle is shorter than 2.5 fade durations, the hide
                     // is skipped and the next show replaces this subtitle directly, avoiding a
                     // fade out followed by a fade in. The last subtitle is always hidden.
-                    delayHide = nextSubtitle.TimeStart - subtitle.TimeEnd < UiComponent.FadeTimer * 2.5;
+                    skipHide = nextSubtitle.TimeStart - subtitle.TimeEnd < UiComponent.FadeTimer * 2.5;
                 }
 
-                if (!delayHide)
+                if (!skipHide)
                 {
                     if (_useDialog)
                     {
