@@ -195,7 +195,7 @@ namespace game.input {
                 if (_vibrator == null)
                 {
                     // The service is looked up once and cached; later calls reuse it.
-                    _vibrator = (Android.OS.Vibrator?)((Android.Content.Context)AndroidGameActivity.INSTANCE).GetSystemService(Android.Content.Context.VibratorService);
+                    _vibrator = (Android.OS.Vibrator?)AndroidGameActivity.INSTANCE.GetSystemService(Android.Content.Context.VibratorService);
                 }
 
                 if (_vibrator == null)

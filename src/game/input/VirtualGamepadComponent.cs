@@ -409,8 +409,7 @@ namespace game.input
                     up = pty > 0.7f;
                 }
 
-                GameAction action = InputComponent.ComputeMoveKeys(down, up, left, right);
-                VirtualGamepadComponent.Instance.MoveAction = action;
+                VirtualGamepadComponent.Instance.MoveAction = InputComponent.ComputeMoveKeys(down, up, left, right);
             }
             return r;
         }

@@ -34,13 +34,11 @@ namespace game.logger
 			                   "${onexception:inner=${newline}Exception => " + // when exception logged
 			                   "${onexception:${exception:format=type,message,method,StackTrace,Data:innerFormat=shortType,message,method:maxInnerExceptionLevel=10}}";
 
-			var target00 = logfile;
-			config.AddTarget(target00);
+			config.AddTarget(logfile);
 
 			// Starts at Info for every logger name; SetLevel later changes the levels on this same
 			// rule.
-			var rule1 = new LoggingRule("*", NLog.LogLevel.Info, target00);
-			config.LoggingRules.Add(rule1);
+			config.LoggingRules.Add(new LoggingRule("*", NLog.LogLevel.Info, logfile));
 
 			// Apply config           
 			NLog.LogManager.Configuration = config;

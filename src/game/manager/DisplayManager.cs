@@ -231,8 +231,7 @@ public class DisplayManager
 		    //if IsFullScreen was true, we'll wait for the resize event to have passed to switch back to fullscreen
 		    //may not be compatible with very old monogames ? was adapted from Myra : 
 		    //https://github.com/rds1983/Myra/issues/187#issuecomment-916957824
-            CommonGame commonGame = (CommonGame)Game;
-            commonGame.QueueAction(() => {
+            Game.QueueAction(() => {
 			    GraphicsDeviceManager.ToggleFullScreen();
 		    });
 	    }
@@ -249,7 +248,7 @@ public class DisplayManager
 	    if (hasChangedGraphics)
 	    {
             Logger.Info("Triggering game resize");
-		    ((Game)Game).ForceResize();
+		    Game.ForceResize();
 		    hasGameResized = true;
 	    }
 
