@@ -350,8 +350,8 @@ public class GamepadManager
         {
             // The loop bound is the number of PlayerIndex names; slots beyond that count are never
             // bound here.
-            var axis = Enum.GetNames(typeof(PlayerIndex));
-            for (var i = 0; i < axis.Length; i++)
+            var playerIndexNames = Enum.GetNames(typeof(PlayerIndex));
+            for (var i = 0; i < playerIndexNames.Length; i++)
             {
                 GamePadState gamepadState = Gamepad.GetState(i);
                 GamePadCapabilities gamePadCapabilities = Gamepad.GetCapabilities(i);

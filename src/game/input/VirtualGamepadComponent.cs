@@ -389,8 +389,8 @@ namespace game.input
 
         public override bool UpdateState(int touchX, int touchY)
         {
-            bool r = base.UpdateState(touchX, touchY);
-            if (r)
+            bool touched = base.UpdateState(touchX, touchY);
+            if (touched)
             {
                 bool left = touchX < RectDraw.CenterX - _touchDeadzone;
                 bool right = touchX > RectDraw.CenterX + _touchDeadzone;
@@ -411,7 +411,7 @@ namespace game.input
 
                 VirtualGamepadComponent.Instance.MoveAction = InputComponent.ComputeMoveKeys(down, up, left, right);
             }
-            return r;
+            return touched;
         }
     }
 }

@@ -112,11 +112,11 @@ public class DisplayManager
         {
             Logger.Info("Listing Screens resolutions");
         }
-        int cpt = 0; 
+        int screenIndex = 0; 
         foreach (GraphicsAdapter graphicsAdapter in GraphicsAdapter.Adapters)
         {
             if (log){
-                Logger.Info("Screen #{0} {1}(default:{2})", cpt, graphicsAdapter.Description, graphicsAdapter == GraphicsAdapter.DefaultAdapter);
+                Logger.Info("Screen #{0} {1}(default:{2})", screenIndex, graphicsAdapter.Description, graphicsAdapter == GraphicsAdapter.DefaultAdapter);
             }
             if (log){
                 Logger.Info("> Current display mode : {0}x{1}", graphicsAdapter.CurrentDisplayMode.Width, graphicsAdapter.CurrentDisplayMode.Height);
@@ -128,7 +128,7 @@ public class DisplayManager
                 }
                 result.Add(resLine);
             }
-            cpt++;
+            screenIndex++;
         }
         return result;
     }
