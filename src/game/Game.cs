@@ -135,9 +135,9 @@ namespace game {
                     maxFPS = MathUtils.Constraint(maxFPS, FORCED_FPS_MIN, FORCED_FPS_MAX);
                     IsFixedTimeStep = true;
                     // Without vsync a fixed time step of one second divided by maxFPS is used;
-                    // TimeSpan ticks are 100 ns, so 10000000 ticks is one second. At 144 FPS that
+                    // TimeSpan ticks are 100 ns, so TicksPerSecond is 10000000. At 144 FPS that
                     // gives 69444 ticks, about 6.94 ms per frame.
-                    TargetElapsedTime = TimeSpan.FromTicks(10000000L / maxFPS);
+                    TargetElapsedTime = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / maxFPS);
                 }
 
                 GraphicsDeviceManager graphics;
