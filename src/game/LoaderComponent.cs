@@ -296,7 +296,7 @@ namespace game
 							Logger.Error (e, "Error in load task : {0}", loadTask.Name);
 						}
 					}
-					// This is counted even when Action is null, matching CountLoadTasks, which
+					// This is counted even when Action is null, unlike in CountLoadTasks, which
 					// skips null actions; so a null-action task would push the done count past the
 					// total.
 					++_actionDoneCount;

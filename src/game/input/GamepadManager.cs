@@ -126,8 +126,7 @@ public class GamepadManager
         }
         else
         {
-            // The family flags are never set in the shown code, so this logs an empty mode unless
-            // they are set elsewhere.
+            // Nothing sets the family flags (Xbox, Switch, PS), so this logs an empty mode.
             Logger.Info("Gamepad mode : {0}{1}{2}", this.IsXbox ? "Xbox" : "", this.IsSwitch ? "Switch" : "", this.IsPS ? "PS" : "");
         }
 

@@ -10,10 +10,6 @@ namespace game.input
 
     public struct KeyEvent
     {
-        /// <summary>
-        /// The event is a struct, so setting Consumed inside a listener changes only that
-        /// listener's copy unless the dispatcher passes it back.
-        /// </summary>
         public Keys Key;
 
         public bool Pressed;
@@ -26,6 +22,10 @@ namespace game.input
         /// </summary>
         public bool AutoRepeat;
 
+        /// <summary>
+        /// The event is a struct, so setting Consumed inside a listener changes only that
+        /// listener's copy unless the dispatcher passes it back.
+        /// </summary>
         public bool Consumed;
 
         /// <summary>
