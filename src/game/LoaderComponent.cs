@@ -160,12 +160,12 @@ namespace game
 				_textureTotalCount += list.Length;
 				foreach(string name in list) {
 					// A local copy is used so that each closure keeps its own font name.
-					var name1 = name;
-					var bitmapFontData = BitmapFontsManager.Instance.LoadFontContent(Game.Content, name1);
+					var fontName = name;
+					var bitmapFontData = BitmapFontsManager.Instance.LoadFontContent(Game.Content, fontName);
 					// Font textures are queued here but only run after _textureLoadingReady is set
 					// and Update queues the atlases.
 					_loadTexturesTaskList.AddLast(new LoadTask ("Bitmap fonts texture load", () => {
-						var textureAtlaspath = Path.Combine("fonts", "_" + name1);
+						var textureAtlaspath = Path.Combine("fonts", "_" + fontName);
 						Logger.Info("adding font texture to load : {0}", textureAtlaspath);
 						bitmapFontData.Atlas.Texture = TextureManager.Instance.LoadTexture(textureAtlaspath);
 					}));
@@ -304,8 +304,8 @@ namespace game
 					// Dependent tasks are queued only after their parent has run, so they can rely
 					// on what the parent loaded. Since both the worker thread and Update touch
 					// this list, THREAD_MAX above 1 allows concurrent access.
-					foreach(LoadTask loadTask1 in loadTask.DependentTasks) {
-						_loadTaskList.AddLast(loadTask1);
+					foreach(LoadTask dependentTask in loadTask.DependentTasks) {
+						_loadTaskList.AddLast(dependentTask);
 					}
 					// The slot is freed only after dependents are queued, so the next Update sees
 					// them.
