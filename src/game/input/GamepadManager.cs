@@ -126,8 +126,7 @@ public class GamepadManager
         }
         else
         {
-            // The family flags are never set in the shown code, so this logs an empty mode unless
-            // they are set elsewhere.
+            // Nothing sets the family flags (Xbox, Switch, PS), so this logs an empty mode.
             Logger.Info("Gamepad mode : {0}{1}{2}", this.IsXbox ? "Xbox" : "", this.IsSwitch ? "Switch" : "", this.IsPS ? "PS" : "");
         }
 
@@ -350,8 +349,8 @@ public class GamepadManager
         {
             // The loop bound is the number of PlayerIndex names; slots beyond that count are never
             // bound here.
-            var axis = Enum.GetNames(typeof(PlayerIndex));
-            for (var i = 0; i < axis.Length; i++)
+            var playerIndexNames = Enum.GetNames(typeof(PlayerIndex));
+            for (var i = 0; i < playerIndexNames.Length; i++)
             {
                 GamePadState gamepadState = Gamepad.GetState(i);
                 GamePadCapabilities gamePadCapabilities = Gamepad.GetCapabilities(i);

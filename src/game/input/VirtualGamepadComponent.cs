@@ -389,8 +389,8 @@ namespace game.input
 
         public override bool UpdateState(int touchX, int touchY)
         {
-            bool r = base.UpdateState(touchX, touchY);
-            if (r)
+            bool touched = base.UpdateState(touchX, touchY);
+            if (touched)
             {
                 bool left = touchX < RectDraw.CenterX - _touchDeadzone;
                 bool right = touchX > RectDraw.CenterX + _touchDeadzone;
@@ -409,10 +409,9 @@ namespace game.input
                     up = pty > 0.7f;
                 }
 
-                GameAction action = InputComponent.ComputeMoveKeys(down, up, left, right);
-                VirtualGamepadComponent.Instance.MoveAction = action;
+                VirtualGamepadComponent.Instance.MoveAction = InputComponent.ComputeMoveKeys(down, up, left, right);
             }
-            return r;
+            return touched;
         }
     }
 }

@@ -112,11 +112,11 @@ public class DisplayManager
         {
             Logger.Info("Listing Screens resolutions");
         }
-        int cpt = 0; 
+        int screenIndex = 0; 
         foreach (GraphicsAdapter graphicsAdapter in GraphicsAdapter.Adapters)
         {
             if (log){
-                Logger.Info("Screen #{0} {1}(default:{2})", cpt, graphicsAdapter.Description, graphicsAdapter == GraphicsAdapter.DefaultAdapter);
+                Logger.Info("Screen #{0} {1}(default:{2})", screenIndex, graphicsAdapter.Description, graphicsAdapter == GraphicsAdapter.DefaultAdapter);
             }
             if (log){
                 Logger.Info("> Current display mode : {0}x{1}", graphicsAdapter.CurrentDisplayMode.Width, graphicsAdapter.CurrentDisplayMode.Height);
@@ -128,7 +128,7 @@ public class DisplayManager
                 }
                 result.Add(resLine);
             }
-            cpt++;
+            screenIndex++;
         }
         return result;
     }
@@ -231,8 +231,7 @@ public class DisplayManager
 		    //if IsFullScreen was true, we'll wait for the resize event to have passed to switch back to fullscreen
 		    //may not be compatible with very old monogames ? was adapted from Myra : 
 		    //https://github.com/rds1983/Myra/issues/187#issuecomment-916957824
-            CommonGame commonGame = (CommonGame)Game;
-            commonGame.QueueAction(() => {
+            Game.QueueAction(() => {
 			    GraphicsDeviceManager.ToggleFullScreen();
 		    });
 	    }
@@ -249,7 +248,7 @@ public class DisplayManager
 	    if (hasChangedGraphics)
 	    {
             Logger.Info("Triggering game resize");
-		    ((Game)Game).ForceResize();
+		    Game.ForceResize();
 		    hasGameResized = true;
 	    }
 
