@@ -37,16 +37,16 @@ namespace game.level.custo
     {
       // Set and cleared by map scripts through their custom actions; child actions still run after
       // the flag changes.
-      this.CustomActions["SET_MIRROR_CURSED"] = (JavaActionExec<JavaAction, Actor>) ((a, actor) =>
+      this.CustomActions["SET_MIRROR_CURSED"] = (a, actor) =>
       {
         this.cursed = true;
         a.ResolveChildActions(actor);
-      });
-      this.CustomActions["RESET_MIRROR_CURSED"] = (JavaActionExec<JavaAction, Actor>) ((a, actor) =>
+      };
+      this.CustomActions["RESET_MIRROR_CURSED"] = (a, actor) =>
       {
         this.cursed = false;
         a.ResolveChildActions(actor);
-      });
+      };
     }
 
     public override void InitCustomMap()
@@ -56,11 +56,11 @@ namespace game.level.custo
         this.mirror = interactiveObject.Actor;
       // Only characters present at init get a reflection; anything spawned later has no entry in
       // reflexions.
-      this.beings = InteractivesComponent.Instance.InteractiveObjects.OfType<InteractiveCharacter>().Select<InteractiveCharacter, Being>((Func<InteractiveCharacter, Being>) (interactiveCharacter => (Being) interactiveCharacter.Actor)).ToList<Being>();
-      this.beings.ForEach((Action<Being>) (being => this.reflexions[being] = new AnimatedOrientedSprite(0.0f, 0.0f, 0.0f) { Animate = false }));
+      this.beings = InteractivesComponent.Instance.InteractiveObjects.OfType<InteractiveCharacter>().Select<InteractiveCharacter, Being>(interactiveCharacter => (Being) interactiveCharacter.Actor).ToList<Being>();
+      this.beings.ForEach(being => this.reflexions[being] = new AnimatedOrientedSprite(0.0f, 0.0f, 0.0f) { Animate = false });
       // Every reflection sprite goes into the mirror's own grid, so this needs the "reflexion"
       // object; if it is missing, mirror is null and this line throws.
-      this.reflexions.Values.ToList<AnimatedOrientedSprite>().ForEach((Action<AnimatedOrientedSprite>) (sprite => TileLayerComponent.Instance.AddSprite(this.mirror.ParentGrid, (Sprite) sprite)));
+      this.reflexions.Values.ToList<AnimatedOrientedSprite>().ForEach(sprite => TileLayerComponent.Instance.AddSprite(this.mirror.ParentGrid, sprite));
       base.InitCustomMap();
     }
 
@@ -73,7 +73,7 @@ namespace game.level.custo
         this.UpdateReflexion(elapsedMilliseconds, being, reflexion);
       }
       if (Game.DrawDebug)
-        VisualDebugComponent.Instance.DrawLine(-10000f, (float) this.yAxis, 100000f, (float) this.yAxis, Microsoft.Xna.Framework.Color.Red);
+        VisualDebugComponent.Instance.DrawLine(-10000f, this.yAxis, 100000f, this.yAxis, Microsoft.Xna.Framework.Color.Red);
       base.Update(elapsedMilliseconds);
     }
 
@@ -121,10 +121,10 @@ namespace game.level.custo
       VisualDebugComponent.Instance.DrawRectOutline(left1, bottom1, right1, top1, Microsoft.Xna.Framework.Color.Pink);
       // The next four lines intersect the reflection's rectangle with the mirror's, so only the
       // part inside the frame is drawn.
-      float left2 = (float) ((double) reflexionSprite.RectDraw.Left > (double) this.mirror.RectDraw.Left ? (double) reflexionSprite.RectDraw.Left : (double) this.mirror.RectDraw.Left);
-      float right2 = (float) ((double) reflexionSprite.RectDraw.Right < (double) this.mirror.RectDraw.Right ? (double) reflexionSprite.RectDraw.Right : (double) this.mirror.RectDraw.Right);
-      float bottom2 = (float) ((double) reflexionSprite.RectDraw.Bottom > (double) this.mirror.RectDraw.Bottom ? (double) reflexionSprite.RectDraw.Bottom : (double) this.mirror.RectDraw.Bottom);
-      float top2 = (float) ((double) reflexionSprite.RectDraw.Top < (double) this.mirror.RectDraw.Top ? (double) reflexionSprite.RectDraw.Top : (double) this.mirror.RectDraw.Top);
+      float left2 = reflexionSprite.RectDraw.Left > this.mirror.RectDraw.Left ? reflexionSprite.RectDraw.Left : this.mirror.RectDraw.Left;
+      float right2 = reflexionSprite.RectDraw.Right < this.mirror.RectDraw.Right ? reflexionSprite.RectDraw.Right : this.mirror.RectDraw.Right;
+      float bottom2 = reflexionSprite.RectDraw.Bottom > this.mirror.RectDraw.Bottom ? reflexionSprite.RectDraw.Bottom : this.mirror.RectDraw.Bottom;
+      float top2 = reflexionSprite.RectDraw.Top < this.mirror.RectDraw.Top ? reflexionSprite.RectDraw.Top : this.mirror.RectDraw.Top;
       float num1 = right2 - left2;
       float num2 = top2 - bottom2;
       // The vertices are structs, so each is copied, changed and written back below; changing the
@@ -138,15 +138,15 @@ namespace game.level.custo
       vertex3.Position = new Vector3(left2, top2, vertex3.Position.Z);
       vertex4.Position = new Vector3(right2, top2, vertex4.Position.Z);
       Texture texture = reflexionSprite.Texture;
-      float num3 = 1f / (float) texture.TextureAtlas.Width;
-      float num4 = 1f / (float) texture.TextureAtlas.Height;
+      float num3 = 1f / texture.TextureAtlas.Width;
+      float num4 = 1f / texture.TextureAtlas.Height;
       // Texture coordinates are moved by the same number of pixels clipped off each edge (atlas
       // rows go downwards), then divided by the atlas size. Example: a 1024-wide atlas, texture.X 100 and 10
       // px clipped on the left give U = 110/1024.
-      float num5 = (float) ((double) texture.X + ((double) left2 - (double) left1)) * num3;
-      float num6 = (float) ((double) texture.X + ((double) left2 - (double) left1) + (double) num1) * num3;
-      float num7 = (float) ((double) texture.Y + ((double) top1 - (double) top2)) * num4;
-      float num8 = (float) ((double) texture.Y + (double) texture.Height - ((double) bottom2 - (double) bottom1)) * num4;
+      float num5 = (texture.X + (left2 - left1)) * num3;
+      float num6 = (texture.X + (left2 - left1) + num1) * num3;
+      float num7 = (texture.Y + (top1 - top2)) * num4;
+      float num8 = (texture.Y + texture.Height - (bottom2 - bottom1)) * num4;
       // U and V are swapped to match the sprite's ReverseX/ReverseY, keeping flipped frames
       // correct after clipping.
       vertex1.TextureCoordinate = new Vector2(reflexionSprite.ReverseX ? num6 : num5, reflexionSprite.ReverseY ? num7 : num8);
@@ -158,7 +158,7 @@ namespace game.level.custo
       reflexionSprite.Vertex3 = vertex3;
       reflexionSprite.Vertex4 = vertex4;
       // A zero or negative width or height means the reflection falls wholly outside the mirror.
-      if (sourceBeing.Visible && (double) num1 > 0.0 && (double) num2 > 0.0)
+      if (sourceBeing.Visible && num1 > 0.0 && num2 > 0.0)
       {
         int y1 = sourceBeing.Y;
         // Hidden when the being's bottom is above the axis or its top is below it, i.e. it does

@@ -17,11 +17,11 @@ namespace game.level.custo
 
     public override void InitCustomMap()
     {
-      InteractionMacro interactionMacro = this.Map.Macros.Interactions.Find((Predicate<game.interaction.Interaction>) (interaction => interaction is InteractionMacro && ((InteractionMacro) interaction).Id == "sosa_coffee_chat_end")) as InteractionMacro;
+      InteractionMacro interactionMacro = this.Map.Macros.Interactions.Find(interaction => interaction is InteractionMacro && ((InteractionMacro) interaction).Id == "sosa_coffee_chat_end") as InteractionMacro;
       // Throws if the macro exists but holds no matching ActorChangeSolid, since the cast result
       // is used without a check.
       if (interactionMacro != null)
-        ((ActorChangeSolid) interactionMacro.FindFirstChildrenInteraction((Predicate<game.interaction.Interaction>) (interaction => interaction is ActorChangeSolid && "Sosa_coffee" == ((ActorChangeSolid) interaction).Id && ((ActorChangeSolid) interaction).Solid == 0))).Solid = InteractiveObject.SolidForObject;
+        ((ActorChangeSolid) interactionMacro.FindFirstChildrenInteraction(interaction => interaction is ActorChangeSolid && "Sosa_coffee" == ((ActorChangeSolid) interaction).Id && ((ActorChangeSolid) interaction).Solid == 0)).Solid = InteractiveObject.SolidForObject;
       base.InitCustomMap();
     }
   }

@@ -28,15 +28,15 @@ namespace game.level.custo
       // Find returns null for a missing id, and SetSolid would then throw, so all three objects
       // must exist on this map.
       for (int index = 0; index < ids.Length; ++index)
-        InteractivesComponent.Instance.InteractiveObjects.Find((Predicate<InteractiveObject>) (o => o.Id == ids[index])).SetSolid(InteractiveObject.SolidForObject);
-      if (this.Map.MapEvents.FindFirstChildrenInteraction((Predicate<game.interaction.Interaction>) (interaction => interaction is InteractionGroup && ((InteractionGroup) interaction).Id == "After Dumont employees")) is InteractionGroup interactionGroup)
+        InteractivesComponent.Instance.InteractiveObjects.Find(o => o.Id == ids[index]).SetSolid(InteractiveObject.SolidForObject);
+      if (this.Map.MapEvents.FindFirstChildrenInteraction(interaction => interaction is InteractionGroup && ((InteractionGroup) interaction).Id == "After Dumont employees") is InteractionGroup interactionGroup)
       {
         // One shared 15000 ms wait that holds all three disable actions, so they fire together.
         Wait wait = new Wait();
         wait.Value = 15000;
-        interactionGroup.AddInteraction((game.interaction.Interaction) wait);
+        interactionGroup.AddInteraction(wait);
         for (int index = 0; index < ids.Length; ++index)
-          wait.AddInteraction((game.interaction.Interaction) new ActorChangeEnabled()
+          wait.AddInteraction(new ActorChangeEnabled()
           {
             Id = ids[index],
             Enabled = false

@@ -32,20 +32,20 @@ namespace game.level.custo
     {
       // Plants mine01 and mine02 through the spider; when there is no spider, the child actions do
       // not run at all.
-      this.CustomActions["PLANT_MINES"] = (JavaActionExec<JavaAction, Actor>) ((a, actor) =>
+      this.CustomActions["PLANT_MINES"] = (a, actor) =>
       {
         if (this._spider != null)
         {
           InteractivesComponent.Instance.InteractiveObjects.Select(o => o.Actor).OfType<MineStatic>().Where(mine => "mine01" == mine.Id || "mine02" == mine.Id).ToList().ForEach(mineStatic => this._spider.PlantMine(mineStatic));
           a.ResolveChildActions(actor);
         }
-      });
+      };
     }
 
     public override void InitCustomMap()
     {
       // Every id must exist: a missing object throws here.
-      this._ids.ForEach((System.Action<string>) (id => this._movingActors.Add(InteractivesComponent.Instance.GetInteractiveObject(id).Actor)));
+      this._ids.ForEach(id => this._movingActors.Add(InteractivesComponent.Instance.GetInteractiveObject(id).Actor));
       // First throws when there is no Spider, so the null check that follows never catches that
       // case.
       Actor spider = InteractivesComponent.Instance.InteractiveObjects.Select(o => o.Actor).First(actor => actor is Spider);

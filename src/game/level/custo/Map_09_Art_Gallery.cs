@@ -24,7 +24,7 @@ namespace game.level.custo
     {
       // Moves the Y target of the first position action under "spader_trig" to 2090; that object
       // must exist.
-      if (InteractivesComponent.Instance.GetInteractiveObject("spader_trig").FindFirstChildrenInteraction((Predicate<game.interaction.Interaction>) (interaction => interaction is PositionAction)) is PositionAction positionAction)
+      if (InteractivesComponent.Instance.GetInteractiveObject("spader_trig").FindFirstChildrenInteraction(interaction => interaction is PositionAction) is PositionAction positionAction)
         positionAction.Y = 2090;
       base.InitCustomMap();
     }
@@ -38,7 +38,7 @@ namespace game.level.custo
         UiComponent.Instance.HideCurrentComponent();
         // Deferred by a 1 ms timer so the dialog opens after the inventory has been hidden;
         // closing the dialog hides it again.
-        TimerComponent.Instance.AddTimedCallback(1, 1, true, false, (Action) (() => UiComponent.Instance.ShowDialog(DialogTheme.DEFAULT, TextManager.Instance.GetText("name.Brian"), TextManager.Instance.GetText("actor.BOA.Inventory.01"), TextureManager.Instance.GetTexture("people_brian_devil_mask_normal_c"), (Texture) null, new int[2], true, false, 0, (Action) null, (Action) (() => UiComponent.Instance.HideCurrentComponent()))));
+        TimerComponent.Instance.AddTimedCallback(1, 1, true, false, () => UiComponent.Instance.ShowDialog(DialogTheme.DEFAULT, TextManager.Instance.GetText("name.Brian"), TextManager.Instance.GetText("actor.BOA.Inventory.01"), TextureManager.Instance.GetTexture("people_brian_devil_mask_normal_c"), null, new int[2], true, false, 0, null, () => UiComponent.Instance.HideCurrentComponent()));
       }
       base.Update(elapsedMilliseconds);
     }

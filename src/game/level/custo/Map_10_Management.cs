@@ -18,12 +18,12 @@ namespace game.level.custo
 
     public Map_10_Management()
     {
-      this.CustomActions["RESET_DETECT"] = (game.interaction.action.advanced.JavaActionExec<game.interaction.action.advanced.JavaAction, game.actor.Actor>) ((action, actor) =>
+      this.CustomActions["RESET_DETECT"] = (action, actor) =>
       {
         this._detected = false;
         action.ResolveChildActions(actor);
-      });
-      this.CustomEvents["ON_DETECT"] = (game.interaction.evnt.JavaEventTest) new Map_10_Management.InnerJavaEventTest(this);
+      };
+      this.CustomEvents["ON_DETECT"] = new Map_10_Management.InnerJavaEventTest(this);
     }
 
     public override void InitCustomMap()

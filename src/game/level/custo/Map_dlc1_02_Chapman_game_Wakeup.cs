@@ -19,7 +19,7 @@ namespace game.level.custo
       PersistenceManager.Instance.VariablePersistenceManager.SetVariable("Building", "damned");
       // Only the first 2500 ms wait in the map events is made 4000 ms; if none exists, nothing
       // changes.
-      if (this.Map.MapEvents.FindFirstChildrenInteraction((Predicate<game.interaction.Interaction>) (interaction => interaction is Wait && ((Wait) interaction).Value == 2500)) is Wait wait)
+      if (this.Map.MapEvents.FindFirstChildrenInteraction(interaction => interaction is Wait && ((Wait) interaction).Value == 2500) is Wait wait)
         wait.Value = 4000;
       base.InitCustomMap();
     }

@@ -11,7 +11,7 @@ namespace game.level.custo
   {
     public override void InitCustomMap()
     {
-      this.ExtraPredicate = new Func<Being, bool>((Func<Being, bool>) (being => "snake" != being.Id));
+      this.ExtraPredicate = new Func<Being, bool>(being => "snake" != being.Id);
       Hero hero = InteractivesComponent.Instance.GetHero(true);
       if (hero != null)
         hero.DamageSounds = new string[3]

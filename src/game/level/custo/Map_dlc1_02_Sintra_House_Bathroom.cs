@@ -18,12 +18,12 @@ namespace game.level.custo
       if (InteractivesComponent.Instance.GetInteractiveObject("bath").FindFirstChildrenInteractionOfType(InteractionActionType.MEDIA_PLAY_CUTSCENE.ToString()) is PlayCutscene playCutscene)
       {
         // Skipped when the cutscene already holds that action, so the move happens only once.
-        if (!(playCutscene.FindFirstChildrenInteraction((Predicate<game.interaction.Interaction>) (interaction => interaction is ActorChangeEnabled && ((ActorChangeEnabled) interaction).Id == "kate_bath")) is ActorChangeEnabled))
+        if (!(playCutscene.FindFirstChildrenInteraction(interaction => interaction is ActorChangeEnabled && ((ActorChangeEnabled) interaction).Id == "kate_bath") is ActorChangeEnabled))
         {
-          if (playCutscene.ParentContainer.FindFirstChildrenInteraction((Predicate<game.interaction.Interaction>) (interaction => interaction is ActorChangeEnabled && ((ActorChangeEnabled) interaction).Id == "kate_bath")) is ActorChangeEnabled interaction2)
+          if (playCutscene.ParentContainer.FindFirstChildrenInteraction(interaction => interaction is ActorChangeEnabled && ((ActorChangeEnabled) interaction).Id == "kate_bath") is ActorChangeEnabled interaction2)
           {
-            interaction2.ParentContainer.RemoveInteraction((game.interaction.Interaction) interaction2);
-            playCutscene.AddInteraction((game.interaction.Interaction) interaction2);
+            interaction2.ParentContainer.RemoveInteraction(interaction2);
+            playCutscene.AddInteraction(interaction2);
           }
         }
       }

@@ -24,7 +24,7 @@ namespace game.level.custo
       // fast walk does not carry on.
       Hero hero = InteractivesComponent.Instance.GetHero(true);
       hero.CurrentWalkAction = null;
-      hero.ActorStateMachine.TriggerTransition((game.fsm.core.ITransition) ActorTransitions.STOP);
+      hero.ActorStateMachine.TriggerTransition(ActorTransitions.STOP);
       hero.SpeedType = SpeedType.NORMAL;
       base.ExitCustomMap();
     }

@@ -16,9 +16,9 @@ namespace game.level.custo
 
     public Map_dlc1_03_OfficeHugo_cam()
     {
-      this._touchListener = (TouchListener) new TouchAdapter()
+      this._touchListener = new TouchAdapter()
       {
-        TouchTappedAction = (System.Action<TouchEvent>) (evnt => InputComponent.Instance.ActionToDispatch = GameAction.ActivateObjectAction)
+        TouchTappedAction = evnt => InputComponent.Instance.ActionToDispatch = GameAction.ActivateObjectAction
       };
     }
 
