@@ -82,17 +82,17 @@ namespace game.level.custo
       TexturePack texturePack = sourceBeing.TexturePack;
       if (this.cursed && sourceBeing is Hero)
       {
-        string id = texturePack.Id;
+        string packId = texturePack.Id;
         // First try the same pack id with the normal pack type swapped for the devil one, so the
         // animation (walk, run, stand) stays matched.
-        string str = texturePack.Id.Replace(Hero.PACK_TYPE_NORMAL, Hero.PACK_TYPE_DEVIL);
-        texturePack = TexturePackManager.Instance.GetTexturePack(str);
+        string devilPackId = texturePack.Id.Replace(Hero.PACK_TYPE_NORMAL, Hero.PACK_TYPE_DEVIL);
+        texturePack = TexturePackManager.Instance.GetTexturePack(devilPackId);
         if (texturePack == null)
         {
           Hero hero = (Hero) sourceBeing;
-          if (id.Contains("walk"))
+          if (packId.Contains("walk"))
             texturePack = hero.GetTexturePack(Hero.TEXTURE_WALK, Hero.PACK_TYPE_DEVIL, "plain");
-          else if (id.Contains("run"))
+          else if (packId.Contains("run"))
             texturePack = hero.GetTexturePack(Hero.TEXTURE_RUN, Hero.PACK_TYPE_DEVIL, "plain");
         }
         // Fall back to the devil standing pack, and after that to the hero's own pack, so the
@@ -105,65 +105,65 @@ namespace game.level.custo
       reflexionSprite.SetTexturePack(texturePack);
       // Only a vertical facing is flipped: someone facing the mirror is seen facing back, while
       // left and right stay as they are.
-      OrientationType type = sourceBeing.CurrentOrientation.IsVertical() ? sourceBeing.CurrentOrientation.GetOpposedOrientation() : sourceBeing.CurrentOrientation;
+      OrientationType orientation = sourceBeing.CurrentOrientation.IsVertical() ? sourceBeing.CurrentOrientation.GetOpposedOrientation() : sourceBeing.CurrentOrientation;
       reflexionSprite.X = sourceBeing.X;
       // Example: yAxis 255, being.Y 200, mirror.Y 400 gives a reflection Y of 345.
       reflexionSprite.Y = this.mirror.Y - (this.yAxis - sourceBeing.Y);
-      reflexionSprite.SetCurrentOrientation(type, true);
+      reflexionSprite.SetCurrentOrientation(orientation, true);
       reflexionSprite.CurrentFrame = sourceBeing.CurrentFrame;
       reflexionSprite.UpdateTexture();
       reflexionSprite.Update(elapsedMilliseconds);
-      float left1 = reflexionSprite.RectDraw.Left;
-      float right1 = reflexionSprite.RectDraw.Right;
-      float bottom1 = reflexionSprite.RectDraw.Bottom;
-      float top1 = reflexionSprite.RectDraw.Top;
+      float fullLeft = reflexionSprite.RectDraw.Left;
+      float fullRight = reflexionSprite.RectDraw.Right;
+      float fullBottom = reflexionSprite.RectDraw.Bottom;
+      float fullTop = reflexionSprite.RectDraw.Top;
       // Pink outline marks the reflection's full, unclipped rectangle for visual debugging.
-      VisualDebugComponent.Instance.DrawRectOutline(left1, bottom1, right1, top1, Microsoft.Xna.Framework.Color.Pink);
+      VisualDebugComponent.Instance.DrawRectOutline(fullLeft, fullBottom, fullRight, fullTop, Microsoft.Xna.Framework.Color.Pink);
       // The next four lines intersect the reflection's rectangle with the mirror's, so only the
       // part inside the frame is drawn.
-      float left2 = reflexionSprite.RectDraw.Left > this.mirror.RectDraw.Left ? reflexionSprite.RectDraw.Left : this.mirror.RectDraw.Left;
-      float right2 = reflexionSprite.RectDraw.Right < this.mirror.RectDraw.Right ? reflexionSprite.RectDraw.Right : this.mirror.RectDraw.Right;
-      float bottom2 = reflexionSprite.RectDraw.Bottom > this.mirror.RectDraw.Bottom ? reflexionSprite.RectDraw.Bottom : this.mirror.RectDraw.Bottom;
-      float top2 = reflexionSprite.RectDraw.Top < this.mirror.RectDraw.Top ? reflexionSprite.RectDraw.Top : this.mirror.RectDraw.Top;
-      float num1 = right2 - left2;
-      float num2 = top2 - bottom2;
+      float clippedLeft = reflexionSprite.RectDraw.Left > this.mirror.RectDraw.Left ? reflexionSprite.RectDraw.Left : this.mirror.RectDraw.Left;
+      float clippedRight = reflexionSprite.RectDraw.Right < this.mirror.RectDraw.Right ? reflexionSprite.RectDraw.Right : this.mirror.RectDraw.Right;
+      float clippedBottom = reflexionSprite.RectDraw.Bottom > this.mirror.RectDraw.Bottom ? reflexionSprite.RectDraw.Bottom : this.mirror.RectDraw.Bottom;
+      float clippedTop = reflexionSprite.RectDraw.Top < this.mirror.RectDraw.Top ? reflexionSprite.RectDraw.Top : this.mirror.RectDraw.Top;
+      float clippedWidth = clippedRight - clippedLeft;
+      float clippedHeight = clippedTop - clippedBottom;
       // The vertices are structs, so each is copied, changed and written back below; changing the
       // copies alone would do nothing.
       Microsoft.Xna.Framework.Graphics.VertexPositionColorTexture vertex1 = reflexionSprite.Vertex1;
       Microsoft.Xna.Framework.Graphics.VertexPositionColorTexture vertex2 = reflexionSprite.Vertex2;
       Microsoft.Xna.Framework.Graphics.VertexPositionColorTexture vertex3 = reflexionSprite.Vertex3;
       Microsoft.Xna.Framework.Graphics.VertexPositionColorTexture vertex4 = reflexionSprite.Vertex4;
-      vertex1.Position = new Vector3(left2, bottom2, vertex1.Position.Z);
-      vertex2.Position = new Vector3(right2, bottom2, vertex2.Position.Z);
-      vertex3.Position = new Vector3(left2, top2, vertex3.Position.Z);
-      vertex4.Position = new Vector3(right2, top2, vertex4.Position.Z);
+      vertex1.Position = new Vector3(clippedLeft, clippedBottom, vertex1.Position.Z);
+      vertex2.Position = new Vector3(clippedRight, clippedBottom, vertex2.Position.Z);
+      vertex3.Position = new Vector3(clippedLeft, clippedTop, vertex3.Position.Z);
+      vertex4.Position = new Vector3(clippedRight, clippedTop, vertex4.Position.Z);
       Texture texture = reflexionSprite.Texture;
-      float num3 = 1f / texture.TextureAtlas.Width;
-      float num4 = 1f / texture.TextureAtlas.Height;
+      float uPerPixel = 1f / texture.TextureAtlas.Width;
+      float vPerPixel = 1f / texture.TextureAtlas.Height;
       // Texture coordinates are moved by the same number of pixels clipped off each edge (atlas
       // rows go downwards), then divided by the atlas size. Example: a 1024-wide atlas, texture.X 100 and 10
       // px clipped on the left give U = 110/1024.
-      float num5 = (texture.X + (left2 - left1)) * num3;
-      float num6 = (texture.X + (left2 - left1) + num1) * num3;
-      float num7 = (texture.Y + (top1 - top2)) * num4;
-      float num8 = (texture.Y + texture.Height - (bottom2 - bottom1)) * num4;
+      float uLeft = (texture.X + (clippedLeft - fullLeft)) * uPerPixel;
+      float uRight = (texture.X + (clippedLeft - fullLeft) + clippedWidth) * uPerPixel;
+      float vTop = (texture.Y + (fullTop - clippedTop)) * vPerPixel;
+      float vBottom = (texture.Y + texture.Height - (clippedBottom - fullBottom)) * vPerPixel;
       // U and V are swapped to match the sprite's ReverseX/ReverseY, keeping flipped frames
       // correct after clipping.
-      vertex1.TextureCoordinate = new Vector2(reflexionSprite.ReverseX ? num6 : num5, reflexionSprite.ReverseY ? num7 : num8);
-      vertex2.TextureCoordinate = new Vector2(reflexionSprite.ReverseX ? num5 : num6, reflexionSprite.ReverseY ? num7 : num8);
-      vertex3.TextureCoordinate = new Vector2(reflexionSprite.ReverseX ? num6 : num5, reflexionSprite.ReverseY ? num8 : num7);
-      vertex4.TextureCoordinate = new Vector2(reflexionSprite.ReverseX ? num5 : num6, reflexionSprite.ReverseY ? num8 : num7);
+      vertex1.TextureCoordinate = new Vector2(reflexionSprite.ReverseX ? uRight : uLeft, reflexionSprite.ReverseY ? vTop : vBottom);
+      vertex2.TextureCoordinate = new Vector2(reflexionSprite.ReverseX ? uLeft : uRight, reflexionSprite.ReverseY ? vTop : vBottom);
+      vertex3.TextureCoordinate = new Vector2(reflexionSprite.ReverseX ? uRight : uLeft, reflexionSprite.ReverseY ? vBottom : vTop);
+      vertex4.TextureCoordinate = new Vector2(reflexionSprite.ReverseX ? uLeft : uRight, reflexionSprite.ReverseY ? vBottom : vTop);
       reflexionSprite.Vertex1 = vertex1;
       reflexionSprite.Vertex2 = vertex2;
       reflexionSprite.Vertex3 = vertex3;
       reflexionSprite.Vertex4 = vertex4;
       // A zero or negative width or height means the reflection falls wholly outside the mirror.
-      if (sourceBeing.Visible && num1 > 0.0 && num2 > 0.0)
+      if (sourceBeing.Visible && clippedWidth > 0.0 && clippedHeight > 0.0)
       {
-        int y1 = sourceBeing.Y;
+        int beingY = sourceBeing.Y;
         // Hidden when the being's bottom is above the axis or its top is below it, i.e. it does
         // not straddle the line.
-        if ((y1 > this.yAxis ? 1 : (y1 + sourceBeing.Height < this.yAxis ? 1 : 0)) != 0)
+        if ((beingY > this.yAxis ? 1 : (beingY + sourceBeing.Height < this.yAxis ? 1 : 0)) != 0)
           reflexionSprite.Visible = false;
         else
           reflexionSprite.Visible = true;

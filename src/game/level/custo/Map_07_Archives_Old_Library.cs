@@ -60,16 +60,16 @@ namespace game.level.custo
       List<MineStatic> mines = this._spider.Mines;
       if (mines.Count > 0)
       {
-        for (int index1 = 0; index1 < this._movingActors.Count; ++index1)
+        for (int moverIndex = 0; moverIndex < this._movingActors.Count; ++moverIndex)
         {
-          Actor movingActor = this._movingActors[index1];
+          Actor movingActor = this._movingActors[moverIndex];
           // Only actors that are moving right now can set off a mine, so an object already
           // standing on one does nothing.
           if (movingActor.MoveVectors.Count > 0)
           {
-            for (int index2 = 0; index2 < mines.Count; ++index2)
+            for (int mineIndex = 0; mineIndex < mines.Count; ++mineIndex)
             {
-              MineStatic mineStatic = mines[index2];
+              MineStatic mineStatic = mines[mineIndex];
               // The mine must be switched on and enabled, and the mover's zones must overlap its
               // detection zones.
               if (mineStatic.On && mineStatic.Enabled && game.zone.Zones.IsZonesColliding(movingActor.Zones, 0, 0, mineStatic.ZonesDetect))

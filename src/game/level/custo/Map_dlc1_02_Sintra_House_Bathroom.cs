@@ -20,10 +20,10 @@ namespace game.level.custo
         // Skipped when the cutscene already holds that action, so the move happens only once.
         if (!(playCutscene.FindFirstChildrenInteraction(interaction => interaction is ActorChangeEnabled && ((ActorChangeEnabled) interaction).Id == "kate_bath") is ActorChangeEnabled))
         {
-          if (playCutscene.ParentContainer.FindFirstChildrenInteraction(interaction => interaction is ActorChangeEnabled && ((ActorChangeEnabled) interaction).Id == "kate_bath") is ActorChangeEnabled interaction2)
+          if (playCutscene.ParentContainer.FindFirstChildrenInteraction(interaction => interaction is ActorChangeEnabled && ((ActorChangeEnabled) interaction).Id == "kate_bath") is ActorChangeEnabled kateBathEnable)
           {
-            interaction2.ParentContainer.RemoveInteraction(interaction2);
-            playCutscene.AddInteraction(interaction2);
+            kateBathEnable.ParentContainer.RemoveInteraction(kateBathEnable);
+            playCutscene.AddInteraction(kateBathEnable);
           }
         }
       }

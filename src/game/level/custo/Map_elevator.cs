@@ -139,10 +139,10 @@ namespace game.level.custo
 
 			// Every object with an id starting "button_" is replaced; an id other than bell, exit
 			// or a number still gets textures named from its suffix but no field.
-			InteractivesComponent.Instance.InteractiveObjects.Where ( interactiveObject => interactiveObject.Id.StartsWith ( "button_" ) ).ToList ( ).ForEach ( interactiveObject1 =>
+			InteractivesComponent.Instance.InteractiveObjects.Where ( interactiveObject => interactiveObject.Id.StartsWith ( "button_" ) ).ToList ( ).ForEach ( buttonObject =>
 			{
-				string id      = interactiveObject1.Id ;
-				Actor  actor   = interactiveObject1.Actor ;
+				string id      = buttonObject.Id ;
+				Actor  actor   = buttonObject.Actor ;
 
 				ElevatorButton button ;
 				if ( id == "button_bell" )
@@ -218,7 +218,7 @@ namespace game.level.custo
 				_buttonMap [ id ] = button ;
 
 				// replace in interactive objects
-				interactiveObject1.Actor = button ;
+				buttonObject.Actor = button ;
 
 				// replace in layers
 				TileGrid grid = actor.ParentGrid ;
@@ -301,11 +301,11 @@ namespace game.level.custo
 
 
 			// check number
-			InteractivesComponent.Instance.InteractiveObjects.Where ( interactiveObject => interactiveObject.Id.StartsWith ( "number_" ) ).ToList ( ).ForEach ( interactiveObject1 =>
+			InteractivesComponent.Instance.InteractiveObjects.Where ( interactiveObject => interactiveObject.Id.StartsWith ( "number_" ) ).ToList ( ).ForEach ( numberObject =>
 			{
-				string id = interactiveObject1.Id.Substring ( "number_".Length ) ;
+				string id = numberObject.Id.Substring ( "number_".Length ) ;
 				// Only the number object whose suffix equals the floor string is shown.
-				interactiveObject1.Visible = currentFloor == id ;
+				numberObject.Visible = currentFloor == id ;
 			} ) ;
 
 			// check buttons
@@ -316,14 +316,14 @@ namespace game.level.custo
 
 			// The Dictionary indexer throws if no button matches the floor, so the null check
 			// below never sees a missing floor.
-			ElevatorButton elevatorZero = _buttonMap [ "button_" + currentFloor ] ;
-			if ( elevatorZero != null )
+			ElevatorButton floorButton = _buttonMap [ "button_" + currentFloor ] ;
+			if ( floorButton != null )
 			{
-				elevatorZero.SetSelected ( true , false ) ;
+				floorButton.SetSelected ( true , false ) ;
 				// Selection index and button follow the current floor, so navigation and a press
 				// start there.
-				_selectedIndex = _buttonList.IndexOf ( elevatorZero ) ;
-				_selectedButton = elevatorZero ;
+				_selectedIndex = _buttonList.IndexOf ( floorButton ) ;
+				_selectedButton = floorButton ;
 			}
 
 		}
@@ -743,18 +743,18 @@ namespace game.level.custo
 			}
 		}
 
-		private void LockSequence ( bool locke )
+		private void LockSequence ( bool locked )
 		{
-			Logger.Debug ( "{0}ocking sequence" , locke ? "L" : "Unl" ) ;
+			Logger.Debug ( "{0}ocking sequence" , locked ? "L" : "Unl" ) ;
 
-			_lockSequence = locke ;
+			_lockSequence = locked ;
 			foreach ( ElevatorButton button in _buttonList )
 			{
 				if ( button == _buttonClose )
 					continue ;
 				// While locked, every button but exit stops triggering its own scripts, so code
 				// presses only feed the sequence.
-				button.ScriptActivable = ! locke ;
+				button.ScriptActivable = ! locked ;
 			}
 			_buttonStack.Clear ( ) ;
 		}
@@ -764,14 +764,14 @@ namespace game.level.custo
 		private void AddEatForbiddenLogicToMap ( )
 		{
 			// The existing eat event is taken out and kept, so eating still runs it when allowed.
-			MapEvent interactionAction = Map.GetEventForType ( MapEventType.ON_ITEM_EAT ) ;
-			if ( interactionAction != null )
-				Map.MapEvents.RemoveInteraction ( interactionAction );
+			MapEvent originalEatEvent = Map.GetEventForType ( MapEventType.ON_ITEM_EAT ) ;
+			if ( originalEatEvent != null )
+				Map.MapEvents.RemoveInteraction ( originalEatEvent );
 
 			OnItemEat onItemEat = new OnItemEat ( ) ;
 			Map.MapEvents.AddInteraction ( onItemEat ) ;
 
-			onItemEat.AddInteraction ( new EatForbiddenAction ( this , interactionAction ) ) ;
+			onItemEat.AddInteraction ( new EatForbiddenAction ( this , originalEatEvent ) ) ;
 		}
 
 		private class ShowPanelCallbackListener : CallbackListenerImpl
