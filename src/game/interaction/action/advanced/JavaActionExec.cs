@@ -1,9 +1,9 @@
 namespace game.interaction.action.advanced
 {
     /// <summary>
-    /// Callback for a Java action, taking the action and an actor; the type parameters share the
-    /// names of those types but are generic.
+    /// Callback for a Java action, taking the action and an actor (CustomMap uses it with JavaAction
+    /// and Actor).
     /// </summary>
-    public delegate void JavaActionExec<in JavaAction, in Actor>(JavaAction arg1, Actor arg2);
+    public delegate void JavaActionExec<in TAction, in TActor>(TAction action, TActor actor);
 
 }

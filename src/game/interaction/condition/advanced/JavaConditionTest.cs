@@ -4,6 +4,6 @@ namespace game.interaction.condition.advanced
     /// Test callback for a Java condition; it returns true when the condition holds for the given
     /// actor.
     /// </summary>
-    public delegate bool JavaConditionTest<in JavaCondition, in Actor>(JavaCondition arg1, Actor arg2);
+    public delegate bool JavaConditionTest<in TCondition, in TActor>(TCondition condition, TActor actor);
 
 }
