@@ -32,20 +32,20 @@ namespace game.level.custo
     {
       // Plants mine01 and mine02 through the spider; when there is no spider, the child actions do
       // not run at all.
-      this.CustomActions["PLANT_MINES"] = (JavaActionExec<JavaAction, Actor>) ((a, actor) =>
+      this.CustomActions["PLANT_MINES"] = (a, actor) =>
       {
         if (this._spider != null)
         {
           InteractivesComponent.Instance.InteractiveObjects.Select(o => o.Actor).OfType<MineStatic>().Where(mine => "mine01" == mine.Id || "mine02" == mine.Id).ToList().ForEach(mineStatic => this._spider.PlantMine(mineStatic));
           a.ResolveChildActions(actor);
         }
-      });
+      };
     }
 
     public override void InitCustomMap()
     {
       // Every id must exist: a missing object throws here.
-      this._ids.ForEach((System.Action<string>) (id => this._movingActors.Add(InteractivesComponent.Instance.GetInteractiveObject(id).Actor)));
+      this._ids.ForEach(id => this._movingActors.Add(InteractivesComponent.Instance.GetInteractiveObject(id).Actor));
       // First throws when there is no Spider, so the null check that follows never catches that
       // case.
       Actor spider = InteractivesComponent.Instance.InteractiveObjects.Select(o => o.Actor).First(actor => actor is Spider);
@@ -60,16 +60,16 @@ namespace game.level.custo
       List<MineStatic> mines = this._spider.Mines;
       if (mines.Count > 0)
       {
-        for (int index1 = 0; index1 < this._movingActors.Count; ++index1)
+        for (int moverIndex = 0; moverIndex < this._movingActors.Count; ++moverIndex)
         {
-          Actor movingActor = this._movingActors[index1];
+          Actor movingActor = this._movingActors[moverIndex];
           // Only actors that are moving right now can set off a mine, so an object already
           // standing on one does nothing.
           if (movingActor.MoveVectors.Count > 0)
           {
-            for (int index2 = 0; index2 < mines.Count; ++index2)
+            for (int mineIndex = 0; mineIndex < mines.Count; ++mineIndex)
             {
-              MineStatic mineStatic = mines[index2];
+              MineStatic mineStatic = mines[mineIndex];
               // The mine must be switched on and enabled, and the mover's zones must overlap its
               // detection zones.
               if (mineStatic.On && mineStatic.Enabled && game.zone.Zones.IsZonesColliding(movingActor.Zones, 0, 0, mineStatic.ZonesDetect))
