@@ -37,9 +37,8 @@ namespace game.persistence.pojo
             attrs = attrs.Add("tpo", TexturePackOption);
             attrs = attrs.Add("eq", EquipedItem);
             attrs = attrs.Add("gc", GlowstickColor);
-            // The list is passed as IList so the list overload of Add is chosen; on read it comes
-            // back split on '█'.
-            attrs = attrs.Add("gch", (IList<string>) GlowstickColorHistory);
+            // The list is joined with LIST_SEPARATOR; on read it comes back split on it.
+            attrs = attrs.Add("gch", GlowstickColorHistory);
 
             return attrs;
         }
@@ -71,7 +70,7 @@ namespace game.persistence.pojo
                     case "gch":
                         // Split never returns an empty array, so an empty stored value restores as
                         // a list holding one empty string, not an empty list.
-                        GlowstickColorHistory = new List<string>(val.Split('█'));
+                        GlowstickColorHistory = new List<string>(val.Split(PojoSerializeAttributes.LIST_SEPARATOR));
                         break;
                 }
             });

@@ -26,9 +26,9 @@ namespace game.persistence.pojo
                 switch (id)
                 {
                     case "t":
-                        // Paths are split on '█', so a path name must not contain it; an empty
-                        // value gives a single empty path.
-                        TargetPaths = val.Split('█');
+                        // Paths are split on LIST_SEPARATOR, so a path name must not contain
+                        // it; an empty value gives a single empty path.
+                        TargetPaths = val.Split(PojoSerializeAttributes.LIST_SEPARATOR);
                         break;
                 }
             });
