@@ -53,7 +53,7 @@ namespace game.persistence.compact {
 
     public CompactPersistenceManager() {
 
-      Tuple<System.IO.Stream, Action>? stuff = null;
+      Tuple<System.IO.Stream, Action>? readResult = null;
 
       try {
 
@@ -61,8 +61,8 @@ namespace game.persistence.compact {
         // fails and the catch below swallows the error.
         _records = new Records<CompactPojo>();
 
-        stuff = StorageManager.Instance.Read(SAVE_FILE);
-        using (System.IO.Stream file = stuff.Item1) {
+        readResult = StorageManager.Instance.Read(SAVE_FILE);
+        using (System.IO.Stream file = readResult.Item1) {
 
           if (file != null) {
 
@@ -94,8 +94,8 @@ namespace game.persistence.compact {
       } finally {
         // The second tuple item releases the storage handle, so it must run even when
         // deserializing throws.
-        if (stuff?.Item2 != null) {
-          stuff.Item2.Invoke();
+        if (readResult?.Item2 != null) {
+          readResult.Item2.Invoke();
         }
       }
 
@@ -138,10 +138,10 @@ namespace game.persistence.compact {
           // Called before the save file is read, so it runs even if reading that file then fails.
           PersistenceRecordsManager.PrepareRestoreState(this);
 
-          Tuple<System.IO.Stream, Action> stuff = null;
+          Tuple<System.IO.Stream, Action> readResult = null;
           try {
-            stuff = StorageManager.Instance.Read(pojo.Name);
-            using (System.IO.Stream file = stuff.Item1) {
+            readResult = StorageManager.Instance.Read(pojo.Name);
+            using (System.IO.Stream file = readResult.Item1) {
               Logger.Debug("Reading Save data");
               // The index entry holds no blobs, because they are emptied after each save, so the
               // full record has to be read back from the save's own file.
@@ -151,8 +151,8 @@ namespace game.persistence.compact {
             Logger.Error(e, "Error while trying to load state {0}", stateName);
             throw;
           } finally {
-            if (stuff?.Item2 != null) {
-              stuff.Item2.Invoke();
+            if (readResult?.Item2 != null) {
+              readResult.Item2.Invoke();
             }
           }
 
@@ -253,22 +253,19 @@ namespace game.persistence.compact {
         using (System.IO.MemoryStream stream = new System.IO.MemoryStream()) {
           Logger.Debug("Writing Actors data");
           PersistenceManager.Serialize(stream, _actorPersistenceManager.Records);
-          var bytes = stream.ToArray();
-          pojo.ActorsData = bytes;
+          pojo.ActorsData = stream.ToArray();
         }
 
         using (System.IO.MemoryStream stream = new System.IO.MemoryStream()) {
           Logger.Debug("Writing Items data");
           PersistenceManager.Serialize(stream, _inventoryPersistenceManager.Records);
-          var bytes = stream.ToArray();
-          pojo.ItemsData = bytes;
+          pojo.ItemsData = stream.ToArray();
         }
 
         using (System.IO.MemoryStream stream = new System.IO.MemoryStream()) {
           Logger.Debug("Writing Vars data");
           PersistenceManager.Serialize(stream, _variablePersistenceManager.Records);
-          var bytes = stream.ToArray();
-          pojo.VariablesData = bytes;
+          pojo.VariablesData = stream.ToArray();
         }
 
         // Runs after the blobs are filled in and before the write, so the autosave fields go into
@@ -442,19 +439,19 @@ namespace game.persistence.compact {
         // Only prefixed names without an extension that are not already in the index count as
         // candidates, which keeps SAVE_FILE and the autosave out of this scan.
         if (fileName.StartsWith(SAVE_PREFIX) && !fileName.Contains('.') && !_records.Ids.Contains(fileName)) {
-          Tuple<System.IO.Stream, Action>? stuff = null;
+          Tuple<System.IO.Stream, Action>? readResult = null;
           try {
-            stuff = StorageManager.Instance.Read(fileName);
-            using (System.IO.Stream file2 = stuff.Item1) {
-              pojo = PersistenceManager.Deserialize<CompactPojo>(file2);
+            readResult = StorageManager.Instance.Read(fileName);
+            using (System.IO.Stream stream = readResult.Item1) {
+              pojo = PersistenceManager.Deserialize<CompactPojo>(stream);
               // Files carrying an autosave id are not re-adopted as manual saves.
               add = pojo != null && pojo.AutosaveId == 0;
             }
           } catch (Exception e) {
             Logger.Error(e, "Error while checking load state {0}", fileName);
           } finally {
-            if (stuff?.Item2 != null) {
-              stuff.Item2.Invoke();
+            if (readResult?.Item2 != null) {
+              readResult.Item2.Invoke();
             }
           }
         }
@@ -521,10 +518,10 @@ namespace game.persistence.compact {
         } else {
           Logger.Info("Autosave file consistency - autosave info present in data and file existing, checking ...");
 
-          Tuple<System.IO.Stream, Action> stuff = StorageManager.Instance.Read(SAVE_AUTO_FILE);
+          Tuple<System.IO.Stream, Action> readResult = StorageManager.Instance.Read(SAVE_AUTO_FILE);
           try {
-            using (System.IO.Stream file2 = stuff.Item1) {
-              CompactPojo? pojo = PersistenceManager.Deserialize<CompactPojo>(file2);
+            using (System.IO.Stream stream = readResult.Item1) {
+              CompactPojo? pojo = PersistenceManager.Deserialize<CompactPojo>(stream);
               // If the id differs, the index entry and the file come from different autosaves.
               if (autosaveRecord.AutosaveId != pojo.AutosaveId) {
                 Logger.Info("Autosave ids inconsistency - removing ... son, i am disappoint -_-");
@@ -534,8 +531,8 @@ namespace game.persistence.compact {
             }
           } finally {
             // The second tuple item releases the storage handle, on every way out.
-            if (stuff.Item2 != null) {
-              stuff.Item2.Invoke();
+            if (readResult.Item2 != null) {
+              readResult.Item2.Invoke();
             }
           }
         }

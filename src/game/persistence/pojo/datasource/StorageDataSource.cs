@@ -18,11 +18,11 @@ namespace game.persistence.pojo.datasource
         /// </summary>
         public static T Load<T>(string path, bool compressed = true) where T : class, ISerializable, new()
         {
-            Tuple<Stream, Action> stuff = null;
+            Tuple<Stream, Action> readResult = null;
             try
             {
-                stuff = StorageManager.Instance.Read(path, compressed);
-                using (Stream stream = stuff.Item1)
+                readResult = StorageManager.Instance.Read(path, compressed);
+                using (Stream stream = readResult.Item1)
                 {
                     if (stream == null)
                     {
@@ -40,7 +40,7 @@ namespace game.persistence.pojo.datasource
             }
             finally
             {
-                stuff?.Item2?.Invoke();
+                readResult?.Item2?.Invoke();
             }
         }
 
