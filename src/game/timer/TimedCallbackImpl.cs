@@ -9,15 +9,15 @@ namespace game.timer
     /// </summary>
     public class TimedCallbackImpl : TimedCallback
     {
-        private readonly int _timer;
+        private readonly int _delay;
         private readonly int _count;
         private readonly Action _action;
         private int _elapsed;
         private int _runs;
 
-        public TimedCallbackImpl(int timer, int count, bool important, Action action)
+        public TimedCallbackImpl(int delay, int count, bool important, Action action)
         {
-            _timer = Math.Max(0, timer);
+            _delay = Math.Max(0, delay);
             _count = count;
             _action = action;
             Important = important;
@@ -31,9 +31,9 @@ namespace game.timer
             }
 
             _elapsed += elapsedMilliseconds;
-            if (_elapsed >= _timer)
+            if (_elapsed >= _delay)
             {
-                _elapsed -= _timer;
+                _elapsed -= _delay;
                 _runs++;
                 // Done is set before the action runs, so an action that throws is not retried.
                 if (_count >= 0 && _runs >= Math.Max(1, _count))

@@ -57,9 +57,9 @@ namespace game.persistence.pojo {
         if (id == "i") {
           // The loaded entries are copied into a typed array, because the list needs
           // ContentItemPojo elements and not the general serializable type.
-          ContentItemPojo[] itPo = new ContentItemPojo[serializables.Length];
-          System.Array.Copy(serializables, itPo, serializables.Length);
-          Items = new List<ContentItemPojo>(itPo);
+          ContentItemPojo[] itemPojos = new ContentItemPojo[serializables.Length];
+          System.Array.Copy(serializables, itemPojos, serializables.Length);
+          Items = new List<ContentItemPojo>(itemPojos);
         }
       });
     }
