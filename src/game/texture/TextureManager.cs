@@ -98,8 +98,7 @@ namespace game.texture
                     TextureAtlas atlas;
                     lock (ContentLock)
                     {
-                        var atlasName = name;
-                        atlas = DescriptorLoader.Load(ContentManager, descriptorPath, node1 => TextureAtlasContentReader.Parse(node1, atlasName));
+                        atlas = DescriptorLoader.Load(ContentManager, descriptorPath, descriptor => TextureAtlasContentReader.Parse(descriptor, name));
                     }
 
                     AddTextureAtlas(atlas);

@@ -68,7 +68,7 @@ namespace game.texture
                     TexturePack[] packs;
                     lock (TextureManager.ContentLock)
                     {
-                        packs = DescriptorLoader.Load(contentManager, path, node1 => TexturePackContentReader.Parse(node1).ToArray());
+                        packs = DescriptorLoader.Load(contentManager, path, descriptor => TexturePackContentReader.Parse(descriptor).ToArray());
                     }
 
                     foreach (var pack in packs)
