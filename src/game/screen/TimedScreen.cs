@@ -24,16 +24,16 @@ namespace game.screen
         /// <summary>
         /// Milliseconds the page stays on screen.
         /// </summary>
-        private readonly int _timer;
+        private readonly int _displayTime;
 
         /// <summary>
         /// Milliseconds before input may skip it, so the press that opened it does not.
         /// </summary>
         private readonly int _timeBeforeSkip;
 
-        protected TimedScreen(string id, int timer, int timeBeforeSkip) : base(id, 0, 0, DefaultZ, 1000, 1000, 1, false)
+        protected TimedScreen(string id, int displayTime, int timeBeforeSkip) : base(id, 0, 0, DefaultZ, 1000, 1000, 1, false)
         {
-            _timer = timer;
+            _displayTime = displayTime;
             _timeBeforeSkip = timeBeforeSkip;
             Visible = false;
 
@@ -88,7 +88,7 @@ namespace game.screen
             Layout();
 
             _timeDisplayed += elapsedMilliseconds;
-            if (_timeDisplayed > _timer)
+            if (_timeDisplayed > _displayTime)
             {
                 Close();
             }
