@@ -326,7 +326,7 @@ namespace game.persistence.compact {
       }
     }
 
-    private void Save() {
+    private void SaveIndex() {
       try {
         using (System.IO.MemoryStream stream = new System.IO.MemoryStream()) {
           Logger.Debug("-serializing save data");
@@ -349,7 +349,7 @@ namespace game.persistence.compact {
 
       if (_records.Remove(name)) {
         StorageManager.Instance.Delete(name);
-        Save();
+        SaveIndex();
         Logger.Info("Deleted State {0}", name);
       } else {
         Logger.Warn("Deleted State failed : {0} not found", name);
@@ -491,7 +491,7 @@ namespace game.persistence.compact {
           }
         }
 
-        Save();
+        SaveIndex();
 
         Logger.Info("Save data consistency restored");
       }
