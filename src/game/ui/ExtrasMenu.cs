@@ -159,7 +159,7 @@ namespace game.ui
 
 			_socialButton.Callback = () =>
 			{
-				UiComponent.Instance.ShowLinkscreen(() => UiComponent.Instance.ShowExtrasMenu());
+				UiComponent.Instance.ShowLinkScreen(() => UiComponent.Instance.ShowExtrasMenu());
 			};
 
 			// Menu

@@ -580,7 +580,7 @@ namespace game.ui
             SetNextComponent(_creditsScreen);
         }
 
-        public void ShowLinkscreen(Action closeCallback)
+        public void ShowLinkScreen(Action closeCallback)
         {
             _linkScreen ??= new LinkScreen();
             _linkScreen.CloseCallback = closeCallback;
